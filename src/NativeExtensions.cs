@@ -116,8 +116,9 @@ namespace MonoTouch.Design {
 		public static bool IsDeclaredInMonoTouch (this Type type)
 		{
 			// These are exact full-name matches, so an assembly with any other version or key does
-			// not count.
-			return type.Assembly.FullName == "monotouch, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065" ||
+			// not count; the platform assembly loaded here counts too.
+			return type.Assembly == typeof (Foundation.NSObject).Assembly ||
+				type.Assembly.FullName == "monotouch, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065" ||
 				type.Assembly.FullName == "Xamarin.iOS, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065" ||
 				type.Assembly.FullName == "Xamarin.TVOS, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065";
 		}
@@ -278,7 +279,7 @@ namespace MonoTouch.Design {
 				dict [newNSKey] = defaultValue;
 		}
 		
-		public static UIColor GetSystemColor (string name)
+		public static UIColor GetSystemColor (this string name)
 		{
 			IntPtr sel = Selector.GetHandle (name);
 			// This returns null when UIColor has no class method of that name.

@@ -5,11 +5,14 @@ using System.Linq;
 
 namespace MonoTouch.Design.Server
 {
-	internal interface IRequestContext
-	{
-		CommandRequest Request { get; }
-		void SendResponse (CommandResponse result);
-	}
+    /// <summary>
+    /// Pairs an incoming command with the way to send its response.
+    /// </summary>
+    public interface IRequestContext
+    {
+        CommandRequest Request { get; }
+        void SendResponse(CommandResponse response);
+    }
 
 	internal abstract class RequestContext : IRequestContext
 	{

@@ -136,7 +136,7 @@ namespace MonoTouch.Design.Server
 					visual.SetError (e);
 					// A view that throws while drawing is swapped for an error placeholder, and
 					// the model now points at the placeholder.
-					visual.ProxiedObject = view.ReplaceWith (new Xamarin.Designer.PlaceholderView (visual.DisplayClassName, PlaceholderStyle.Error | PlaceholderStyle.CenterView, view.GetType (), view));
+					visual.ProxiedObject = view.ReplaceWith (new PlaceholderView (visual.DisplayClassName, PlaceholderStyle.Error | PlaceholderStyle.CenterView, view.GetType (), view));
 				}
 				finally
 				{
@@ -296,6 +296,32 @@ namespace MonoTouch.Design.Server
 		public static void ApplyMetrics (SimulatedMetricsContainer metrics, UIWindow window, ProxiedUiKitObject model, object obj)
 		{
 			Preprocess (model, metrics, window);
+		}
+
+		/// <summary>
+		/// Sizes the window and the model for the metrics, then shows the native controller (a plain
+		/// view as the only subview of a root placeholder controller) in the window, inside a
+		/// navigation or tab bar controller when the metrics simulate bars it doesn't bring itself.
+		/// </summary>
+		static void Preprocess (ProxiedUiKitObject model, SimulatedMetricsContainer metrics, UIWindow window)
+		{
+			var viewSize = SetDesiredFrame (model, metrics, window);
+
+			var parsedController = model.ProxiedObject as UIViewController;
+			if (parsedController == null) {
+				parsedController = new RootPlaceholderViewController ();
+				if (model.ProxiedObject is UIView)
+					parsedController.View.AddSubview ((UIView) model.ProxiedObject);
+			}
+
+			UINavigationController navigationController = null;
+			UITabBarController tabBarController = null;
+			if (metrics.TopBar != null && !(parsedController is UINavigationController) && parsedController.NavigationController == null)
+				navigationController = new UINavigationController ();
+			if (metrics.BottomBar != null && metrics.BottomBar.Kind == "simulatedTabBarMetrics" && !(parsedController is UITabBarController) && parsedController.TabBarController == null)
+				tabBarController = new UITabBarController ();
+
+			EmbedViewController (model, viewSize, parsedController, tabBarController, navigationController, window);
 		}
 
 		static RectangleF GetDefaultScreenSize (ProxiedUiKitObject model, out bool renderAsPad)
@@ -617,7 +643,7 @@ namespace MonoTouch.Design.Server
 				EmbedViewController (
 					vcModel,
 					viewSize,
-					new Xamarin.Designer.PlaceholderViewController (vcModel.DisplayClassName, PlaceholderStyle.Error | PlaceholderStyle.Inset | PlaceholderStyle.CenterViewController),
+					new PlaceholderViewController (vcModel.DisplayClassName, PlaceholderStyle.Error | PlaceholderStyle.Inset | PlaceholderStyle.CenterViewController),
 					tabBarController,
 					navigationController,
 					window);

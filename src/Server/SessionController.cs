@@ -581,6 +581,27 @@ namespace MonoTouch.Design.Server
 			};
 		}
 
+		public FontLibrary FontLibrary {
+			get {
+				// Built on first use. The system fonts are offered on the host's device families
+				// (an iOS host renders both iPhone and iPad documents); the user fonts start as
+				// those posted so far, since a font is registered for the whole process.
+				if (cachedFonts == null) {
+					var family = PlatformInfo.Host.Name.ToDeviceFamily ();
+					var devices = family == DeviceFamily.iPhone ? new [] { DeviceFamily.iPhone, DeviceFamily.Pad } : new [] { family };
+					cachedFonts = new FontLibrary {
+						SystemFonts = new [] {
+							SystemFont ("System", UIFont.SystemFontOfSize (UIFonts.SystemFontSize), devices),
+							SystemFont ("System Bold", UIFont.BoldSystemFontOfSize (UIFonts.SystemFontSize), devices),
+							SystemFont ("System Italic", UIFont.ItalicSystemFontOfSize (UIFonts.SystemFontSize), devices),
+						},
+						UserFonts = FontResources.Values.Distinct ().OrderBy (ToFamilyName).ToArray (),
+					};
+				}
+				return cachedFonts;
+			}
+		}
+
 		FontLibrary.SystemFontInfo SystemFont (string name, UIFont font, DeviceFamily [] devices)
 		{
 			return new FontLibrary.SystemFontInfo () {
