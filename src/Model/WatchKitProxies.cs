@@ -67,6 +67,12 @@ namespace MonoTouch.Design
 		public override bool CanConstrain {
 			get { return false; }
 		}
+
+		// A button's content group and a table row's root group fill a keyed slot, yet are laid out and drawn as subviews.
+		protected override bool IsSubview (ProxiedView child)
+		{
+			return true;
+		}
 	}
 
 	/// <summary>

@@ -46,6 +46,9 @@ namespace MonoTouch.Design
 				case "notificationController":
 					candidates.Add ("ProxiedWKUserNotificationInterfaceController");
 					break;
+				case "imageView":
+					candidates.Add ("ProxiedWKInterfaceImage");
+					break;
 				}
 				candidates.Add ("ProxiedWKInterface" + pascal);
 			}
@@ -181,11 +184,9 @@ namespace MonoTouch.Design
 				return true;
 			}
 
-			var collection = model as IList;
-			if (collection != null && !collection.IsReadOnly && !collection.IsFixedSize) {
-				var item = ParseForModel (context);
-				if (item != null)
-					collection.Add (item);
+			// A model child's Parent puts it among the collection model's children.
+			if (model is IEnumerable) {
+				ParseForModel (context);
 				return true;
 			}
 

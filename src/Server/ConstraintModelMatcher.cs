@@ -231,7 +231,7 @@ namespace MonoTouch.Design.Server
       foreach (var v in root.WalkChildren ().OfType<ProxiedView> ())
       {
         if (!(v.ProxiedObject is UIView))
-          return null;
+          continue;
 
         var handle = ((UIView)v.ProxiedObject).Handle.ToRawInt64 ();
         handleViewCache [handle] = v;

@@ -17,7 +17,7 @@ namespace ObjCRuntime {
 		internal static Func<IntPtr> ScreenImage;
 
 		// What SPGenerateViewHierarchyFromPlist answers for (plist, file name, unknown, root controller id, unknown, device variant).
-		internal static Func<IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, long, IntPtr> ViewHierarchyFromPlist;
+		internal static Func<IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, long, IntPtr> ViewHierarchyFromPlist = UIKit.WatchViewHierarchy.Generate;
 
 		static readonly object gate = new object ();
 		static readonly Dictionary<(IntPtr, IntPtr), IntPtr> associated = new Dictionary<(IntPtr, IntPtr), IntPtr> ();

@@ -54,14 +54,28 @@ namespace UIKit {
 			}
 		}
 
+		UIEdgeInsets contentInset;
+
+		// As on iOS, a scroll view resting at its top keeps its content just below the top inset.
 		[Export ("contentInset")]
-		public virtual UIEdgeInsets ContentInset { get; set; }
+		public virtual UIEdgeInsets ContentInset {
+			get { return contentInset; }
+			set {
+				if (ContentOffset.Y == -contentInset.Top)
+					ContentOffset = new CGPoint (ContentOffset.X, -value.Top);
+				contentInset = value;
+			}
+		}
 
 		[Export ("contentSize")]
 		public virtual CGSize ContentSize { get; set; }
 
+		// The content offset is the origin of the bounds, so the content is drawn shifted by it.
 		[Export ("contentOffset")]
-		public virtual CGPoint ContentOffset { get; set; }
+		public virtual CGPoint ContentOffset {
+			get { return Bounds.Location; }
+			set { Bounds = new CGRect (value, Bounds.Size); }
+		}
 
 		[Export ("scrollEnabled")]
 		public virtual bool ScrollEnabled { get; set; } = true;

@@ -25,6 +25,8 @@ namespace UIKit {
 		readonly List<Section> sections = new List<Section> ();
 		UIView tableHeaderView;
 		UIView tableFooterView;
+		// As in UIKit, the table counts the heights its header and footer views had when they were set.
+		nfloat tableHeaderHeight, tableFooterHeight;
 		UITableViewSource source;
 
 		public UITableView ()
@@ -77,22 +79,23 @@ namespace UIKit {
 		[Export ("tableHeaderView")]
 		public virtual UIView TableHeaderView {
 			get { return tableHeaderView; }
-			set { ReplaceSubview (ref tableHeaderView, value); }
+			set { ReplaceSubview (ref tableHeaderView, ref tableHeaderHeight, value); }
 		}
 
 		[Export ("tableFooterView")]
 		public virtual UIView TableFooterView {
 			get { return tableFooterView; }
-			set { ReplaceSubview (ref tableFooterView, value); }
+			set { ReplaceSubview (ref tableFooterView, ref tableFooterHeight, value); }
 		}
 
-		void ReplaceSubview (ref UIView field, UIView value)
+		void ReplaceSubview (ref UIView field, ref nfloat height, UIView value)
 		{
 			if (field == value)
 				return;
 			if (field != null && field.Superview == this)
 				field.RemoveFromSuperview ();
 			field = value;
+			height = value == null ? 0 : value.Frame.Height;
 			if (value != null)
 				AddSubview (value);
 			LayoutTable ();
@@ -168,7 +171,7 @@ namespace UIKit {
 			nfloat y = 0;
 			if (tableHeaderView != null) {
 				tableHeaderView.Frame = new CGRect (0, 0, width, tableHeaderView.Frame.Height);
-				y += tableHeaderView.Frame.Height;
+				y += tableHeaderHeight;
 			}
 
 			for (int s = 0; s < sections.Count; s++) {
@@ -200,7 +203,7 @@ namespace UIKit {
 
 			if (tableFooterView != null) {
 				tableFooterView.Frame = new CGRect (0, y, width, tableFooterView.Frame.Height);
-				y += tableFooterView.Frame.Height;
+				y += tableFooterHeight;
 			}
 			ContentSize = new CGSize (width, y);
 		}

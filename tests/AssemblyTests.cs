@@ -1,0 +1,94 @@
+using System.IO.Compression;
+using MonoTouch.Design;
+
+namespace Tests;
+
+public class AssemblyTests : IClassFixture<AssemblyTests.Http>
+{
+	public class Http : IDisposable
+	{
+		public readonly Server Server = new ();
+		public void Dispose () => Server.Dispose ();
+	}
+
+	readonly Server server;
+
+	public AssemblyTests (Http http)
+	{
+		server = http.Server;
+	}
+
+	const string Xib = """
+<render xamarin-freeze-misplacements="False"><full>
+<document type="com.apple.InterfaceBuilder3.CocoaTouch.XIB" version="3.0" targetRuntime="iOS.CocoaTouch" useAutolayout="YES">
+	<objects>
+		<view contentMode="scaleToFill" id="v1" customClass="MyView">
+			<rect key="frame" x="0.0" y="0.0" width="40" height="30"/>
+			<color key="backgroundColor" white="1" alpha="1" colorSpace="calibratedWhite"/>
+			<subviews>
+				<imageView contentMode="scaleToFill" image="dot.png" id="i1">
+					<rect key="frame" x="0.0" y="0.0" width="20" height="20"/>
+				</imageView>
+			</subviews>
+			<connections>
+				<outlet property="picture" destination="i1" id="o1"/>
+			</connections>
+			<userDefinedRuntimeAttributes>
+				<userDefinedRuntimeAttribute type="color" keyPath="fill">
+					<color key="value" red="1" green="0.0" blue="0.0" alpha="1" colorSpace="calibratedRGB"/>
+				</userDefinedRuntimeAttribute>
+			</userDefinedRuntimeAttributes>
+		</view>
+		<label opaque="NO" text="Label" id="l1" customClass="MyView">
+			<rect key="frame" x="0.0" y="0.0" width="42" height="21"/>
+		</label>
+	</objects>
+</document>
+</full></render>
+""";
+
+	// RGBA of the top-left pixel, which every PNG row filter leaves as it is.
+	static string TopLeft (byte [] png)
+	{
+		int At (int i) => png [i] << 24 | png [i + 1] << 16 | png [i + 2] << 8 | png [i + 3];
+		var idat = new MemoryStream ();
+		for (int i = 8; i < png.Length; i += At (i) + 12)
+			if (System.Text.Encoding.ASCII.GetString (png, i + 4, 4) == "IDAT")
+				idat.Write (png, i + 8, At (i));
+		idat.Position = 0;
+		var pixel = new byte [5];
+		new ZLibStream (idat, CompressionMode.Decompress).ReadExactly (pixel);
+		return Convert.ToHexString (pixel, 1, 4);
+	}
+
+	[Fact]
+	public void LoadsTheCustomClassesOfTheAssembliesThatLoadAndRendersThemAwake ()
+	{
+		var session = server.CreateSession ();
+		var dll = Path.Combine (AppContext.BaseDirectory, "UserAssembly");
+		var classes = server.Send<SerializableDictionary<CustomClassInfo>> (RequestVerb.Post, $"/1/session/{session.Id}/assembly", new [] {
+			new AssemblyResource { Name = "Broken.dll", Content = new byte [] { 1, 2, 3 } },
+			new AssemblyResource { Name = "UserAssembly.dll", Content = File.ReadAllBytes (dll + ".dll"), Symbols = File.ReadAllBytes (dll + ".pdb") },
+		});
+
+		Assert.Contains ("Could not load assembly `Broken.dll'", server.Output.ToString ());
+		var myView = classes ["MyView"];
+		Assert.Equal (("MyView", "UserAssembly.MyView"), (myView.ObjCTypeName, myView.Type.FullName));
+		var fill = Assert.Single (myView.CustomProperties);
+		Assert.Equal (("fill", "Fill", "color"), (fill.Name, fill.DisplayName, fill.Format));
+		Assert.Equal ("My View", myView.CatalogItem.Name);
+		Assert.Equal ("MyView", (string) myView.CatalogItem.Snippet.CreateFragmentElements () [0].Attribute ("customClass"));
+
+		var xib = (ModelObject) server.Send<object []> (RequestVerb.Post, $"/1/session/{session.Id}/xml", Xib) [0];
+		var views = xib.WalkChildren ().OfType<ProxiedView> ().ToDictionary (v => v.Id);
+
+		// AwakeFromNib, in MyView only, fills the view and its outlet with the runtime attribute's colour.
+		File.WriteAllBytes (Path.Combine (Path.GetTempPath (), "assembly-myview.png"), views ["v1"].RenderedImage);
+		Assert.Null (views ["v1"].Error);
+		Assert.Equal ("FF0000FF", TopLeft (views ["v1"].RenderedImage));
+		Assert.Equal ("FF0000FF", TopLeft (views ["i1"].RenderedImage));
+		// dot.png is the assembly's embedded 3×2 image.
+		Assert.Equal (new System.Drawing.SizeF (3, 2), views ["i1"].IntrinsicSize);
+		Assert.Equal ("Custom class of type 'UserAssembly.MyView' is not a subclass of 'UIKit.UILabel'", views ["l1"].Error.Message);
+	}
+}

@@ -1,0 +1,130 @@
+using System.Drawing;
+using System.IO.Compression;
+using System.Xml.Linq;
+using MonoTouch.Design;
+
+namespace Tests;
+
+public class RenderTests : IClassFixture<ServerTests.Http>
+{
+	readonly Server server;
+
+	public RenderTests (ServerTests.Http http)
+	{
+		server = http.Server;
+	}
+
+	static XElement Document (string file) => XDocument.Load (Path.Combine (Server.Root, "tests", "Data", "Render", file)).Root;
+
+	static ModelObject Post (Server on, string file, string session = null)
+	{
+		var xml = $"<render xamarin-freeze-misplacements=\"False\"><full>{Document (file)}</full></render>";
+		return (ModelObject) Assert.Single (on.Send<object []> (RequestVerb.Post, $"/1/session/{session ?? on.CreateSession ().Id}/xml", xml));
+	}
+
+	static int At (byte [] png, int i) => png [i] << 24 | png [i + 1] << 16 | png [i + 2] << 8 | png [i + 3];
+
+	static Size PixelSize (byte [] png) => new (At (png, 16), At (png, 20));
+
+	// RGBA at a point (scale 2) of a PNG the stand-in wrote: 8-bit RGBA rows, each with filter byte 0.
+	static string Pixel (byte [] png, float x, float y)
+	{
+		var idat = new MemoryStream ();
+		for (int i = 8; i < png.Length; i += At (png, i) + 12)
+			if (System.Text.Encoding.ASCII.GetString (png, i + 4, 4) == "IDAT")
+				idat.Write (png, i + 8, At (png, i));
+		idat.Position = 0;
+		var rows = new MemoryStream ();
+		new ZLibStream (idat, CompressionMode.Decompress).CopyTo (rows);
+		var row = (int) (y * 2) * (PixelSize (png).Width * 4 + 1);
+		Assert.Equal (0, rows.GetBuffer () [row]);
+		return Convert.ToHexString (rows.GetBuffer (), row + 1 + (int) (x * 2) * 4, 4);
+	}
+
+	const string Red = "FF0000FF", Green = "00FF00FF", Blue = "0000FFFF", Yellow = "FFFF00FF", Magenta = "FF00FFFF";
+
+	[Fact]
+	public void RendersAStoryboardIntoModelsWithTheDocumentsIdsFramesAndPictures ()
+	{
+		var storyboard = Assert.IsType<Storyboard> (Post (server, "Main.storyboard"));
+		var models = storyboard.ToLookupDictionary ();
+
+		Assert.Equal (new [] { "Nav-Ct-001", "Roo-Ct-001" }, storyboard.Scenes.Select (s => s.ViewController.Id));
+		Assert.IsType<ProxiedNavigationController> (models ["Nav-Ct-001"]);
+		Assert.All (models.Values, m => Assert.Null (m.Error));
+		var frames = new Dictionary<string, RectangleF> {
+			["Roo-Ct-001"] = new (0, 0, 375, 667), ["Roo-Vw-001"] = new (0, 0, 375, 667), ["Lbl-Vw-001"] = new (16, 80, 343, 21),
+			["Btn-Vw-001"] = new (16, 117, 343, 30), ["Img-Vw-001"] = new (155.5f, 163, 64, 64), ["Tbl-Vw-001"] = new (0, 243, 375, 424),
+			["Cel-Vw-001"] = new (0, 28, 375, 44), ["Nav-Br-001"] = new (0, 20, 375, 44),
+		};
+		Assert.Equal (frames, frames.Keys.ToDictionary (id => id, id => ((VisualObject) models [id]).Frame));
+		// One picture per controller and per view of its root view, the size it renders at (the frame, or a scroll view's content) × 2.
+		var rendered = storyboard.Scenes.Select (s => (VisualObject) s.ViewController).Concat (models ["Roo-Vw-001"].WalkChildren ().OfType<ProxiedView> ()).ToArray ();
+		Assert.All (rendered, m => Assert.Equal (new Size ((int) m.ContentSize.Width * 2, (int) m.ContentSize.Height * 2), PixelSize (m.RenderedImage)));
+
+		// The root controller shows the view parsed from the document, with the colours of its views.
+		var png = ((VisualObject) models ["Roo-Ct-001"]).RenderedImage;
+		File.WriteAllBytes (Path.Combine (Path.GetTempPath (), "render-root.png"), png);
+		Assert.Equal (new [] { Red, Yellow, Green, Blue, Magenta },
+			new [] { Pixel (png, 5, 235), Pixel (png, 20, 90), Pixel (png, 20, 130), Pixel (png, 20, 250), Pixel (png, 20, 281) });
+	}
+
+	[Fact]
+	public void RendersAXibsTopLevelViewAndHidesTheViewsToHide ()
+	{
+		var xib = Assert.IsType<Xib> (Post (server, "View.xib"));
+		var top = Assert.IsType<ProxiedView> (Assert.Single (xib.Objects));
+		var models = xib.ToLookupDictionary ();
+
+		Assert.All (models.Values, m => Assert.Null (m.Error));
+		Assert.Equal (new RectangleF (0, 0, 240, 172), top.Frame);
+		Assert.Equal (new RectangleF (20, 20, 100, 88), ((VisualObject) models ["Red-Vw-001"]).Frame);
+		Assert.Equal (new [] { "Red-Vw-001", "Lbl-Vw-002", "Bar-Vw-001", "Bar-Ni-001", "Bar-Bi-001" }, top.WalkChildren ().OfType<ProxiedView> ().Select (v => v.Id));
+		Assert.All (top.WalkChildren ().OfType<ProxiedView> ().Append (top), m => Assert.Equal (new Size ((int) m.Frame.Width * 2, (int) m.Frame.Height * 2), PixelSize (m.RenderedImage)));
+		Assert.Equal (new [] { Blue, Red, Green, Yellow }, new [] { Pixel (top.RenderedImage, 5, 5), Pixel (top.RenderedImage, 30, 30), Pixel (top.RenderedImage, 150, 25), Pixel (top.RenderedImage, 5, 150) });
+
+		// The IDE names the views to hide when it reloads part of a document loaded before.
+		var session = server.CreateSession ().Id;
+		Post (server, "View.xib", session: session);
+		var optimised = $"<render xamarin-freeze-misplacements=\"False\"><optimised>{Document ("View.xib").Descendants ("view").First ()}</optimised></render>";
+		var hidden = (ProxiedView) Assert.Single (server.Send<object []> (RequestVerb.Post, $"/1/session/{session}/xml", optimised, new Dictionary<string, string> { ["viewstohide"] = "Red-Vw-001,Lbl-Vw-002" }));
+		Assert.Equal (new [] { Blue, Blue, Yellow }, new [] { Pixel (hidden.RenderedImage, 30, 30), Pixel (hidden.RenderedImage, 150, 25), Pixel (hidden.RenderedImage, 5, 150) });
+	}
+
+	[Fact]
+	public void ShowsAnErrorPlaceholderForAViewThatThrowsWhileDrawing ()
+	{
+		var session = server.CreateSession ().Id;
+		var user = Path.Combine (AppContext.BaseDirectory, "UserAssembly.dll");
+		server.Send<SerializableDictionary<CustomClassInfo>> (RequestVerb.Post, $"/1/session/{session}/assembly", new [] { new AssemblyResource { Name = "UserAssembly.dll", Content = File.ReadAllBytes (user) } });
+
+		var top = (ProxiedView) Post (server, "Custom.xib", session: session).WalkChildren ().First ();
+		var broken = top.Subviews [0];
+		var button = top.Subviews [1];
+
+		Assert.Equal ("BrokenView can't draw", broken.Error.Message);
+		Assert.Equal ("F2BFBFFF", Pixel (broken.RenderedImage, 40, 40));
+		Assert.Equal ("F2BFBFFF", Pixel (top.RenderedImage, 50, 50));
+		// The custom button, made through buttonWithType:, draws as any button.
+		Assert.Null (button.Error);
+		Assert.Equal (Red, Pixel (top.RenderedImage, 150, 50));
+	}
+
+	[Fact]
+	public void AnswersInvalidXmlWith400 ()
+	{
+		var response = server.Send (new CommandRequest<string> (RequestVerb.Post, $"/1/session/{server.CreateSession ().Id}/xml", "<render><full>"));
+
+		Assert.Equal (400, response.Status);
+	}
+
+	[Fact]
+	public void UnderTheLegacyUIAPlainViewLosesTheStatusBarsHeight ()
+	{
+		using var legacy = new Server (unix: false, new Dictionary<string, string> { ["VIEW_AS"] = "Legacy" });
+
+		var top = Assert.Single (((Xib) Post (legacy, "View.xib")).Objects);
+
+		Assert.Equal (new RectangleF (0, 0, 240, 152), ((VisualObject) top).Frame);
+	}
+}
