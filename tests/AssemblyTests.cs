@@ -1,32 +1,24 @@
-using System.IO.Compression;
 using MonoTouch.Design;
 
 namespace Tests;
 
-public class AssemblyTests : IClassFixture<AssemblyTests.Http>
+public class AssemblyTests : IClassFixture<ServerTests.Http>
 {
-	public class Http : IDisposable
-	{
-		public readonly Server Server = new ();
-		public void Dispose () => Server.Dispose ();
-	}
-
 	readonly Server server;
 
-	public AssemblyTests (Http http)
+	public AssemblyTests (ServerTests.Http http)
 	{
 		server = http.Server;
 	}
 
 	const string Xib = """
-<render xamarin-freeze-misplacements="False"><full>
 <document type="com.apple.InterfaceBuilder3.CocoaTouch.XIB" version="3.0" targetRuntime="iOS.CocoaTouch" useAutolayout="YES">
 	<objects>
-		<view contentMode="scaleToFill" id="v1" customClass="MyView">
+		<view id="v1" customClass="MyView">
 			<rect key="frame" x="0.0" y="0.0" width="40" height="30"/>
 			<color key="backgroundColor" white="1" alpha="1" colorSpace="calibratedWhite"/>
 			<subviews>
-				<imageView contentMode="scaleToFill" image="dot.png" id="i1">
+				<imageView image="dot.png" id="i1">
 					<rect key="frame" x="0.0" y="0.0" width="20" height="20"/>
 				</imageView>
 			</subviews>
@@ -39,27 +31,12 @@ public class AssemblyTests : IClassFixture<AssemblyTests.Http>
 				</userDefinedRuntimeAttribute>
 			</userDefinedRuntimeAttributes>
 		</view>
-		<label opaque="NO" text="Label" id="l1" customClass="MyView">
+		<label id="l1" customClass="MyView">
 			<rect key="frame" x="0.0" y="0.0" width="42" height="21"/>
 		</label>
 	</objects>
 </document>
-</full></render>
 """;
-
-	// RGBA of the top-left pixel, which every PNG row filter leaves as it is.
-	static string TopLeft (byte [] png)
-	{
-		int At (int i) => png [i] << 24 | png [i + 1] << 16 | png [i + 2] << 8 | png [i + 3];
-		var idat = new MemoryStream ();
-		for (int i = 8; i < png.Length; i += At (i) + 12)
-			if (System.Text.Encoding.ASCII.GetString (png, i + 4, 4) == "IDAT")
-				idat.Write (png, i + 8, At (i));
-		idat.Position = 0;
-		var pixel = new byte [5];
-		new ZLibStream (idat, CompressionMode.Decompress).ReadExactly (pixel);
-		return Convert.ToHexString (pixel, 1, 4);
-	}
 
 	[Fact]
 	public void LoadsTheCustomClassesOfTheAssembliesThatLoadAndRendersThemAwake ()
@@ -79,14 +56,13 @@ public class AssemblyTests : IClassFixture<AssemblyTests.Http>
 		Assert.Equal ("My View", myView.CatalogItem.Name);
 		Assert.Equal ("MyView", (string) myView.CatalogItem.Snippet.CreateFragmentElements () [0].Attribute ("customClass"));
 
-		var xib = (ModelObject) server.Send<object []> (RequestVerb.Post, $"/1/session/{session.Id}/xml", Xib) [0];
-		var views = xib.WalkChildren ().OfType<ProxiedView> ().ToDictionary (v => v.Id);
+		var views = server.Render (Xib, session.Id).WalkChildren ().OfType<ProxiedView> ().ToDictionary (v => v.Id);
 
 		// AwakeFromNib, in MyView only, fills the view and its outlet with the runtime attribute's colour.
 		File.WriteAllBytes (Path.Combine (Path.GetTempPath (), "assembly-myview.png"), views ["v1"].RenderedImage);
 		Assert.Null (views ["v1"].Error);
-		Assert.Equal ("FF0000FF", TopLeft (views ["v1"].RenderedImage));
-		Assert.Equal ("FF0000FF", TopLeft (views ["i1"].RenderedImage));
+		Assert.Equal (Png.Red, Png.Pixel (views ["v1"].RenderedImage, 0, 0));
+		Assert.Equal (Png.Red, Png.Pixel (views ["i1"].RenderedImage, 0, 0));
 		// dot.png is the assembly's embedded 3×2 image.
 		Assert.Equal (new System.Drawing.SizeF (3, 2), views ["i1"].IntrinsicSize);
 		Assert.Equal ("Custom class of type 'UserAssembly.MyView' is not a subclass of 'UIKit.UILabel'", views ["l1"].Error.Message);

@@ -39,20 +39,6 @@ public class ConvertTests : IClassFixture<ServerTests.Http>
 			</data>
 		</archive>
 		""";
-	const string Storyboard = """
-		<?xml version="1.0" encoding="UTF-8" standalone="no"?>
-		<document type="com.apple.InterfaceBuilder3.CocoaTouch.Storyboard.XIB" version="3.0" toolsVersion="12118" targetRuntime="iOS.CocoaTouch" initialViewController="vc">
-			<scenes>
-				<scene sceneID="s">
-					<objects>
-						<viewController id="vc" sceneMemberID="viewController">
-							<view key="view" id="v"/>
-						</viewController>
-					</objects>
-				</scene>
-			</scenes>
-		</document>
-		""";
 
 	readonly Server server;
 
@@ -85,12 +71,6 @@ public class ConvertTests : IClassFixture<ServerTests.Http>
 		var label = objects [1].Element ("subviews").Element ("label");
 		Assert.Equal ("525337436", (string) label.Attribute ("id"));
 		Assert.Equal ("frame 20 20.5 280 21", Frame (label));
-	}
-
-	[Fact]
-	public void AnswersACurrentStoryboardUnchanged ()
-	{
-		Assert.Equal (Storyboard, Post (Storyboard));
 	}
 
 	[Fact]

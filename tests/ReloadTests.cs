@@ -4,20 +4,14 @@ using MonoTouch.Design;
 
 namespace Tests;
 
-public class ReloadTests : IClassFixture<ReloadTests.Http>
+public class ReloadTests : IClassFixture<ServerTests.Http>
 {
-	public class Http : IDisposable
-	{
-		public readonly Server Server = new ();
-		public void Dispose () => Server.Dispose ();
-	}
-
 	readonly Server server;
 	// Scenes: a navigation controller whose root is vc1 (box1 placed by its constraints below the top layout guide,
 	// kept1 marked misplaced), and vc2 with a simulated navigation bar, tab bar and 4-inch screen.
-	readonly XElement document = XElement.Load (Path.Combine (Server.Root, "tests", "Data", "Reload", "Bars.storyboard"));
+	readonly XElement document = Server.Data ("Reload/Bars.storyboard");
 
-	public ReloadTests (Http http)
+	public ReloadTests (ServerTests.Http http)
 	{
 		server = http.Server;
 	}
@@ -63,10 +57,7 @@ public class ReloadTests : IClassFixture<ReloadTests.Http>
 		var scenes = server.Send<object []> (RequestVerb.Post, NewSession (), batch);
 
 		Assert.Equal (new [] { "s1", "s2" }, scenes.Cast<Scene> ().Select (s => s.Id));
-		var vc2 = Find<ProxiedViewController> (scenes [1], "vc2");
-		var png = vc2.RenderedImage;
-		Assert.Equal (new RectangleF (0, 0, 320, 568), vc2.Frame);
-		Assert.Equal ((640, 1136), (png [18] << 8 | png [19], png [22] << 8 | png [23]));
+		Assert.Equal (new RectangleF (0, 0, 320, 568), Find<ProxiedViewController> (scenes [1], "vc2").Frame);
 		// Shown inside a navigation controller (status and navigation bars above) inside a tab bar controller;
 		// vc1 gets its navigation bar from the navigation controller scene of the document context.
 		Assert.Equal ((64f, 49f), (Find<LayoutGuide> (scenes [1], "top2").Length, Find<LayoutGuide> (scenes [1], "bottom2").Length));

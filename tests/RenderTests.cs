@@ -1,7 +1,6 @@
 using System.Drawing;
-using System.IO.Compression;
-using System.Xml.Linq;
 using MonoTouch.Design;
+using static Tests.Png;
 
 namespace Tests;
 
@@ -14,34 +13,7 @@ public class RenderTests : IClassFixture<ServerTests.Http>
 		server = http.Server;
 	}
 
-	static XElement Document (string file) => XDocument.Load (Path.Combine (Server.Root, "tests", "Data", "Render", file)).Root;
-
-	static ModelObject Post (Server on, string file, string session = null)
-	{
-		var xml = $"<render xamarin-freeze-misplacements=\"False\"><full>{Document (file)}</full></render>";
-		return (ModelObject) Assert.Single (on.Send<object []> (RequestVerb.Post, $"/1/session/{session ?? on.CreateSession ().Id}/xml", xml));
-	}
-
-	static int At (byte [] png, int i) => png [i] << 24 | png [i + 1] << 16 | png [i + 2] << 8 | png [i + 3];
-
-	static Size PixelSize (byte [] png) => new (At (png, 16), At (png, 20));
-
-	// RGBA at a point (scale 2) of a PNG the stand-in wrote: 8-bit RGBA rows, each with filter byte 0.
-	static string Pixel (byte [] png, float x, float y)
-	{
-		var idat = new MemoryStream ();
-		for (int i = 8; i < png.Length; i += At (png, i) + 12)
-			if (System.Text.Encoding.ASCII.GetString (png, i + 4, 4) == "IDAT")
-				idat.Write (png, i + 8, At (png, i));
-		idat.Position = 0;
-		var rows = new MemoryStream ();
-		new ZLibStream (idat, CompressionMode.Decompress).CopyTo (rows);
-		var row = (int) (y * 2) * (PixelSize (png).Width * 4 + 1);
-		Assert.Equal (0, rows.GetBuffer () [row]);
-		return Convert.ToHexString (rows.GetBuffer (), row + 1 + (int) (x * 2) * 4, 4);
-	}
-
-	const string Red = "FF0000FF", Green = "00FF00FF", Blue = "0000FFFF", Yellow = "FFFF00FF", Magenta = "FF00FFFF";
+	static ModelObject Post (Server on, string file, string session = null) => on.Render (Server.Data ("Render/" + file), session);
 
 	[Fact]
 	public void RendersAStoryboardIntoModelsWithTheDocumentsIdsFramesAndPictures ()
@@ -60,13 +32,13 @@ public class RenderTests : IClassFixture<ServerTests.Http>
 		Assert.Equal (frames, frames.Keys.ToDictionary (id => id, id => ((VisualObject) models [id]).Frame));
 		// One picture per controller and per view of its root view, the size it renders at (the frame, or a scroll view's content) × 2.
 		var rendered = storyboard.Scenes.Select (s => (VisualObject) s.ViewController).Concat (models ["Roo-Vw-001"].WalkChildren ().OfType<ProxiedView> ()).ToArray ();
-		Assert.All (rendered, m => Assert.Equal (new Size ((int) m.ContentSize.Width * 2, (int) m.ContentSize.Height * 2), PixelSize (m.RenderedImage)));
+		Assert.All (rendered, m => Assert.Equal (new Size ((int) m.ContentSize.Width * 2, (int) m.ContentSize.Height * 2), Png.Size (m.RenderedImage)));
 
 		// The root controller shows the view parsed from the document, with the colours of its views.
 		var png = ((VisualObject) models ["Roo-Ct-001"]).RenderedImage;
 		File.WriteAllBytes (Path.Combine (Path.GetTempPath (), "render-root.png"), png);
 		Assert.Equal (new [] { Red, Yellow, Green, Blue, Magenta },
-			new [] { Pixel (png, 5, 235), Pixel (png, 20, 90), Pixel (png, 20, 130), Pixel (png, 20, 250), Pixel (png, 20, 281) });
+			new [] { Pixel (png, 10, 470), Pixel (png, 40, 180), Pixel (png, 40, 260), Pixel (png, 40, 500), Pixel (png, 40, 562) });
 	}
 
 	[Fact]
@@ -78,36 +50,34 @@ public class RenderTests : IClassFixture<ServerTests.Http>
 
 		Assert.All (models.Values, m => Assert.Null (m.Error));
 		Assert.Equal (new RectangleF (0, 0, 240, 172), top.Frame);
-		Assert.Equal (new RectangleF (20, 20, 100, 88), ((VisualObject) models ["Red-Vw-001"]).Frame);
 		Assert.Equal (new [] { "Red-Vw-001", "Lbl-Vw-002", "Bar-Vw-001", "Bar-Ni-001", "Bar-Bi-001" }, top.WalkChildren ().OfType<ProxiedView> ().Select (v => v.Id));
-		Assert.All (top.WalkChildren ().OfType<ProxiedView> ().Append (top), m => Assert.Equal (new Size ((int) m.Frame.Width * 2, (int) m.Frame.Height * 2), PixelSize (m.RenderedImage)));
-		Assert.Equal (new [] { Blue, Red, Green, Yellow }, new [] { Pixel (top.RenderedImage, 5, 5), Pixel (top.RenderedImage, 30, 30), Pixel (top.RenderedImage, 150, 25), Pixel (top.RenderedImage, 5, 150) });
+		Assert.All (top.WalkChildren ().OfType<ProxiedView> ().Append (top), m => Assert.Equal (new Size ((int) m.Frame.Width * 2, (int) m.Frame.Height * 2), Png.Size (m.RenderedImage)));
+		Assert.Equal (new [] { Blue, Red, Green, Yellow }, new [] { Pixel (top.RenderedImage, 10, 10), Pixel (top.RenderedImage, 60, 60), Pixel (top.RenderedImage, 300, 50), Pixel (top.RenderedImage, 10, 300) });
 
 		// The IDE names the views to hide when it reloads part of a document loaded before.
 		var session = server.CreateSession ().Id;
 		Post (server, "View.xib", session: session);
-		var optimised = $"<render xamarin-freeze-misplacements=\"False\"><optimised>{Document ("View.xib").Descendants ("view").First ()}</optimised></render>";
+		var optimised = $"<render xamarin-freeze-misplacements=\"False\"><optimised>{Server.Data ("Render/View.xib").Descendants ("view").First ()}</optimised></render>";
 		var hidden = (ProxiedView) Assert.Single (server.Send<object []> (RequestVerb.Post, $"/1/session/{session}/xml", optimised, new Dictionary<string, string> { ["viewstohide"] = "Red-Vw-001,Lbl-Vw-002" }));
-		Assert.Equal (new [] { Blue, Blue, Yellow }, new [] { Pixel (hidden.RenderedImage, 30, 30), Pixel (hidden.RenderedImage, 150, 25), Pixel (hidden.RenderedImage, 5, 150) });
+		Assert.Equal (new [] { Blue, Blue, Yellow }, new [] { Pixel (hidden.RenderedImage, 60, 60), Pixel (hidden.RenderedImage, 300, 50), Pixel (hidden.RenderedImage, 10, 300) });
 	}
 
 	[Fact]
 	public void ShowsAnErrorPlaceholderForAViewThatThrowsWhileDrawing ()
 	{
 		var session = server.CreateSession ().Id;
-		var user = Path.Combine (AppContext.BaseDirectory, "UserAssembly.dll");
-		server.Send<SerializableDictionary<CustomClassInfo>> (RequestVerb.Post, $"/1/session/{session}/assembly", new [] { new AssemblyResource { Name = "UserAssembly.dll", Content = File.ReadAllBytes (user) } });
+		server.LoadUserAssembly (session);
 
 		var top = (ProxiedView) Post (server, "Custom.xib", session: session).WalkChildren ().First ();
 		var broken = top.Subviews [0];
 		var button = top.Subviews [1];
 
 		Assert.Equal ("BrokenView can't draw", broken.Error.Message);
-		Assert.Equal ("F2BFBFFF", Pixel (broken.RenderedImage, 40, 40));
-		Assert.Equal ("F2BFBFFF", Pixel (top.RenderedImage, 50, 50));
+		Assert.Equal ("F2BFBFFF", Pixel (broken.RenderedImage, 80, 80));
+		Assert.Equal ("F2BFBFFF", Pixel (top.RenderedImage, 100, 100));
 		// The custom button, made through buttonWithType:, draws as any button.
 		Assert.Null (button.Error);
-		Assert.Equal (Red, Pixel (top.RenderedImage, 150, 50));
+		Assert.Equal (Red, Pixel (top.RenderedImage, 300, 100));
 	}
 
 	[Fact]

@@ -9,12 +9,12 @@ public class ResourceTests : IClassFixture<ServerTests.Http>
 	static readonly byte [] Png = Convert.FromBase64String ("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg==");
 	const string Font = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
 	const string Xib = """
-		<document type="com.apple.InterfaceBuilder3.CocoaTouch.XIB" version="3.0" toolsVersion="6250" systemVersion="14A389" targetRuntime="iOS.CocoaTouch" propertyAccessControl="none" useAutolayout="YES">
+		<document type="com.apple.InterfaceBuilder3.CocoaTouch.XIB" version="3.0" targetRuntime="iOS.CocoaTouch" useAutolayout="YES">
 			<objects>
-				<view contentMode="scaleToFill" id="root">
+				<view id="root">
 					<rect key="frame" x="0.0" y="0.0" width="100" height="100"/>
 					<subviews>
-						<imageView userInteractionEnabled="NO" contentMode="scaleToFill" image="dot.png" id="img">
+						<imageView image="dot.png" id="img">
 							<rect key="frame" x="10" y="10" width="50" height="50"/>
 						</imageView>
 					</subviews>
@@ -43,10 +43,7 @@ public class ResourceTests : IClassFixture<ServerTests.Http>
 		Post (session,
 			new ImageResource { Type = ImageResource.ResourceType.Image, ResourceName = "broken.png", Content = new byte [] { 1, 2, 3 }, Size = new SizeF (5, 5) },
 			new ImageResource { Type = ImageResource.ResourceType.Image, ResourceName = "dot.png", Content = Png, Size = new SizeF (30, 20) });
-		var xib = (Xib) server.Send<object []> (RequestVerb.Post, $"/1/session/{session}/xml",
-			$"<render xamarin-freeze-misplacements=\"False\"><full>{Xib}</full></render>") [0];
-
-		var imageView = (ProxiedView) xib.WalkChildren ().Single (m => m.Id == "img");
+		var imageView = (ProxiedView) server.Render (Xib, session).WalkChildren ().Single (m => m.Id == "img");
 		Assert.Equal (new SizeF (30, 20), imageView.IntrinsicSize);
 		Assert.Contains ("Could not load image resource 'broken.png'", server.Output.ToString ());
 	}

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Linq;
 using MonoTouch.Design;
 
 namespace Tests;
@@ -109,6 +110,22 @@ public sealed class Server : IDisposable
 	{
 		return Send<DesignSession> (RequestVerb.Get, "/1/session");
 	}
+
+	// The model of a whole document (an element, or its XML), rendered in the session or in a new one.
+	public ModelObject Render (object document, string session = null)
+	{
+		var xml = $"<render xamarin-freeze-misplacements=\"False\"><full>{document}</full></render>";
+		return (ModelObject) Assert.Single (Send<object []> (RequestVerb.Post, $"/1/session/{session ?? CreateSession ().Id}/xml", xml));
+	}
+
+	public void LoadUserAssembly (string session)
+	{
+		var dll = File.ReadAllBytes (Path.Combine (AppContext.BaseDirectory, "UserAssembly.dll"));
+		Send<SerializableDictionary<CustomClassInfo>> (RequestVerb.Post, $"/1/session/{session}/assembly", new [] { new AssemblyResource { Name = "UserAssembly.dll", Content = dll } });
+	}
+
+	// A document under tests/Data.
+	public static XElement Data (string path) => XElement.Load (Path.Combine (Root, "tests", "Data", path));
 
 	public void Dispose ()
 	{

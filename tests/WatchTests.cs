@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Xml.Linq;
 using MonoTouch.Design;
 
 namespace Tests;
@@ -16,11 +15,7 @@ public class WatchTests : IClassFixture<ServerTests.Http>
 	[Fact]
 	public void RendersAWatchStoryboardFromTheGeneratedViews ()
 	{
-		var document = XDocument.Load (Path.Combine (Server.Root, "tests", "Data", "Watch", "Interface.storyboard")).Root;
-		var session = server.CreateSession ();
-		var payload = $"<render xamarin-freeze-misplacements=\"False\"><full>{document}</full></render>";
-
-		var storyboard = (Storyboard) server.Send<object []> (RequestVerb.Post, $"/1/session/{session.Id}/xml", payload).Single ();
+		var storyboard = (Storyboard) server.Render (Server.Data ("Watch/Interface.storyboard"));
 		var models = storyboard.ToLookupDictionary ().Values.OfType<ProxiedUiKitObject> ().ToDictionary (m => m.Id);
 
 		Assert.Equal (13, models.Count);

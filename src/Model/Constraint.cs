@@ -53,7 +53,6 @@ namespace MonoTouch.Design
 	[Flags]
 	public enum ConstraintTypeFlags
 	{
-		None = 0,
 		MinX = 1,
 		MinY = 2,
 		BoundsWidth = 4,
@@ -114,17 +113,17 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			var xml = Element;
-			FirstItem = ModelXml.Attr (xml, "firstItem");
-			SecondItem = ModelXml.Attr (xml, "secondItem");
-			FirstAttribute = ParseAttribute (ModelXml.Attr (xml, "firstAttribute"));
-			SecondAttribute = ParseAttribute (ModelXml.Attr (xml, "secondAttribute"));
-			switch (ModelXml.Attr (xml, "relation")) {
+			FirstItem = xml.AttributeOrDefault ("firstItem");
+			SecondItem = xml.AttributeOrDefault ("secondItem");
+			FirstAttribute = ParseAttribute (xml.AttributeOrDefault ("firstAttribute"));
+			SecondAttribute = ParseAttribute (xml.AttributeOrDefault ("secondAttribute"));
+			switch (xml.AttributeOrDefault ("relation")) {
 			case "lessThanOrEqual": Relation = LayoutRelation.LessThanOrEqual; break;
 			case "greaterThanOrEqual": Relation = LayoutRelation.GreaterThanOrEqual; break;
 			default: Relation = LayoutRelation.Equal; break;
 			}
-			Multiplier = ParseMultiplier (ModelXml.Attr (xml, "multiplier"));
-			Constant = ModelXml.Float (xml, "constant", 0);
+			Multiplier = ParseMultiplier (xml.AttributeOrDefault ("multiplier"));
+			Constant = xml.AttributeOrDefault ("constant", 0f);
 		}
 
 		protected override void KeepElementValues ()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Xml.Linq;
 
 namespace MonoTouch.Design
 {
@@ -85,32 +84,12 @@ namespace MonoTouch.Design
 			var result = model.SimulatedMetrics.Clone ();
 
 			var controller = model as ProxiedViewController;
-			if (controller != null && this is Storyboard) {
-				var inferred = InferFromContainers (controller, new HashSet<ProxiedViewController> ());
-				if (!result.TopBarSet && inferred.TopBarSet) {
-					result.TopBar = inferred.TopBar;
-					result.TopBarSet = true;
-				}
-				if (!result.BottomBarSet && inferred.BottomBarSet) {
-					result.BottomBar = inferred.BottomBar;
-					result.BottomBarSet = true;
-				}
-			}
+			if (controller != null && this is Storyboard)
+				Inherit (result, InferFromContainers (controller, new HashSet<ProxiedViewController> ()));
 
 			var defaults = DefaultSimulatedMetrics;
 			if (defaults != null) {
-				if (!result.StatusBarSet && defaults.StatusBarSet) {
-					result.StatusBar = defaults.StatusBar;
-					result.StatusBarSet = true;
-				}
-				if (!result.TopBarSet && defaults.TopBarSet) {
-					result.TopBar = defaults.TopBar;
-					result.TopBarSet = true;
-				}
-				if (!result.BottomBarSet && defaults.BottomBarSet) {
-					result.BottomBar = defaults.BottomBar;
-					result.BottomBarSet = true;
-				}
+				Inherit (result, defaults);
 				if (result.Orientation == null)
 					result.Orientation = defaults.Orientation;
 				if (result.Destination == null)
@@ -155,8 +134,15 @@ namespace MonoTouch.Design
 			return result;
 		}
 
+		/// <summary>
+		/// Takes the bars that result leaves to the default from <paramref name="from"/>.
+		/// </summary>
 		static void Inherit (SimulatedMetricsContainer result, SimulatedMetricsContainer from)
 		{
+			if (!result.StatusBarSet && from.StatusBarSet) {
+				result.StatusBarSet = true;
+				result.StatusBar = from.StatusBar;
+			}
 			if (!result.TopBarSet && from.TopBarSet) {
 				result.TopBarSet = true;
 				result.TopBar = from.TopBar;
@@ -171,11 +157,11 @@ namespace MonoTouch.Design
 		{
 			base.OnElementChanged ();
 			var xml = Element;
-			UseAutolayout = ModelXml.Bool (xml, "useAutolayout", false);
-			UseSizeClasses = ModelXml.Bool (xml, "useTraitCollections", false);
+			UseAutolayout = xml.AttributeOrDefault ("useAutolayout", false);
+			UseSizeClasses = xml.AttributeOrDefault ("useTraitCollections", false);
 			var device = xml?.Element ("device");
 			IsXcode8Format = device != null;
-			TargetRuntime = ParseTargetRuntime (ModelXml.Attr (xml, "targetRuntime"), ModelXml.Attr (xml, "type"));
+			TargetRuntime = ParseTargetRuntime (xml.AttributeOrDefault ("targetRuntime"), xml.AttributeOrDefault ("type"));
 
 			var container = xml?.Elements ("simulatedMetricsContainer").FirstOrDefault (e => (string) e.Attribute ("key") == "defaultSimulatedMetrics");
 			if (container != null)
@@ -248,10 +234,10 @@ namespace MonoTouch.Design
 
 		protected override RectangleF ReadFrame ()
 		{
-			var location = ModelXml.ChildByKey (Element, "canvasLocation");
+			var location = Element.SafeElementByKey ("canvasLocation");
 			if (location == null)
 				return RectangleF.Empty;
-			return new RectangleF (ModelXml.Float (location, "x", 0), ModelXml.Float (location, "y", 0), 0, 0);
+			return new RectangleF (location.AttributeOrDefault ("x", 0f), location.AttributeOrDefault ("y", 0f), 0, 0);
 		}
 	}
 
@@ -293,35 +279,26 @@ namespace MonoTouch.Design
 	}
 
 	/// <summary>
-	/// A document's &lt;dependencies&gt;: deployment target, development tool and plug-in.
+	/// A document's &lt;dependencies&gt; (deployment target, development tool and plug-in), which
+	/// ServerTypeSystem names; nothing is read from them.
 	/// </summary>
 	[Serializable]
 	public class Dependencies
 	{
-		public Deployment Deployment { get; set; }
-		public Development Development { get; set; }
-		public Plugin PlugIn { get; set; }
 	}
 
 	[Serializable]
 	public class Deployment
 	{
-		public string Identifier { get; set; }
-		public string Version { get; set; }
-		public string DefaultVersion { get; set; }
 	}
 
 	[Serializable]
 	public class Development
 	{
-		public string Identifier { get; set; }
-		public string Version { get; set; }
 	}
 
 	[Serializable]
 	public class Plugin
 	{
-		public string Identifier { get; set; }
-		public string Version { get; set; }
 	}
 }

@@ -57,7 +57,6 @@ namespace MonoTouch.Design
 					case DeviceTrait.IPhoneRetina4: return new DeviceResolution (new SizeF (320, 568));
 					case DeviceTrait.IPhoneRetina47: return new DeviceResolution (new SizeF (375, 667));
 					case DeviceTrait.IPhoneRetina55: return new DeviceResolution (new SizeF (414, 736));
-					case DeviceTrait.Pad:
 					case DeviceTrait.IPadOriginal: return new DeviceResolution (new SizeF (768, 1024));
 					case DeviceTrait.AppleTV1080p: return new DeviceResolution (new SizeF (1920, 1080));
 					default: return new DeviceResolution (new SizeF (320, 480));

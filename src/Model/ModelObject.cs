@@ -28,10 +28,6 @@ namespace MonoTouch.Design
 		readonly List<ModelObject> children = new List<ModelObject> ();
 		ProxiedException error;
 
-		public ModelObject ()
-		{
-		}
-
 		/// <summary>
 		/// Setting a parent also records this object among the parent's children (once), so the
 		/// parser only has to set Parent; moving it to another parent takes it out of the old
@@ -250,16 +246,16 @@ namespace MonoTouch.Design
 		/// </summary>
 		RectangleF? ReadRect (XElement xml)
 		{
-			var rect = ModelXml.ChildByKey (xml, "frame");
-			if (rect != null && rect.Name.LocalName == "rect")
-				return new RectangleF (ModelXml.Float (rect, "x", 0), ModelXml.Float (rect, "y", 0), ModelXml.Float (rect, "width", 0), ModelXml.Float (rect, "height", 0));
+			var rect = xml.GetRect ("frame");
+			if (rect.HasValue)
+				return rect;
 
-			var inset = ModelXml.ChildByKey (xml, "frameInset");
+			var inset = xml.ElementByKey ("frameInset");
 			if (inset != null && inset.Name.LocalName == "rect") {
 				var superSize = (Parent as VisualObject)?.Frame.Size ?? SizeF.Empty;
-				float minX = ModelXml.Float (inset, "minX", 0), minY = ModelXml.Float (inset, "minY", 0);
-				float width = ModelXml.Float (inset, "width", superSize.Width - minX - ModelXml.Float (inset, "maxX", 0));
-				float height = ModelXml.Float (inset, "height", superSize.Height - minY - ModelXml.Float (inset, "maxY", 0));
+				float minX = inset.AttributeOrDefault ("minX", 0f), minY = inset.AttributeOrDefault ("minY", 0f);
+				float width = inset.AttributeOrDefault ("width", superSize.Width - minX - inset.AttributeOrDefault ("maxX", 0f));
+				float height = inset.AttributeOrDefault ("height", superSize.Height - minY - inset.AttributeOrDefault ("maxY", 0f));
 				return new RectangleF (minX, minY, width, height);
 			}
 			return null;

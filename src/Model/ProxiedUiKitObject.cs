@@ -81,7 +81,7 @@ namespace MonoTouch.Design
 					return customClass;
 				if (proxiedObject != null)
 					return proxiedObject.GetType ().Name;
-				return string.IsNullOrEmpty (ElementName) ? GetType ().Name : "UI" + char.ToUpperInvariant (ElementName [0]) + ElementName.Substring (1);
+				return string.IsNullOrEmpty (ElementName) ? GetType ().Name : "UI" + ElementName.ToPascalCase ();
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace MonoTouch.Design
 				action (new XElement (name, attribute.Value));
 				return;
 			}
-			var child = ModelXml.ChildByKey (xml, name);
+			var child = xml.ElementByKey (name);
 			if (child != null)
 				action (child);
 		}
@@ -174,14 +174,14 @@ namespace MonoTouch.Design
 			if (connections == null)
 				return new Outlet [0];
 			return connections.Elements ("outlet")
-				.Select (e => new Outlet { Property = ModelXml.Attr (e, "property"), Destination = ModelXml.Attr (e, "destination") })
+				.Select (e => new Outlet { Property = e.AttributeOrDefault ("property"), Destination = e.AttributeOrDefault ("destination") })
 				.ToArray ();
 		}
 
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			customClass = ModelXml.Attr (Element, "customClass");
+			customClass = Element.AttributeOrDefault ("customClass");
 		}
 
 		protected override void KeepElementValues ()

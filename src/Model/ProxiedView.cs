@@ -119,13 +119,9 @@ namespace MonoTouch.Design
 				if (xml == null)
 					return true;
 				var sizeClass = CurrentSizeClass;
-				return HasFrame (xml) || (sizeClass != SizeClass.Any && HasFrame (SizeClass.FindVariation (xml, sizeClass)));
+				var variation = sizeClass == SizeClass.Any ? null : SizeClass.FindVariation (xml, sizeClass);
+				return xml.GetFrameOrFrameInset () != null || variation?.GetFrameOrFrameInset () != null;
 			}
-		}
-
-		static bool HasFrame (XElement xml)
-		{
-			return xml != null && xml.Elements ("rect").Any (r => { var k = (string) r.Attribute ("key"); return k == "frame" || k == "frameInset"; });
 		}
 
 		/// <summary>
@@ -356,10 +352,10 @@ namespace MonoTouch.Design
 				rect = new XElement ("rect", new XAttribute ("key", "frame"));
 				target.AddFirst (rect);
 			}
-			rect.SetAttributeValue ("x", ModelXml.Format (frame.X));
-			rect.SetAttributeValue ("y", ModelXml.Format (frame.Y));
-			rect.SetAttributeValue ("width", ModelXml.Format (frame.Width));
-			rect.SetAttributeValue ("height", ModelXml.Format (frame.Height));
+			rect.SetAttributeValue ("x", frame.X.ToDesignerString ());
+			rect.SetAttributeValue ("y", frame.Y.ToDesignerString ());
+			rect.SetAttributeValue ("width", frame.Width.ToDesignerString ());
+			rect.SetAttributeValue ("height", frame.Height.ToDesignerString ());
 		}
 
 		/// <summary>
@@ -395,7 +391,7 @@ namespace MonoTouch.Design
 		{
 			base.OnElementChanged ();
 			var xml = Element;
-			translatesAutoresizingMask = ModelXml.NullableBool (xml, "translatesAutoresizingMaskIntoConstraints");
+			translatesAutoresizingMask = xml.BoolAttributeOrNull ("translatesAutoresizingMaskIntoConstraints");
 			HasPlaceholderIntrinsicWidth = xml?.Attribute ("placeholderIntrinsicWidth") != null;
 			HasPlaceholderIntrinsicHeight = xml?.Attribute ("placeholderIntrinsicHeight") != null;
 		}

@@ -89,7 +89,7 @@ namespace MonoTouch.Design
 			if (connections == null)
 				return new Segue [0];
 			return connections.Elements ("segue")
-				.Select (e => new Segue { Kind = ModelXml.Attr (e, "kind"), Relationship = ModelXml.Attr (e, "relationship"), Destination = ModelXml.Attr (e, "destination") })
+				.Select (e => new Segue { Kind = e.AttributeOrDefault ("kind"), Relationship = e.AttributeOrDefault ("relationship"), Destination = e.AttributeOrDefault ("destination") })
 				.ToArray ();
 		}
 
@@ -131,7 +131,7 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			IsBottom = ModelXml.Attr (Element, "type") == "bottom";
+			IsBottom = Element.AttributeOrDefault ("type") == "bottom";
 		}
 	}
 

@@ -49,7 +49,7 @@ namespace MonoTouch.Design
 			if (statusBar != null) {
 				result.StatusBarSet = true;
 				if (statusBar.Name.LocalName != "nil")
-					result.StatusBar = new SimulatedStatusBarMetrics { StatusBarStyle = ModelXml.Attr (statusBar, "statusBarStyle") };
+					result.StatusBar = new SimulatedStatusBarMetrics ();
 			}
 
 			var topBar = Part (owner, "simulatedTopBarMetrics", "topBar");
@@ -58,8 +58,8 @@ namespace MonoTouch.Design
 				if (topBar.Name.LocalName != "nil")
 					result.TopBar = new SimulatedTopBarMetrics {
 						Kind = topBar.Name.LocalName,
-						Prompted = ModelXml.Bool (topBar, "prompted", false),
-						Translucent = ModelXml.NullableBool (topBar, "translucent"),
+						Prompted = topBar.AttributeOrDefault ("prompted", false),
+						Translucent = topBar.BoolAttributeOrNull ("translucent"),
 					};
 			}
 
@@ -69,13 +69,13 @@ namespace MonoTouch.Design
 				if (bottomBar.Name.LocalName != "nil")
 					result.BottomBar = new SimulatedBottomBarMetrics {
 						Kind = bottomBar.Name.LocalName,
-						Translucent = ModelXml.NullableBool (bottomBar, "translucent"),
+						Translucent = bottomBar.BoolAttributeOrNull ("translucent"),
 					};
 			}
 
 			var orientation = Part (owner, "simulatedOrientationMetrics", "orientation");
 			if (orientation != null && orientation.Name.LocalName != "nil")
-				result.Orientation = new SimulatedOrientationMetrics { Orientation = ModelXml.Attr (orientation, "orientation") };
+				result.Orientation = new SimulatedOrientationMetrics { Orientation = orientation.AttributeOrDefault ("orientation") };
 
 			var destination = Part (owner, "simulatedDestinationMetrics", "destination");
 			if (destination != null)
@@ -91,10 +91,10 @@ namespace MonoTouch.Design
 		internal static SimulatedMetricsContainer FromDevice (XElement device)
 		{
 			var result = new SimulatedMetricsContainer ();
-			var orientation = ModelXml.Attr (device, "orientation");
+			var orientation = device.AttributeOrDefault ("orientation");
 			if (orientation != null)
 				result.Orientation = new SimulatedOrientationMetrics { Orientation = orientation };
-			var id = ModelXml.Attr (device, "id");
+			var id = device.AttributeOrDefault ("id");
 			if (id != null)
 				result.Destination = new SimulatedScreenMetrics { Type = ScreenTypeForDevice (id) };
 			return result;
@@ -123,7 +123,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class SimulatedStatusBarMetrics
 	{
-		public string StatusBarStyle { get; set; }
 	}
 
 	[Serializable]
@@ -191,12 +190,9 @@ namespace MonoTouch.Design
 		{
 			switch (element.Name.LocalName) {
 			case "simulatedScreenMetrics":
-				return new SimulatedScreenMetrics { Type = ModelXml.Attr (element, "type") };
+				return new SimulatedScreenMetrics { Type = element.AttributeOrDefault ("type") };
 			case "freeformSimulatedSizeMetrics":
-				var size = ModelXml.ChildByKey (owner, "freeformSize");
-				return new SimulatedFreeformSizeMetrics {
-					Size = size == null ? SizeF.Empty : new SizeF (ModelXml.Float (size, "width", 0), ModelXml.Float (size, "height", 0))
-				};
+				return new SimulatedFreeformSizeMetrics { Size = owner.GetSize ("freeformSize") ?? SizeF.Empty };
 			case "splitViewDetailSimulatedSizeMetrics":
 				return new SimulatedSplitViewDetailSizeMetrics ();
 			case "splitViewMasterSimulatedSizeMetrics":

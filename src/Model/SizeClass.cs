@@ -113,10 +113,5 @@ namespace MonoTouch.Design
 		{
 			return !a.Equals (b);
 		}
-
-		public override string ToString ()
-		{
-			return ToVariationKey ();
-		}
 	}
 }

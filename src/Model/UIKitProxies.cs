@@ -68,7 +68,7 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			Width = Element?.Attribute ("width") == null ? (float?) null : ModelXml.Float (Element, "width", 0);
+			Width = Element.Attribute ("width") == null ? (float?) null : Element.AttributeOrDefault ("width", 0f);
 		}
 	}
 
@@ -126,7 +126,7 @@ namespace MonoTouch.Design
 		}
 
 		public bool NavigationBarHidden {
-			get { return navigationBarHidden ?? ModelXml.Bool (Element, "navigationBarHidden", false); }
+			get { return navigationBarHidden ?? Element.AttributeOrDefault ("navigationBarHidden", false); }
 			set { navigationBarHidden = value; }
 		}
 
@@ -135,7 +135,7 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			ToolbarHidden = ModelXml.Bool (Element, "toolbarHidden", true);
+			ToolbarHidden = Element.AttributeOrDefault ("toolbarHidden", true);
 		}
 
 		protected override void KeepElementValues ()
@@ -194,7 +194,7 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			IsPrototype = ModelXml.Attr (Element, "dataMode") != "static" && Element?.Element ("sections") == null;
+			IsPrototype = Element.AttributeOrDefault ("dataMode") != "static" && Element?.Element ("sections") == null;
 		}
 	}
 
@@ -238,8 +238,8 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			headerTitle = ModelXml.Attr (Element, "headerTitle");
-			footerTitle = ModelXml.Attr (Element, "footerTitle");
+			headerTitle = Element.AttributeOrDefault ("headerTitle");
+			footerTitle = Element.AttributeOrDefault ("footerTitle");
 		}
 	}
 
@@ -258,7 +258,7 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			RowHeight = ModelXml.Float (Element, "rowHeight", -1);
+			RowHeight = Element.AttributeOrDefault ("rowHeight", -1f);
 		}
 	}
 
@@ -325,8 +325,8 @@ namespace MonoTouch.Design
 		protected override void OnElementChanged ()
 		{
 			base.OnElementChanged ();
-			Title = ModelXml.Attr (Element, "title");
-			Image = ModelXml.Attr (Element, "image");
+			Title = Element.AttributeOrDefault ("title");
+			Image = Element.AttributeOrDefault ("image");
 		}
 	}
 
@@ -349,7 +349,7 @@ namespace MonoTouch.Design
 		/// The picker shows the document's date (useCurrentDate="NO") rather than the current one.
 		/// </summary>
 		public bool DontUseCurrentDate {
-			get { return dontUseCurrentDate ?? ModelXml.Attr (Element, "useCurrentDate") == "NO"; }
+			get { return dontUseCurrentDate ?? Element.AttributeOrDefault ("useCurrentDate") == "NO"; }
 			set { dontUseCurrentDate = value; }
 		}
 

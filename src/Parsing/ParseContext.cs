@@ -45,12 +45,12 @@ namespace MonoTouch.Design
 
 		/// <summary>
 		/// The root context for rendering a document: its target runtime comes from the
-		/// document's targetRuntime attribute, and its document model (Storyboard and ModelObject)
-		/// from a model-only parse, until a rendering parse of the document replaces it.
+		/// document's targetRuntime and type attributes, and its document model (Storyboard and
+		/// ModelObject) from a model-only parse, until a rendering parse of the document replaces it.
 		/// </summary>
 		public static ParseContext CreateRenderingContext (XElement document, Func<DeviceFamily, ServerParser> parserFactory)
 		{
-			var targetRuntime = GetTargetRuntime (document);
+			var targetRuntime = IosDocument.ParseTargetRuntime (document.AttributeOrDefault ("targetRuntime"), document.AttributeOrDefault ("type"));
 			var model = new Parser ().Parse (document, targetRuntime);
 			var context = new ParseContext (document, targetRuntime) {
 				IsRoot = true,
@@ -59,26 +59,6 @@ namespace MonoTouch.Design
 			context.storyboard = model as IosDocument;
 			context.parser = parserFactory (targetRuntime);
 			return context;
-		}
-
-		/// <summary>
-		/// targetRuntime is "iOS.CocoaTouch", "iOS.CocoaTouch.iPad", "AppleTV" or "watchKit"; the
-		/// attribute is read from the element or the document holding it, iPhone when absent.
-		/// </summary>
-		internal static DeviceFamily GetTargetRuntime (XElement element)
-		{
-			string value = null;
-			for (var e = element; e != null && value == null; e = e.Parent)
-				value = e.AttributeOrDefault ("targetRuntime", (string) null);
-			if (value == null)
-				return DeviceFamily.iPhone;
-			if (value.IndexOf ("watch", StringComparison.OrdinalIgnoreCase) >= 0)
-				return DeviceFamily.Watch;
-			if (value.IndexOf ("AppleTV", StringComparison.OrdinalIgnoreCase) >= 0)
-				return DeviceFamily.AppleTV;
-			if (value.EndsWith ("iPad", StringComparison.Ordinal))
-				return DeviceFamily.Pad;
-			return DeviceFamily.iPhone;
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
@@ -109,7 +108,7 @@ namespace MonoTouch.Design
 			var element = context.AsXElement;
 			var model = CreateModelObject (context, native);
 			if (model != null) {
-				SetMember (model, "Element", element);
+				model.Element = element;
 				model.Parent = context.ParentModel;
 				if (native != null && !ReferenceEquals (native, model))
 					SetMember (model, "ProxiedObject", native);

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 
 namespace MonoTouch.Design
 {
@@ -125,72 +124,34 @@ namespace MonoTouch.Design
 		/// <summary>
 		/// Puts the node into the model member it names (the key of a child element, else its
 		/// name; also the plural of the name). Containers the model has no member for: "items",
-		/// "segments", "prototypes", "sections" and "cells" fill Subviews, "connections" fills
-		/// Outlets, Segues and so on by the child names, "rootItem" and "contentGroup" fill Group,
-		/// "objects" gives ViewController its first controller,
-		/// and the children of a model that is a collection are added to it. Answers whether the
-		/// model has a member for the node, even one it could not set.
+		/// "segments", "prototypes", "sections" and "cells" fill Subviews, "rootItem" and
+		/// "contentGroup" fill Group; a scene's objects and the children of a model that is a
+		/// collection join the model through their Parent, and the model reads its outlets and
+		/// segues from the connections element itself. Answers whether the model has a member for
+		/// the node, even one it could not set.
 		/// </summary>
 		bool BindModel (ModelObject model, string name, ParseContext context)
 		{
+			var element = context.AsXElement;
 			var property = FindModelProperty (model, name);
+			if (property == null && element != null)
+				property = FindModelProperty (model, SubviewContainers.Contains (name) ? "Subviews" : GroupKeys.Contains (name) ? "Group" : null);
 			if (property != null) {
 				BindProperty (model, property, context);
-				if (name == "objects")
-					BindViewControllerFromObjects (model);
 				return true;
 			}
-
-			var element = context.AsXElement;
 			if (element == null)
 				return false;
 
-			if (SubviewContainers.Contains (name)) {
-				property = FindModelProperty (model, "Subviews");
-				if (property != null) {
-					if (model is ProxiedView)
-						BindSubviews ((ProxiedView) model, ParseChildrenForModel (context));
-					else
-						SetMember (model, property, ParseChildrenForModel (context).ToList ());
-					return true;
-				}
-			}
-
-			if (GroupKeys.Contains (name)) {
-				property = FindModelProperty (model, "Group");
-				if (property != null) {
-					BindProperty (model, property, context);
-					return true;
-				}
-			}
-
-			if (name == "objects") {
-				property = FindModelProperty (model, "ViewController");
-				if (property == null)
-					return false;
-				var controller = ParseChildrenForModel (context).OfType<ProxiedViewController> ().FirstOrDefault ();
-				SetMember (model, property, controller);
+			if (name == "objects" && model is Scene) {
+				ParseChildrenForModel (context);
 				return true;
 			}
-
-			if (name == "connections") {
-				foreach (var group in element.Elements ().GroupBy (e => e.Name.LocalName).ToArray ()) {
-					property = FindModelProperty (model, group.Key + "s");
-					if (property == null)
-						continue;
-					var items = group.Select (e => ParseForModel (new ParseContext (context, e))).Where (v => v != null).ToList ();
-					SetMember (model, property, items);
-				}
-				return true;
-			}
-
-			// A model child's Parent puts it among the collection model's children.
 			if (model is IEnumerable) {
 				ParseForModel (context);
 				return true;
 			}
-
-			return false;
+			return name == "connections";
 		}
 
 		PropertyInfo FindModelProperty (ModelObject model, string name)
@@ -200,6 +161,12 @@ namespace MonoTouch.Design
 			return XmlPropertyToClrProperty (model, name) ?? XmlPropertyToClrProperty (model, name + "s");
 		}
 
+		/// <summary>
+		/// An attribute sets the member to its text converted to the member's type; a list element
+		/// (no key, no model of its own) of a collection member has its children parsed for the
+		/// model, and for Subviews they become the view's subviews; any other element sets the
+		/// member to its model or value.
+		/// </summary>
 		void BindProperty (ModelObject model, PropertyInfo property, ParseContext context)
 		{
 			var attr = context.AsXAttribute;
@@ -216,28 +183,14 @@ namespace MonoTouch.Design
 				return;
 			}
 
-			var element = context.AsXElement;
-			var isCollection = IsCollectionType (property.PropertyType);
-			if (isCollection && element.Attribute ("key") == null && GetModelType (context, null) == null) {
+			var type = property.PropertyType;
+			if (type != typeof (string) && typeof (IEnumerable).IsAssignableFrom (type) && context.AsXElement.Attribute ("key") == null && GetModelType (context, null) == null) {
+				var items = ParseChildrenForModel (context);
 				if (property.Name == "Subviews" && model is ProxiedView)
-					BindSubviews ((ProxiedView) model, ParseChildrenForModel (context));
-				else
-					SetMember (model, property, ParseChildrenForModel (context).ToList ());
+					BindSubviews ((ProxiedView) model, items);
 				return;
 			}
-
-			var single = ParseForModel (context);
-			if (single == null)
-				return;
-			if (isCollection && !property.PropertyType.IsInstanceOfType (single))
-				SetMember (model, property, new List<object> { single });
-			else
-				SetMember (model, property, single);
-		}
-
-		static bool IsCollectionType (Type type)
-		{
-			return type != typeof (string) && typeof (IEnumerable).IsAssignableFrom (type);
+			SetMember (model, property, ParseForModel (context));
 		}
 
 		static void BindSubviews (ProxiedView model, IEnumerable<object> items)
@@ -246,26 +199,7 @@ namespace MonoTouch.Design
 		}
 
 		/// <summary>
-		/// A model with an unset ViewController member takes the first controller among its
-		/// objects (a scene's objects hold its controller beside placeholders).
-		/// </summary>
-		void BindViewControllerFromObjects (ModelObject model)
-		{
-			var property = FindModelProperty (model, "ViewController");
-			if (property == null || property.GetValue (model, null) != null)
-				return;
-			var objects = FindModelProperty (model, "Objects");
-			var items = objects == null ? null : objects.GetValue (model, null) as IEnumerable;
-			if (items == null)
-				return;
-			var controller = items.OfType<ProxiedViewController> ().FirstOrDefault ();
-			if (controller != null)
-				SetMember (model, property, controller);
-		}
-
-		/// <summary>
-		/// Sets a model member by name through its setter of any visibility, or the backing field
-		/// of a get-only auto-property.
+		/// Sets a model member by name.
 		/// </summary>
 		static void SetMember (object target, string name, object value)
 		{
@@ -275,83 +209,14 @@ namespace MonoTouch.Design
 		}
 
 		/// <summary>
-		/// Sets the member to value converted to its type (lists become arrays, lists of the
-		/// element type, or the member's own collection type). Without a setter it uses the
-		/// auto-property's backing field, else adds to the list the member already holds.
+		/// Sets the member through its setter of any visibility when the value is of its type.
+		/// Members without a setter read their value from the element or the model's children.
 		/// </summary>
 		static void SetMember (object target, PropertyInfo property, object value)
 		{
-			if (value == null)
-				return;
-			var type = property.PropertyType;
-			if (!type.IsInstanceOfType (value)) {
-				var items = value as IEnumerable;
-				if (items == null || value is string)
-					return;
-				value = ToCollection (items.Cast<object> ().ToList (), type);
-				if (value == null)
-					return;
-			}
-
 			var setter = property.GetSetMethod (true);
-			if (setter != null) {
+			if (setter != null && property.PropertyType.IsInstanceOfType (value))
 				setter.Invoke (target, new [] { value });
-				return;
-			}
-
-			for (var t = property.DeclaringType; t != null; t = t.BaseType) {
-				var field = t.GetField ("<" + property.Name + ">k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
-				if (field != null) {
-					field.SetValue (target, value);
-					return;
-				}
-			}
-
-			var existing = property.GetValue (target, null) as IList;
-			var source = value as IEnumerable;
-			if (existing != null && source != null && !existing.IsReadOnly && !existing.IsFixedSize) {
-				existing.Clear ();
-				foreach (var item in source)
-					existing.Add (item);
-			}
-		}
-
-		static object ToCollection (List<object> items, Type type)
-		{
-			Type elementType;
-			if (type.IsArray) {
-				elementType = type.GetElementType ();
-				var matching = items.Where (elementType.IsInstanceOfType).ToArray ();
-				var array = Array.CreateInstance (elementType, matching.Length);
-				Array.Copy (matching, array, matching.Length);
-				return array;
-			}
-
-			elementType = GetElementType (type);
-			if (elementType == null)
-				return null;
-
-			var listType = typeof (List<>).MakeGenericType (elementType);
-			Type collectionType = null;
-			if (type.IsAssignableFrom (listType))
-				collectionType = listType;
-			else if (!type.IsAbstract && !type.IsInterface && typeof (IList).IsAssignableFrom (type) && type.GetConstructor (Type.EmptyTypes) != null)
-				collectionType = type;
-			if (collectionType == null)
-				return null;
-
-			var list = (IList) Activator.CreateInstance (collectionType);
-			foreach (var item in items.Where (elementType.IsInstanceOfType))
-				list.Add (item);
-			return list;
-		}
-
-		static Type GetElementType (Type type)
-		{
-			if (type.IsGenericType && type.GetGenericArguments ().Length == 1)
-				return type.GetGenericArguments () [0];
-			var enumerable = type.GetInterfaces ().FirstOrDefault (i => i.IsGenericType && i.GetGenericTypeDefinition () == typeof (IEnumerable<>));
-			return enumerable == null ? null : enumerable.GetGenericArguments () [0];
 		}
 
 		/// <summary>

@@ -36,25 +36,30 @@ namespace MonoTouch.Design
 			return attr != null ? int.Parse (attr.Value, NumberStyles.Integer, CultureInfo.InvariantCulture) : defaultValue;
 		}
 
-		/// <summary>
-		/// The document writes booleans as YES and NO; any other text present counts as false.
-		/// </summary>
 		public static bool AttributeOrDefault (this XElement element, string name, bool defaultValue)
 		{
-			var attr = element.Attribute (name);
-			return attr != null ? StringComparer.OrdinalIgnoreCase.Equals ("YES", attr.Value) : defaultValue;
+			return BoolAttributeOrNull (element, name) ?? defaultValue;
 		}
 
 		/// <summary>
-		/// The value for a size class: a child &lt;variation&gt; whose key names that size class
-		/// (the key is the size class's text form, as in "widthClass=compact") overrides the
-		/// element's own attribute. Any, or no size class, reads the element's attribute.
+		/// The document writes booleans as YES and NO; any other text present counts as false, and
+		/// a missing attribute gives null.
+		/// </summary>
+		public static bool? BoolAttributeOrNull (this XElement element, string name)
+		{
+			var attr = element.Attribute (name);
+			return attr != null ? StringComparer.OrdinalIgnoreCase.Equals ("YES", attr.Value) : (bool?) null;
+		}
+
+		/// <summary>
+		/// The value for a size class: the element's &lt;variation&gt; for that size class (as in
+		/// key="widthClass=compact") overrides the element's own attribute. Any, or no size class,
+		/// reads the element's attribute.
 		/// </summary>
 		public static string AttributeOrDefault (this XElement element, string name, SizeClass? sizeClass, string defaultValue)
 		{
 			if (sizeClass.HasValue && sizeClass.Value != SizeClass.Any) {
-				var key = sizeClass.Value.ToString ();
-				var variation = element.Elements ("variation").FirstWithAttributeValue ("key", key);
+				var variation = SizeClass.FindVariation (element, sizeClass.Value);
 				if (variation != null && variation.Attribute (name) != null)
 					return variation.Attribute (name).Value;
 			}

@@ -37,7 +37,7 @@ namespace MonoTouch.Design
 		public static Catalog MainCatalog {
 			get {
 				if (mainCatalog == null)
-					mainCatalog = Load ("main");
+					mainCatalog = Load (MainItems, true);
 				return mainCatalog;
 			}
 		}
@@ -45,7 +45,7 @@ namespace MonoTouch.Design
 		public static Catalog UtilityCatalog {
 			get {
 				if (utilityCatalog == null)
-					utilityCatalog = Load ("utility");
+					utilityCatalog = Load (UtilityItems, false);
 				return utilityCatalog;
 			}
 		}
@@ -59,35 +59,37 @@ namespace MonoTouch.Design
 			return items.TryGetValue (className, out item) ? item : null;
 		}
 
-		// Before a selection every item is offered.
-		static Catalog Load (string name)
+		static Catalog Load (string data, bool views)
 		{
 			var catalog = new Catalog ();
-			var data = XElement.Parse (Data).Elements ("catalog").Single (c => (string) c.Attribute ("name") == name);
-			foreach (var element in data.Elements ("item")) {
-				if (!IsAvailable (element))
-					continue;
-				catalog.items [(string) element.Attribute ("class")] = new CatalogItem {
-					Name = (string) element.Attribute ("name"),
-					IconDragImage = (bool?) element.Attribute ("iconDragImage") ?? false,
-					Snippet = new Snippet (element.Elements ().ToArray ()),
-				};
+			foreach (var line in data.Split ('\n')) {
+				var fields = line.Split (' ');
+				if (fields.Skip (2).All (IsAvailable))
+					catalog.items [fields [0]] = new CatalogItem { Snippet = new Snippet (new [] { CreateElement (fields [1], views) }) };
 			}
 			return catalog;
 		}
 
-		static bool IsAvailable (XElement item)
+		// A view gets a frame; a view controller comes in a scene of its own.
+		static XElement CreateElement (string name, bool view)
 		{
-			var xcode = (string) item.Attribute ("xcode");
-			if (xcode != null && selectedXcode != null && selectedXcode < Version.Parse (xcode))
-				return false;
-
-			var devices = (string) item.Attribute ("devices");
-			if (devices != null && selectedDevice.HasValue) {
-				DeviceFamily family;
-				return devices.Split (' ').Any (d => Enum.TryParse (d, out family) && family == selectedDevice.Value);
+			var element = new XElement (name, new XAttribute ("id", name + "-1"));
+			if (name.EndsWith ("Controller")) {
+				element.SetAttributeValue ("sceneMemberID", "viewController");
+				return new XElement ("scene", new XAttribute ("sceneID", name + "-0"), new XElement ("objects", element));
 			}
-			return true;
+			if (view)
+				element.Add (XElement.Parse ("<rect key=\"frame\" x=\"0.0\" y=\"0.0\" width=\"240\" height=\"128\"/>"));
+			return element;
+		}
+
+		// Before a selection every item is offered.
+		static bool IsAvailable (string condition)
+		{
+			var value = condition.Substring (condition.IndexOf ('=') + 1);
+			if (condition.StartsWith ("xcode="))
+				return selectedXcode == null || selectedXcode >= Version.Parse (value);
+			return !selectedDevice.HasValue || value.Split (',').Any (d => Enum.Parse<DeviceFamily> (d) == selectedDevice.Value);
 		}
 	}
 }

@@ -10,10 +10,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class CommandRequest
 	{
-		public CommandRequest ()
-		{
-		}
-
 		public CommandRequest (RequestVerb verb, string path, IDictionary<string, string> parameters = null)
 		{
 			Verb = verb;
@@ -42,10 +38,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class CommandRequest<T> : CommandRequest
 	{
-		public CommandRequest ()
-		{
-		}
-
 		public CommandRequest (RequestVerb verb, string path, T payload, IDictionary<string, string> parameters = null)
 			: base (verb, path, parameters)
 		{

@@ -25,29 +25,32 @@ namespace MonoTouch.Design
 			new StoryboardArchiveFormat (),
 		};
 
-		/// <summary>
-		/// The name of the root element (archive or document).
-		/// </summary>
-		protected abstract string RootName { get; }
+		readonly string rootName;
+		readonly string documentType;
+		readonly string extension;
 
-		/// <summary>
-		/// The root element's type attribute.
-		/// </summary>
-		protected abstract string DocumentType { get; }
-
-		/// <summary>
-		/// The file extension ibtool needs to tell a xib from a storyboard.
-		/// </summary>
-		protected abstract string Extension { get; }
-
-		/// <summary>
-		/// Whether this is the form the current Xcode writes, which needs no conversion.
-		/// </summary>
-		protected abstract bool IsCurrent { get; }
-
-		protected virtual bool Matches (XElement root)
+		/// <param name="rootName">The name of the root element (archive or document).</param>
+		/// <param name="documentType">The root element's type attribute.</param>
+		/// <param name="extension">The file extension ibtool needs to tell a xib from a storyboard.</param>
+		protected FileFormat (string rootName, string documentType, string extension)
 		{
-			return root.Name.LocalName == RootName && (string) root.Attribute ("type") == DocumentType;
+			this.rootName = rootName;
+			this.documentType = documentType;
+			this.extension = extension;
+		}
+
+		/// <summary>
+		/// Whether this is the form the current Xcode writes, which needs no conversion; only it
+		/// is told apart by its version too.
+		/// </summary>
+		bool IsCurrent {
+			get { return rootName == "document"; }
+		}
+
+		bool Matches (XElement root)
+		{
+			return root.Name.LocalName == rootName && (string) root.Attribute ("type") == documentType
+				&& (!IsCurrent || (string) root.Attribute ("version") == CurrentDocumentVersion);
 		}
 
 		/// <summary>
@@ -76,8 +79,8 @@ namespace MonoTouch.Design
 			var directory = Path.Combine (Path.GetTempPath (), "convert-" + Guid.NewGuid ().ToString ("N"));
 			Directory.CreateDirectory (directory);
 			try {
-				var input = Path.Combine (directory, "input" + Extension);
-				var output = Path.Combine (directory, "output" + Extension);
+				var input = Path.Combine (directory, "input" + extension);
+				var output = Path.Combine (directory, "output" + extension);
 				File.WriteAllText (input, xml);
 
 				var info = new ProcessStartInfo (ibtoolPath) {
@@ -117,14 +120,8 @@ namespace MonoTouch.Design
 	/// </summary>
 	public class XibDocumentFormat : FileFormat
 	{
-		protected override string RootName { get { return "document"; } }
-		protected override string DocumentType { get { return XibType; } }
-		protected override string Extension { get { return ".xib"; } }
-		protected override bool IsCurrent { get { return true; } }
-
-		protected override bool Matches (XElement root)
+		public XibDocumentFormat () : base ("document", XibType, ".xib")
 		{
-			return base.Matches (root) && (string) root.Attribute ("version") == CurrentDocumentVersion;
 		}
 	}
 
@@ -133,14 +130,8 @@ namespace MonoTouch.Design
 	/// </summary>
 	public class StoryboardDocumentFormat : FileFormat
 	{
-		protected override string RootName { get { return "document"; } }
-		protected override string DocumentType { get { return StoryboardType; } }
-		protected override string Extension { get { return ".storyboard"; } }
-		protected override bool IsCurrent { get { return true; } }
-
-		protected override bool Matches (XElement root)
+		public StoryboardDocumentFormat () : base ("document", StoryboardType, ".storyboard")
 		{
-			return base.Matches (root) && (string) root.Attribute ("version") == CurrentDocumentVersion;
 		}
 	}
 
@@ -149,10 +140,9 @@ namespace MonoTouch.Design
 	/// </summary>
 	public class XibArchiveFormat : FileFormat
 	{
-		protected override string RootName { get { return "archive"; } }
-		protected override string DocumentType { get { return XibType; } }
-		protected override string Extension { get { return ".xib"; } }
-		protected override bool IsCurrent { get { return false; } }
+		public XibArchiveFormat () : base ("archive", XibType, ".xib")
+		{
+		}
 	}
 
 	/// <summary>
@@ -160,9 +150,8 @@ namespace MonoTouch.Design
 	/// </summary>
 	public class StoryboardArchiveFormat : FileFormat
 	{
-		protected override string RootName { get { return "archive"; } }
-		protected override string DocumentType { get { return StoryboardType; } }
-		protected override string Extension { get { return ".storyboard"; } }
-		protected override bool IsCurrent { get { return false; } }
+		public StoryboardArchiveFormat () : base ("archive", StoryboardType, ".storyboard")
+		{
+		}
 	}
 }

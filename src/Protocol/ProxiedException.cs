@@ -3,9 +3,8 @@ using System;
 namespace Xamarin.Designer
 {
 	/// <summary>
-	/// A serialisable snapshot of an exception: its type, message and stack trace, and those of
-	/// its inner exception. It carries a failure back to the IDE, which need not be able to load
-	/// the exception's own type.
+	/// A serialisable snapshot of an exception: its type and message. It carries a failure back to
+	/// the IDE, which need not be able to load the exception's own type.
 	/// </summary>
 	[Serializable]
 	public class ProxiedException
@@ -19,9 +18,6 @@ namespace Xamarin.Designer
 		{
 			TypeName = inner.GetType ().FullName;
 			Message = inner.Message;
-			StackTrace = inner.StackTrace;
-			if (inner.InnerException != null)
-				InnerException = new ProxiedException (inner.InnerException);
 		}
 
 		/// <summary>
@@ -31,19 +27,5 @@ namespace Xamarin.Designer
 		public string TypeName { get; private set; }
 
 		public string Message { get; private set; }
-
-		public string StackTrace { get; private set; }
-
-		public ProxiedException InnerException { get; private set; }
-
-		public override string ToString ()
-		{
-			var text = TypeName == null ? Message : TypeName + ": " + Message;
-			if (InnerException != null)
-				text += " ---> " + InnerException;
-			if (StackTrace != null)
-				text += Environment.NewLine + StackTrace;
-			return text;
-		}
 	}
 }

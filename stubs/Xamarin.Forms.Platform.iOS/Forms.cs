@@ -1,5 +1,4 @@
 // Stand-in for the Forms iOS platform assembly: Forms.Init, which the XAML renderer calls by reflection before its first render.
-using System;
 using System.Threading;
 using Foundation;
 using UIKit;

@@ -1,5 +1,4 @@
 // Stand-in for the Forms iOS platform assembly: loading an Image's source into a UIImage, and the Image renderer that shows it.
-using System;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -37,19 +36,18 @@ namespace Xamarin.Forms.Platform.iOS
 	/// </summary>
 	public class ImageRenderer : IVisualElementRenderer
 	{
+		readonly Image element;
 		readonly ElementViewTracker tracker;
 		readonly UIImageView imageView;
 
 		internal ImageRenderer (Image element)
 		{
-			Element = element;
+			this.element = element;
 			NativeView = imageView = new UIImageView ();
 			tracker = new ElementViewTracker (element, imageView, UIColor.Clear);
 			element.PropertyChanged += OnPropertyChanged;
 			UpdateImage ();
 		}
-
-		public VisualElement Element { get; private set; }
 
 		public UIView NativeView { get; private set; }
 
@@ -65,7 +63,6 @@ namespace Xamarin.Forms.Platform.iOS
 
 		async void UpdateImage ()
 		{
-			var element = (Image) Element;
 			var source = element.Source;
 			var handler = source != null ? Internals.Registrar.Registered.GetHandlerForObject<IImageSourceHandler> (source) : null;
 			var image = handler != null ? await handler.LoadImageAsync (source) : null;
@@ -78,7 +75,7 @@ namespace Xamarin.Forms.Platform.iOS
 
 		public void Dispose ()
 		{
-			Element.PropertyChanged -= OnPropertyChanged;
+			element.PropertyChanged -= OnPropertyChanged;
 			tracker.Dispose ();
 		}
 	}

@@ -1,8 +1,6 @@
 // Stand-in for the Forms iOS platform assembly: the services behind Xamarin.Forms.Device on the stand-in iOS.
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -44,9 +42,12 @@ namespace Xamarin.Forms.Platform.iOS
 			ThreadPool.QueueUserWorkItem (_ => invoker.InvokeOnMainThread (action));
 		}
 
+		/// <summary>
+		/// A render is a still image: there is nothing to animate.
+		/// </summary>
 		public Ticker CreateTicker ()
 		{
-			return new IOSTicker (this);
+			throw new NotSupportedException ("The render server doesn't animate.");
 		}
 
 		public Assembly[] GetAssemblies ()
@@ -89,22 +90,20 @@ namespace Xamarin.Forms.Platform.iOS
 			return Color.Default;
 		}
 
-		public async Task<Stream> GetStreamAsync (Uri uri, CancellationToken cancellationToken)
+		/// <summary>
+		/// Only file image sources have a handler here, so nothing is downloaded.
+		/// </summary>
+		public Task<Stream> GetStreamAsync (Uri uri, CancellationToken cancellationToken)
 		{
-			using (var client = new HttpClient ()) {
-				var response = await client.GetAsync (uri, cancellationToken).ConfigureAwait (false);
-				if (!response.IsSuccessStatusCode)
-					return null;
-				var stream = new MemoryStream ();
-				await response.Content.CopyToAsync (stream, cancellationToken).ConfigureAwait (false);
-				stream.Position = 0;
-				return stream;
-			}
+			throw new NotSupportedException ("The render server doesn't download.");
 		}
 
+		/// <summary>
+		/// The render server keeps no application properties.
+		/// </summary>
 		public IIsolatedStorageFile GetUserStoreForApplication ()
 		{
-			return new IOSIsolatedStorageFile (IsolatedStorageFile.GetUserStoreForApplication ());
+			throw new NotSupportedException ("The render server has no application storage.");
 		}
 
 		/// <summary>
@@ -139,72 +138,6 @@ namespace Xamarin.Forms.Platform.iOS
 		public SizeRequest GetNativeSize (VisualElement view, double widthConstraint, double heightConstraint)
 		{
 			return Platform.GetNativeSizeOf (view, widthConstraint, heightConstraint);
-		}
-	}
-
-	/// <summary>
-	/// Drives the toolkit's animations: a signal on the main thread about every 16 ms while enabled.
-	/// </summary>
-	class IOSTicker : Ticker
-	{
-		readonly IOSPlatformServices services;
-		Timer timer;
-
-		public IOSTicker (IOSPlatformServices services)
-		{
-			this.services = services;
-		}
-
-		protected override void EnableTimer ()
-		{
-			timer = new Timer (_ => services.BeginInvokeOnMainThread (() => SendSignals (-1)), null, 0, 16);
-		}
-
-		protected override void DisableTimer ()
-		{
-			timer?.Dispose ();
-			timer = null;
-		}
-	}
-
-	class IOSIsolatedStorageFile : IIsolatedStorageFile
-	{
-		readonly IsolatedStorageFile store;
-
-		public IOSIsolatedStorageFile (IsolatedStorageFile store)
-		{
-			this.store = store;
-		}
-
-		public Task CreateDirectoryAsync (string path)
-		{
-			store.CreateDirectory (path);
-			return Task.FromResult (true);
-		}
-
-		public Task<bool> GetDirectoryExistsAsync (string path)
-		{
-			return Task.FromResult (store.DirectoryExists (path));
-		}
-
-		public Task<bool> GetFileExistsAsync (string path)
-		{
-			return Task.FromResult (store.FileExists (path));
-		}
-
-		public Task<DateTimeOffset> GetLastWriteTimeAsync (string path)
-		{
-			return Task.FromResult (store.GetLastWriteTime (path));
-		}
-
-		public Task<Stream> OpenFileAsync (string path, FileMode mode, FileAccess access)
-		{
-			return Task.FromResult<Stream> (store.OpenFile (path, mode, access));
-		}
-
-		public Task<Stream> OpenFileAsync (string path, FileMode mode, FileAccess access, FileShare share)
-		{
-			return Task.FromResult<Stream> (store.OpenFile (path, mode, access, share));
 		}
 	}
 

@@ -10,8 +10,6 @@ namespace Xamarin.Forms.Platform.iOS
 {
 	public interface IVisualElementRenderer : IDisposable
 	{
-		VisualElement Element { get; }
-
 		UIView NativeView { get; }
 	}
 
@@ -146,12 +144,9 @@ namespace Xamarin.Forms.Platform.iOS
 
 		internal ViewRenderer (VisualElement element)
 		{
-			Element = element;
 			NativeView = new UIView ();
 			tracker = new ElementViewTracker (element, NativeView, UIColor.Clear);
 		}
-
-		public VisualElement Element { get; private set; }
 
 		public UIView NativeView { get; private set; }
 
@@ -171,12 +166,9 @@ namespace Xamarin.Forms.Platform.iOS
 
 		internal PageRenderer (VisualElement element)
 		{
-			Element = element;
 			View = new UIView ();
 			tracker = new ElementViewTracker (element, View, UIColor.White);
 		}
-
-		public VisualElement Element { get; private set; }
 
 		public UIView NativeView {
 			get { return View; }

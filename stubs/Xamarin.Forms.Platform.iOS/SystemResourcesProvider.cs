@@ -1,5 +1,4 @@
 // Stand-in for the Forms iOS platform assembly: the system styles that Application reads through DependencyService.
-using System;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.iOS

@@ -4,14 +4,9 @@ using ObjCRuntime;
 
 namespace CoreGraphics {
 	public enum CGColorSpaceModel {
-		Unknown = -1,
 		Monochrome,
 		RGB,
 		CMYK,
-		Lab,
-		DeviceN,
-		Indexed,
-		Pattern,
 	}
 
 	public partial class CGColorSpace : INativeObject {

@@ -77,7 +77,6 @@ namespace CoreGraphics {
 		public nfloat Height { get { return height; } set { height = value; } }
 
 		public nfloat Left => x;
-		public nfloat Top => y;
 		public nfloat Right => x + width;
 		public nfloat Bottom => y + height;
 

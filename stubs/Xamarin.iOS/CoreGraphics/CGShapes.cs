@@ -1,20 +1,17 @@
 // Stand-in for the iOS SDK: CGPath, CGGradient and CGImage.
 using System;
-using System.Collections.Generic;
 using ObjCRuntime;
 
 namespace CoreGraphics {
 	[Flags]
 	public enum CGGradientDrawingOptions {
-		None = 0,
 		DrawsBeforeStartLocation = 1,
 		DrawsAfterEndLocation = 2,
 	}
 
+	// Paths draw nothing in this stand-in, so a path keeps no points.
 	public partial class CGPath : INativeObject {
 		readonly IntPtr handle = Runtime.NewHandle ();
-		// The figures of the path, each a list of points; a closed figure ends where it began.
-		internal readonly List<List<CGPoint>> figures = new List<List<CGPoint>> ();
 
 		public CGPath ()
 		{
@@ -22,53 +19,34 @@ namespace CoreGraphics {
 
 		public IntPtr Handle => handle;
 
-		// Starts a new figure at the first point and draws lines through the others.
 		public void AddLines (CGPoint [] points)
 		{
-			if (points.Length > 0)
-				figures.Add (new List<CGPoint> (points));
 		}
 
 		public void CloseSubpath ()
 		{
-			if (figures.Count == 0)
-				return;
-			var figure = figures [figures.Count - 1];
-			figure.Add (figure [0]);
 		}
 	}
 
+	// Gradients draw nothing in this stand-in, so a gradient keeps no colours.
 	public partial class CGGradient : INativeObject {
 		readonly IntPtr handle = Runtime.NewHandle ();
 
 		public CGGradient (CGColorSpace colorspace, CGColor [] colors)
 		{
-			ColorSpace = colorspace;
-			Colors = colors;
 		}
 
 		public IntPtr Handle => handle;
-
-		internal CGColorSpace ColorSpace { get; }
-
-		internal CGColor [] Colors { get; }
 	}
 
-	// A bitmap: rows of RGBA bytes, not premultiplied.
+	// What an image shows is kept by the UIImage it came from (UIImage finds it again from the CGImage).
 	public partial class CGImage : INativeObject {
 		readonly IntPtr handle = Runtime.NewHandle ();
 
-		internal CGImage (int width, int height, byte [] rgba)
+		internal CGImage ()
 		{
-			PixelWidth = width;
-			PixelHeight = height;
-			Pixels = rgba;
 		}
 
 		public IntPtr Handle => handle;
-
-		internal int PixelWidth { get; }
-		internal int PixelHeight { get; }
-		internal byte [] Pixels { get; }
 	}
 }

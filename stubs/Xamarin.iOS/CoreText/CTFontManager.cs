@@ -1,5 +1,4 @@
 // Stand-in for the iOS SDK: CTFontManager, the process's registry of fonts added at run time.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using CoreGraphics;

@@ -4,37 +4,26 @@ using System;
 namespace Foundation {
 	[AttributeUsage (AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property)]
 	public partial class ExportAttribute : Attribute {
-		public ExportAttribute ()
-		{
-		}
-
 		public ExportAttribute (string selector)
 		{
 			Selector = selector;
 		}
 
-		public string Selector { get; set; }
+		public string Selector { get; }
 	}
 
 	[AttributeUsage (AttributeTargets.Class | AttributeTargets.Interface)]
 	public sealed partial class RegisterAttribute : Attribute {
-		public RegisterAttribute ()
-		{
-		}
-
 		public RegisterAttribute (string name)
 		{
 			Name = name;
 		}
 
-		public RegisterAttribute (string name, bool isWrapper)
+		public RegisterAttribute (string name, bool isWrapper) : this (name)
 		{
-			Name = name;
-			IsWrapper = isWrapper;
 		}
 
-		public string Name { get; set; }
-		public bool IsWrapper { get; set; }
-		public bool SkipRegistration { get; set; }
+		public string Name { get; }
+		public bool SkipRegistration { get; }
 	}
 }

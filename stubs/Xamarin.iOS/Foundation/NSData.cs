@@ -43,13 +43,6 @@ namespace Foundation {
 
 		public IntPtr Bytes => bytes;
 
-		internal byte [] ToArray ()
-		{
-			var copy = new byte [length];
-			Marshal.Copy (bytes, copy, 0, length);
-			return copy;
-		}
-
 		protected override void Dispose (bool disposing)
 		{
 			if (bytes != IntPtr.Zero) {

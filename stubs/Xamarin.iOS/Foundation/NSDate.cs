@@ -30,9 +30,6 @@ namespace Foundation {
 			return (nuint) (uint) seconds.GetHashCode ();
 		}
 
-		public override bool Equals (object obj) => base.Equals (obj);
-		public override int GetHashCode () => base.GetHashCode ();
-
 		public override string Description => referenceDate.AddSeconds (seconds).ToString ("yyyy-MM-dd HH:mm:ss +0000", CultureInfo.InvariantCulture);
 	}
 }

@@ -53,8 +53,5 @@ namespace Foundation {
 		{
 			return (nuint) (uint) StringComparer.Ordinal.GetHashCode (identifier);
 		}
-
-		public override bool Equals (object obj) => base.Equals (obj);
-		public override int GetHashCode () => base.GetHashCode ();
 	}
 }

@@ -1,20 +1,14 @@
 // Stand-in for the iOS SDK: the smaller Foundation types (time zone, index path, attributed strings, defaults, errors, pools).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 
 namespace Foundation {
+	// Nothing here reads a time zone back, so it keeps nothing.
 	public partial class NSTimeZone : NSObject {
 		public NSTimeZone (string name, NSData data)
 		{
-			Name = name;
-			Data = data;
 		}
-
-		public string Name { get; }
-
-		internal NSData Data { get; }
 	}
 
 	public partial class NSIndexPath : NSObject {
@@ -45,9 +39,6 @@ namespace Foundation {
 		{
 			return (nuint) (uint) HashCode.Combine (indexes [0], indexes [1]);
 		}
-
-		public override bool Equals (object obj) => base.Equals (obj);
-		public override int GetHashCode () => base.GetHashCode ();
 	}
 
 	public partial class NSAttributedString : NSObject {
@@ -89,19 +80,15 @@ namespace Foundation {
 	public partial class NSUserDefaults : NSObject {
 		static readonly NSUserDefaults standard = new NSUserDefaults ();
 
-		// The registration domain: defaults that apply when nothing else sets a key.
-		internal readonly NSMutableDictionary registered = new NSMutableDictionary ();
-
 		NSUserDefaults ()
 		{
 		}
 
 		public static NSUserDefaults StandardUserDefaults => standard;
 
+		// Nothing here reads defaults, so registered ones are not kept.
 		public void RegisterDefaults (NSDictionary registrationDictionary)
 		{
-			foreach (var kv in registrationDictionary)
-				registered [kv.Key] = kv.Value;
 		}
 	}
 

@@ -60,7 +60,6 @@ namespace Foundation {
 			return Dispatcher.RespondsToSelector (Handle, sel.Handle);
 		}
 
-		[Export ("awakeFromNib")]
 		public virtual void AwakeFromNib ()
 		{
 		}
@@ -68,11 +67,6 @@ namespace Foundation {
 		public void InvokeOnMainThread (Action action)
 		{
 			MainLoop.Invoke (action);
-		}
-
-		public void BeginInvokeOnMainThread (Action action)
-		{
-			MainLoop.Post (action);
 		}
 
 		// Sends the selector from the main loop once the delay has passed, with the argument when

@@ -1,6 +1,5 @@
 // Stand-in for the iOS SDK: NSString, an immutable string with value equality.
 using System;
-using ObjCRuntime;
 
 namespace Foundation {
 	public partial class NSString : NSObject {
@@ -34,9 +33,6 @@ namespace Foundation {
 		{
 			return (nuint) (uint) StringComparer.Ordinal.GetHashCode (value);
 		}
-
-		public override bool Equals (object obj) => base.Equals (obj);
-		public override int GetHashCode () => base.GetHashCode ();
 
 		public override string Description => value;
 

@@ -42,9 +42,6 @@ namespace Foundation {
 			return (nuint) (uint) (nonretained ? System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode (boxed) : boxed?.GetHashCode () ?? 0);
 		}
 
-		public override bool Equals (object obj) => base.Equals (obj);
-		public override int GetHashCode () => base.GetHashCode ();
-
 		public override string Description => Convert.ToString (boxed, CultureInfo.InvariantCulture);
 	}
 

@@ -1,16 +1,8 @@
 // Stand-in for the iOS SDK: CoreData, which src/ imports but does not use; a managed object is its one type.
-using System;
 using Foundation;
 
 namespace CoreData {
 	[Register ("NSManagedObject", true)]
 	public partial class NSManagedObject : NSObject {
-		public NSManagedObject ()
-		{
-		}
-
-		protected internal NSManagedObject (IntPtr handle) : base (handle)
-		{
-		}
 	}
 }

@@ -1,13 +1,5 @@
 // Stand-in for the iOS SDK: CoreLocation, which src/ imports but does not use; a coordinate is its one type.
 namespace CoreLocation {
 	public partial struct CLLocationCoordinate2D {
-		public double Latitude;
-		public double Longitude;
-
-		public CLLocationCoordinate2D (double latitude, double longitude)
-		{
-			Latitude = latitude;
-			Longitude = longitude;
-		}
 	}
 }

@@ -3,9 +3,7 @@ using System;
 
 namespace ObjCRuntime {
 	public enum PlatformName : byte {
-		None,
-		MacOSX,
-		iOS,
+		iOS = 2,
 		WatchOS,
 		TvOS,
 	}

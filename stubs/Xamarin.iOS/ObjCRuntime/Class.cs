@@ -7,8 +7,7 @@ using Foundation;
 namespace ObjCRuntime {
 	public partial class Class : INativeObject {
 		static readonly object gate = new object ();
-		static readonly Dictionary<Type, IntPtr> handlesByType = new Dictionary<Type, IntPtr> ();
-		static readonly Dictionary<IntPtr, Type> typesByHandle = new Dictionary<IntPtr, Type> ();
+		static readonly HandleTable<Type> handles = new HandleTable<Type> ();
 		static Dictionary<string, Type> typesByName;
 
 		readonly IntPtr handle;
@@ -42,24 +41,10 @@ namespace ObjCRuntime {
 
 		internal Type Type => Lookup (handle);
 
-		internal static IntPtr GetHandle (Type type)
-		{
-			lock (gate) {
-				if (!handlesByType.TryGetValue (type, out var h)) {
-					h = Runtime.NewHandle ();
-					handlesByType [type] = h;
-					typesByHandle [h] = type;
-				}
-				return h;
-			}
-		}
+		internal static IntPtr GetHandle (Type type) => handles.GetHandle (type);
 
 		// The managed type of a class handle; null when the handle is not a class.
-		internal static Type Lookup (IntPtr handle)
-		{
-			lock (gate)
-				return typesByHandle.TryGetValue (handle, out var type) ? type : null;
-		}
+		internal static Type Lookup (IntPtr handle) => handles.Lookup (handle);
 
 		// The native name: the [Register] name, or else the type's name.
 		internal static string GetName (Type type)

@@ -7,23 +7,18 @@ using Foundation;
 
 namespace ObjCRuntime {
 	internal static class Dispatcher {
-		// What an [Export] selector names on a type: a method, a property's getter or setter, or a constructor.
-		internal sealed class Target {
-			public MethodBase Method;
-			public bool IsConstructor => Method is ConstructorInfo;
-		}
-
 		const BindingFlags DeclaredInstance = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		const BindingFlags DeclaredStatic = BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 		static readonly object gate = new object ();
-		static readonly Dictionary<(Type, string, bool), Target> declared = new Dictionary<(Type, string, bool), Target> ();
+		// What an [Export] selector names on a type: a method, a property's getter or setter, or a constructor.
+		static readonly Dictionary<(Type, string, bool), MethodBase> declared = new Dictionary<(Type, string, bool), MethodBase> ();
 
 		static readonly HashSet<string> classBuiltins = new HashSet<string> { "alloc", "class", "respondsToSelector:", "instancesRespondToSelector:" };
 		static readonly HashSet<string> instanceBuiltins = new HashSet<string> { "init", "class", "release", "respondsToSelector:" };
 
 		// The member that `type` itself declares for the selector (static members answer class messages).
-		internal static Target FindDeclared (Type type, string selector, bool classSide)
+		internal static MethodBase FindDeclared (Type type, string selector, bool classSide)
 		{
 			lock (gate) {
 				var key = (type, selector, classSide);
@@ -35,29 +30,28 @@ namespace ObjCRuntime {
 			}
 		}
 
-		static Target Scan (Type type, string selector, bool classSide)
+		static MethodBase Scan (Type type, string selector, bool classSide)
 		{
 			var flags = classSide ? DeclaredStatic : DeclaredInstance;
 			foreach (var method in type.GetMethods (flags)) {
 				var export = (ExportAttribute) Attribute.GetCustomAttribute (method, typeof (ExportAttribute), true);
-				if (export != null && (export.Selector ?? method.Name) == selector)
-					return new Target { Method = method };
+				if (export != null && export.Selector == selector)
+					return method;
 			}
 			foreach (var prop in type.GetProperties (flags)) {
 				var export = (ExportAttribute) Attribute.GetCustomAttribute (prop, typeof (ExportAttribute), true);
 				if (export == null)
 					continue;
-				var getter = export.Selector ?? prop.Name;
-				if (getter == selector && prop.GetMethod != null)
-					return new Target { Method = prop.GetMethod };
-				if (prop.SetMethod != null && SetterName (getter) == selector)
-					return new Target { Method = prop.SetMethod };
+				if (export.Selector == selector && prop.GetMethod != null)
+					return prop.GetMethod;
+				if (prop.SetMethod != null && SetterName (export.Selector) == selector)
+					return prop.SetMethod;
 			}
 			if (!classSide) {
 				foreach (var ctor in type.GetConstructors (flags)) {
 					var export = (ExportAttribute) Attribute.GetCustomAttribute (ctor, typeof (ExportAttribute), true);
 					if (export != null && export.Selector == selector)
-						return new Target { Method = ctor };
+						return ctor;
 				}
 			}
 			return null;
@@ -69,7 +63,7 @@ namespace ObjCRuntime {
 		}
 
 		// The member for the selector on `type` or the nearest base that has one.
-		internal static Target Find (Type type, string selector, bool classSide)
+		internal static MethodBase Find (Type type, string selector, bool classSide)
 		{
 			for (var t = type; t != null; t = t.BaseType) {
 				var target = FindDeclared (t, selector, classSide);
@@ -145,7 +139,7 @@ namespace ObjCRuntime {
 					classSide ? "+" : "-", Class.GetName (start), name, classSide ? "class" : "instance", receiver.ToInt64 ()));
 			}
 
-			var parameters = target.Method.GetParameters ();
+			var parameters = target.GetParameters ();
 			if (parameters.Length != args.Length)
 				throw new InvalidOperationException (string.Format ("{0} takes {1} arguments, {2} were sent", name, parameters.Length, args.Length));
 			var values = new object [args.Length];
@@ -153,14 +147,14 @@ namespace ObjCRuntime {
 				values [i] = ConvertArgument (args [i], parameters [i].ParameterType);
 
 			try {
-				if (target.Method is ConstructorInfo ctor) {
+				if (target is ConstructorInfo ctor) {
 					var obj = Runtime.Construct (receiver, ctor, values);
 					return obj.Handle;
 				}
 				if (classSide)
-					return target.Method.Invoke (null, values);
+					return target.Invoke (null, values);
 				var self = Runtime.GetNSObject (receiver);
-				return target.Method.Invoke (self, values);
+				return target.Invoke (self, values);
 			} catch (TargetInvocationException e) when (e.InnerException != null) {
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
 				throw;

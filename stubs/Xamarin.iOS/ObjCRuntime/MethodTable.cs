@@ -11,8 +11,6 @@ namespace ObjCRuntime {
 		internal sealed class Method {
 			public IntPtr Handle;
 			public Type Type;
-			public IntPtr Selector;
-			public bool ClassSide;
 			public IntPtr Imp;
 			// The method whose original implementation Imp runs; null once a replacement was set.
 			public Method Owner;
@@ -74,7 +72,7 @@ namespace ObjCRuntime {
 				lock (gate) {
 					var key = (t, sel, classSide);
 					if (!methods.TryGetValue (key, out var m)) {
-						m = new Method { Handle = Runtime.NewHandle (), Type = t, Selector = sel, ClassSide = classSide };
+						m = new Method { Handle = Runtime.NewHandle (), Type = t };
 						m.Imp = OriginalFor (name);
 						m.Owner = m;
 						methods [key] = m;
@@ -164,88 +162,43 @@ namespace ObjCRuntime {
 				return m.Owner == null ? m.Imp : IntPtr.Zero;
 		}
 
-		static void Push (INativeObject self, string selector, Delegate builtin)
+		// Runs the builtin, or the replaced implementation for (receiver's class, selector), whose original runs the builtin.
+		static T Call<T> (INativeObject self, string selector, Func<T> builtin, Func<IntPtr, IntPtr, T> callImp)
 		{
-			(frames ??= new List<Frame> ()).Add (new Frame { Self = self.Handle, Selector = ObjCRuntime.Selector.GetHandle (selector), Builtin = builtin });
-		}
-
-		static void Pop ()
-		{
-			frames.RemoveAt (frames.Count - 1);
+			var imp = Replacement (self, selector);
+			if (imp == IntPtr.Zero)
+				return builtin ();
+			var sel = ObjCRuntime.Selector.GetHandle (selector);
+			(frames ??= new List<Frame> ()).Add (new Frame { Self = self.Handle, Selector = sel, Builtin = builtin });
+			try {
+				return callImp (imp, sel);
+			} finally {
+				frames.RemoveAt (frames.Count - 1);
+				ThrowPending ();
+			}
 		}
 
 		internal static void Call0 (NSObject self, string selector, Action builtin)
 		{
-			var imp = Replacement (self, selector);
-			if (imp == IntPtr.Zero) {
+			Call0IntPtr (self, selector, () => {
 				builtin ();
-				return;
-			}
-			Push (self, selector, builtin);
-			try {
-				((delegate* unmanaged<IntPtr, IntPtr, IntPtr>) imp) (self.Handle, ObjCRuntime.Selector.GetHandle (selector));
-			} finally {
-				Pop ();
-				ThrowPending ();
-			}
+				return IntPtr.Zero;
+			});
 		}
 
 		internal static IntPtr Call0IntPtr (NSObject self, string selector, Func<IntPtr> builtin)
 		{
-			var imp = Replacement (self, selector);
-			if (imp == IntPtr.Zero)
-				return builtin ();
-			Push (self, selector, builtin);
-			try {
-				return ((delegate* unmanaged<IntPtr, IntPtr, IntPtr>) imp) (self.Handle, ObjCRuntime.Selector.GetHandle (selector));
-			} finally {
-				Pop ();
-				ThrowPending ();
-			}
+			return Call (self, selector, builtin, (imp, sel) => ((delegate* unmanaged<IntPtr, IntPtr, IntPtr>) imp) (self.Handle, sel));
 		}
 
 		internal static CGSize Call0CGSize (NSObject self, string selector, Func<CGSize> builtin)
 		{
-			var imp = Replacement (self, selector);
-			if (imp == IntPtr.Zero)
-				return builtin ();
-			Push (self, selector, builtin);
-			try {
-				return ((delegate* unmanaged<IntPtr, IntPtr, CGSize>) imp) (self.Handle, ObjCRuntime.Selector.GetHandle (selector));
-			} finally {
-				Pop ();
-				ThrowPending ();
-			}
+			return Call (self, selector, builtin, (imp, sel) => ((delegate* unmanaged<IntPtr, IntPtr, CGSize>) imp) (self.Handle, sel));
 		}
 
 		internal static IntPtr Call1 (INativeObject self, string selector, IntPtr arg1, Func<IntPtr> builtin)
 		{
-			var imp = Replacement (self, selector);
-			if (imp == IntPtr.Zero)
-				return builtin ();
-			Push (self, selector, builtin);
-			try {
-				return ((delegate* unmanaged<IntPtr, IntPtr, IntPtr, IntPtr>) imp) (self.Handle, ObjCRuntime.Selector.GetHandle (selector), arg1);
-			} finally {
-				Pop ();
-				ThrowPending ();
-			}
-		}
-
-		internal static void Call3 (NSObject self, string selector, IntPtr a1, IntPtr a2, IntPtr a3, Action builtin)
-		{
-			var imp = Replacement (self, selector);
-			if (imp == IntPtr.Zero) {
-				builtin ();
-				return;
-			}
-			Push (self, selector, builtin);
-			try {
-				((delegate* unmanaged<IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr>) imp) (self.Handle, ObjCRuntime.Selector.GetHandle (selector), a1, a2, a3);
-			} finally {
-				Pop ();
-				ThrowPending ();
-			}
+			return Call (self, selector, builtin, (imp, sel) => ((delegate* unmanaged<IntPtr, IntPtr, IntPtr, IntPtr>) imp) (self.Handle, sel, arg1));
 		}
 
 		// Calls a replaced implementation for a message sent through ObjCRuntime.Messaging.
@@ -285,9 +238,6 @@ namespace ObjCRuntime {
 					if (f.Self != self || f.Selector != sel)
 						continue;
 					switch (f.Builtin) {
-					case Action action:
-						action ();
-						return IntPtr.Zero;
 					case Func<IntPtr> func:
 						return func ();
 					case Func<CGSize> size:

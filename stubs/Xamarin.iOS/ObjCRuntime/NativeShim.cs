@@ -13,12 +13,6 @@ namespace ObjCRuntime {
 
 		static IntPtr library;
 
-		// What _UICreateScreenUIImage answers: the handle of a UIImage of the screen (UIKit sets it).
-		internal static Func<IntPtr> ScreenImage;
-
-		// What SPGenerateViewHierarchyFromPlist answers for (plist, file name, unknown, root controller id, unknown, device variant).
-		internal static Func<IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, long, IntPtr> ViewHierarchyFromPlist = UIKit.WatchViewHierarchy.Generate;
-
 		static readonly object gate = new object ();
 		static readonly Dictionary<(IntPtr, IntPtr), IntPtr> associated = new Dictionary<(IntPtr, IntPtr), IntPtr> ();
 
@@ -108,8 +102,9 @@ namespace ObjCRuntime {
 		[UnmanagedCallersOnly]
 		static IntPtr GetInstanceMethod (IntPtr cls, IntPtr sel) => Guard (() => MethodTable.GetInstanceMethod (cls, sel));
 
+		// There is no screen to capture.
 		[UnmanagedCallersOnly]
-		static IntPtr CreateScreenImage () => Guard (() => ScreenImage == null ? IntPtr.Zero : ScreenImage ());
+		static IntPtr CreateScreenImage () => IntPtr.Zero;
 
 		[UnmanagedCallersOnly]
 		static IntPtr Retain (IntPtr obj) => obj;
@@ -140,7 +135,7 @@ namespace ObjCRuntime {
 		[UnmanagedCallersOnly]
 		static IntPtr GenerateViewHierarchyFromPlist (IntPtr plist, IntPtr fileName, IntPtr unknown1, IntPtr rootControllerId, IntPtr unknown2, long deviceVariant)
 		{
-			return Guard (() => ViewHierarchyFromPlist == null ? IntPtr.Zero : ViewHierarchyFromPlist (plist, fileName, unknown1, rootControllerId, unknown2, deviceVariant));
+			return Guard (() => UIKit.WatchViewHierarchy.Generate (plist, fileName, unknown1, rootControllerId, unknown2, deviceVariant));
 		}
 	}
 }

@@ -81,12 +81,6 @@ namespace ObjCRuntime {
 			return null;
 		}
 
-		internal static bool IsAllocatedOnly (IntPtr handle)
-		{
-			lock (gate)
-				return allocated.ContainsKey (handle);
-		}
-
 		public static NSObject GetNSObject (IntPtr ptr)
 		{
 			if (ptr == IntPtr.Zero)
@@ -105,6 +99,31 @@ namespace ObjCRuntime {
 		public static T GetNSObject<T> (IntPtr ptr) where T : NSObject
 		{
 			return GetNSObject (ptr) as T;
+		}
+	}
+
+	// Handles interned per key (a class's type, a selector's name), looked up both ways.
+	sealed class HandleTable<T> {
+		readonly Dictionary<T, IntPtr> handles = new Dictionary<T, IntPtr> ();
+		readonly Dictionary<IntPtr, T> keys = new Dictionary<IntPtr, T> ();
+
+		public IntPtr GetHandle (T key)
+		{
+			lock (handles) {
+				if (!handles.TryGetValue (key, out var handle)) {
+					handle = Runtime.NewHandle ();
+					handles [key] = handle;
+					keys [handle] = key;
+				}
+				return handle;
+			}
+		}
+
+		// The key of a handle; null when the handle is not one of this table's.
+		public T Lookup (IntPtr handle)
+		{
+			lock (handles)
+				return keys.TryGetValue (handle, out var key) ? key : default (T);
 		}
 	}
 }

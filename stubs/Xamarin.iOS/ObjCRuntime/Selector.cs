@@ -1,12 +1,9 @@
 // Stand-in for the iOS SDK: Selector, an interned native selector handle.
 using System;
-using System.Collections.Generic;
 
 namespace ObjCRuntime {
 	public partial class Selector : INativeObject {
-		static readonly object gate = new object ();
-		static readonly Dictionary<string, IntPtr> handlesByName = new Dictionary<string, IntPtr> ();
-		static readonly Dictionary<IntPtr, string> namesByHandle = new Dictionary<IntPtr, string> ();
+		static readonly HandleTable<string> handles = new HandleTable<string> ();
 
 		readonly IntPtr handle;
 
@@ -19,22 +16,8 @@ namespace ObjCRuntime {
 
 		public string Name => GetName (handle);
 
-		public static IntPtr GetHandle (string name)
-		{
-			lock (gate) {
-				if (!handlesByName.TryGetValue (name, out var h)) {
-					h = Runtime.NewHandle ();
-					handlesByName [name] = h;
-					namesByHandle [h] = name;
-				}
-				return h;
-			}
-		}
+		public static IntPtr GetHandle (string name) => handles.GetHandle (name);
 
-		internal static string GetName (IntPtr handle)
-		{
-			lock (gate)
-				return namesByHandle.TryGetValue (handle, out var name) ? name : null;
-		}
+		internal static string GetName (IntPtr handle) => handles.Lookup (handle);
 	}
 }

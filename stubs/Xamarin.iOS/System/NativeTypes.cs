@@ -19,15 +19,11 @@ namespace System {
 		public static explicit operator int (nfloat value) => (int) value.v;
 		public static explicit operator byte (nfloat value) => (byte) value.v;
 
-		public static nfloat operator + (nfloat a) => a;
 		public static nfloat operator - (nfloat a) => new nfloat (-a.v);
-		public static nfloat operator ++ (nfloat a) => new nfloat (a.v + 1);
-		public static nfloat operator -- (nfloat a) => new nfloat (a.v - 1);
 		public static nfloat operator + (nfloat a, nfloat b) => new nfloat (a.v + b.v);
 		public static nfloat operator - (nfloat a, nfloat b) => new nfloat (a.v - b.v);
 		public static nfloat operator * (nfloat a, nfloat b) => new nfloat (a.v * b.v);
 		public static nfloat operator / (nfloat a, nfloat b) => new nfloat (a.v / b.v);
-		public static nfloat operator % (nfloat a, nfloat b) => new nfloat (a.v % b.v);
 		public static bool operator == (nfloat a, nfloat b) => a.v == b.v;
 		public static bool operator != (nfloat a, nfloat b) => a.v != b.v;
 		public static bool operator < (nfloat a, nfloat b) => a.v < b.v;
@@ -56,19 +52,6 @@ namespace System {
 		public static explicit operator int (nint value) => (int) value.v;
 		public static explicit operator long (nint value) => value.v;
 
-		public static nint operator + (nint a, nint b) => new nint (a.v + b.v);
-		public static nint operator - (nint a, nint b) => new nint (a.v - b.v);
-		public static nint operator * (nint a, nint b) => new nint (a.v * b.v);
-		public static nint operator / (nint a, nint b) => new nint (a.v / b.v);
-		public static nint operator ++ (nint a) => new nint (a.v + 1);
-		public static nint operator -- (nint a) => new nint (a.v - 1);
-		public static bool operator == (nint a, nint b) => a.v == b.v;
-		public static bool operator != (nint a, nint b) => a.v != b.v;
-		public static bool operator < (nint a, nint b) => a.v < b.v;
-		public static bool operator > (nint a, nint b) => a.v > b.v;
-		public static bool operator <= (nint a, nint b) => a.v <= b.v;
-		public static bool operator >= (nint a, nint b) => a.v >= b.v;
-
 		public int CompareTo (nint other) => v.CompareTo (other.v);
 		public bool Equals (nint other) => v == other.v;
 		public override bool Equals (object obj) => obj is nint other && Equals (other);
@@ -90,19 +73,11 @@ namespace System {
 		public static explicit operator nuint (long value) => new nuint ((ulong) value);
 		public static implicit operator ulong (nuint value) => value.v;
 		public static explicit operator int (nuint value) => (int) value.v;
-		public static explicit operator uint (nuint value) => (uint) value.v;
 		public static explicit operator long (nuint value) => (long) value.v;
 
-		public static nuint operator + (nuint a, nuint b) => new nuint (a.v + b.v);
-		public static nuint operator - (nuint a, nuint b) => new nuint (a.v - b.v);
 		public static nuint operator ++ (nuint a) => new nuint (a.v + 1);
-		public static nuint operator -- (nuint a) => new nuint (a.v - 1);
-		public static bool operator == (nuint a, nuint b) => a.v == b.v;
-		public static bool operator != (nuint a, nuint b) => a.v != b.v;
 		public static bool operator < (nuint a, nuint b) => a.v < b.v;
 		public static bool operator > (nuint a, nuint b) => a.v > b.v;
-		public static bool operator <= (nuint a, nuint b) => a.v <= b.v;
-		public static bool operator >= (nuint a, nuint b) => a.v >= b.v;
 
 		public int CompareTo (nuint other) => v.CompareTo (other.v);
 		public bool Equals (nuint other) => v == other.v;

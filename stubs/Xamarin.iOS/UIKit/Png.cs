@@ -1,5 +1,4 @@
 // Stand-in for the PNG reading and writing behind UIKit's UIImage: an RGBA encoder (zlib, CRC-32) and the IHDR size reader.
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;

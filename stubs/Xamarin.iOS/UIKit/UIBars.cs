@@ -13,10 +13,6 @@ namespace UIKit {
 		readonly UIImageView imageView = new UIImageView ();
 		readonly UIBarItem item;
 
-		public UIBarItem Item {
-			get { return item; }
-		}
-
 		public UIBarItemView (UIBarItem item)
 		{
 			this.item = item;
@@ -58,14 +54,6 @@ namespace UIKit {
 		string title;
 		UIImage image;
 
-		public UIBarItem ()
-		{
-		}
-
-		protected internal UIBarItem (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("title")]
 		public virtual string Title {
 			get { return title; }
@@ -83,18 +71,6 @@ namespace UIKit {
 				ItemChanged ();
 			}
 		}
-
-		[Export ("enabled")]
-		public virtual bool Enabled { get; set; } = true;
-
-		[Export ("tag")]
-		public virtual nint Tag { get; set; }
-
-		[Export ("imageInsets")]
-		public virtual UIEdgeInsets ImageInsets { get; set; }
-
-		[Export ("landscapeImagePhone")]
-		public virtual UIImage LandscapeImagePhone { get; set; }
 
 		// The bar this item is shown in, if any.
 		internal UIView Bar { get; set; }
@@ -118,29 +94,10 @@ namespace UIKit {
 
 		public UIBarButtonItem (UIBarButtonSystemItem systemItem)
 		{
-			SystemItem = systemItem;
 		}
-
-		public UIBarButtonItem (string title, UIBarButtonItemStyle style, EventHandler handler)
-		{
-			Title = title;
-			Style = style;
-		}
-
-		protected internal UIBarButtonItem (IntPtr handle) : base (handle)
-		{
-		}
-
-		internal UIBarButtonSystemItem? SystemItem { get; private set; }
-
-		[Export ("style")]
-		public virtual UIBarButtonItemStyle Style { get; set; }
 
 		[Export ("width")]
 		public virtual nfloat Width { get; set; }
-
-		[Export ("tintColor")]
-		public virtual UIColor TintColor { get; set; }
 
 		[Export ("customView")]
 		public virtual UIView CustomView {
@@ -180,28 +137,7 @@ namespace UIKit {
 
 		public UITabBarItem (UITabBarSystemItem systemItem, nint tag)
 		{
-			SystemItem = systemItem;
-			Tag = tag;
 		}
-
-		public UITabBarItem (string title, UIImage image, nint tag)
-		{
-			Title = title;
-			Image = image;
-			Tag = tag;
-		}
-
-		protected internal UITabBarItem (IntPtr handle) : base (handle)
-		{
-		}
-
-		internal UITabBarSystemItem? SystemItem { get; private set; }
-
-		[Export ("badgeValue")]
-		public virtual string BadgeValue { get; set; }
-
-		[Export ("selectedImage")]
-		public virtual UIImage SelectedImage { get; set; }
 
 		// The view that shows the item in its tab bar.
 		[Export ("view")]
@@ -212,24 +148,10 @@ namespace UIKit {
 
 	[Register ("UINavigationItem", true)]
 	public partial class UINavigationItem : NSObject {
-		string title;
 		UIView titleView;
 		UIBarItemView titleLabelView;
 		UIBarButtonItem [] leftItems = new UIBarButtonItem [0];
 		UIBarButtonItem [] rightItems = new UIBarButtonItem [0];
-
-		public UINavigationItem ()
-		{
-		}
-
-		public UINavigationItem (string title)
-		{
-			this.title = title;
-		}
-
-		protected internal UINavigationItem (IntPtr handle) : base (handle)
-		{
-		}
 
 		// The navigation bar that shows this item, if any.
 		internal UINavigationBar NavigationBar { get; set; }
@@ -238,24 +160,6 @@ namespace UIKit {
 		{
 			NavigationBar?.ItemsChanged ();
 		}
-
-		[Export ("title")]
-		public virtual string Title {
-			get { return title; }
-			set {
-				title = value;
-				Changed ();
-			}
-		}
-
-		[Export ("prompt")]
-		public virtual string Prompt { get; set; }
-
-		[Export ("hidesBackButton")]
-		public virtual bool HidesBackButton { get; set; }
-
-		[Export ("backBarButtonItem")]
-		public virtual UIBarButtonItem BackBarButtonItem { get; set; }
 
 		[Export ("titleView")]
 		public virtual UIView TitleView {
@@ -266,7 +170,7 @@ namespace UIKit {
 			}
 		}
 
-		// The view that shows the title: the title view, or else a label with the title.
+		// The view that shows the title: the title view, or else a title label of its own.
 		[Export ("_titleView")]
 		internal UIView ShownTitleView {
 			get {
@@ -274,7 +178,6 @@ namespace UIKit {
 					return titleView;
 				if (titleLabelView == null)
 					titleLabelView = new UIBarItemView (new UIBarItem ());
-				titleLabelView.Item.Title = title;
 				return titleLabelView;
 			}
 		}
@@ -289,18 +192,6 @@ namespace UIKit {
 		public virtual UIBarButtonItem [] RightBarButtonItems {
 			get { return rightItems; }
 			set { SetRightBarButtonItems (value, false); }
-		}
-
-		[Export ("leftBarButtonItem")]
-		public virtual UIBarButtonItem LeftBarButtonItem {
-			get { return leftItems.Length > 0 ? leftItems [0] : null; }
-			set { SetLeftBarButtonItems (value == null ? null : new [] { value }, false); }
-		}
-
-		[Export ("rightBarButtonItem")]
-		public virtual UIBarButtonItem RightBarButtonItem {
-			get { return rightItems.Length > 0 ? rightItems [0] : null; }
-			set { SetRightBarButtonItems (value == null ? null : new [] { value }, false); }
 		}
 
 		[Export ("setLeftBarButtonItems:animated:")]
@@ -323,27 +214,6 @@ namespace UIKit {
 		UIBarButtonItem [] items;
 		readonly List<UIView> itemViews = new List<UIView> ();
 
-		public UIToolbar ()
-		{
-		}
-
-		public UIToolbar (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UIToolbar (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("barStyle")]
-		public virtual UIBarStyle BarStyle { get; set; }
-
-		[Export ("translucent")]
-		public virtual bool Translucent { get; set; } = true;
-
-		[Export ("barTintColor")]
-		public virtual UIColor BarTintColor { get; set; }
-
 		[Export ("items")]
 		public virtual UIBarButtonItem [] Items {
 			get { return items; }
@@ -353,16 +223,22 @@ namespace UIKit {
 		[Export ("setItems:animated:")]
 		public virtual void SetItems (UIBarButtonItem [] items, bool animated)
 		{
-			if (this.items != null)
-				foreach (var item in this.items)
-					if (item.Bar == this)
-						item.Bar = null;
+			MoveItems (this, this.items, items);
 			this.items = items;
-			if (items != null)
-				foreach (var item in items)
-					item.Bar = this;
 			ShowItemViews ();
 			LayoutItems ();
+		}
+
+		// Makes bar the bar of items, in place of the items it showed so far.
+		internal static void MoveItems (UIView bar, UIBarItem [] shown, UIBarItem [] items)
+		{
+			if (shown != null)
+				foreach (var item in shown)
+					if (item.Bar == bar)
+						item.Bar = null;
+			if (items != null)
+				foreach (var item in items)
+					item.Bar = bar;
 		}
 
 		// The item views follow the toolbar's other subviews, in the order of the items.
@@ -426,35 +302,8 @@ namespace UIKit {
 		readonly List<UINavigationItem> items = new List<UINavigationItem> ();
 		readonly List<UIView> itemViews = new List<UIView> ();
 
-		public UINavigationBar ()
-		{
-		}
-
-		public UINavigationBar (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UINavigationBar (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("barStyle")]
-		public virtual UIBarStyle BarStyle { get; set; }
-
-		[Export ("translucent")]
-		public virtual bool Translucent { get; set; } = true;
-
-		[Export ("barTintColor")]
-		public virtual UIColor BarTintColor { get; set; }
-
 		[Export ("titleTextAttributes")]
 		public virtual UIStringAttributes TitleTextAttributes { get; set; }
-
-		[Export ("items")]
-		public virtual UINavigationItem [] Items {
-			get { return items.ToArray (); }
-			set { SetItems (value, false); }
-		}
 
 		[Export ("topItem")]
 		public virtual UINavigationItem TopItem {
@@ -473,14 +322,6 @@ namespace UIKit {
 				foreach (var item in items)
 					item.NavigationBar = this;
 			}
-			ItemsChanged ();
-		}
-
-		[Export ("pushNavigationItem:animated:")]
-		public virtual void PushNavigationItem (UINavigationItem item, bool animated)
-		{
-			items.Add (item);
-			item.NavigationBar = this;
 			ItemsChanged ();
 		}
 
@@ -545,47 +386,11 @@ namespace UIKit {
 		UITabBarItem [] items;
 		readonly List<UIView> itemViews = new List<UIView> ();
 
-		public UITabBar ()
-		{
-		}
-
-		public UITabBar (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UITabBar (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("barStyle")]
-		public virtual UIBarStyle BarStyle { get; set; }
-
-		[Export ("translucent")]
-		public virtual bool Translucent { get; set; } = true;
-
-		[Export ("barTintColor")]
-		public virtual UIColor BarTintColor { get; set; }
-
-		[Export ("selectedItem")]
-		public virtual UITabBarItem SelectedItem { get; set; }
-
-		[Export ("items")]
-		public virtual UITabBarItem [] Items {
-			get { return items; }
-			set { SetItems (value, false); }
-		}
-
 		[Export ("setItems:animated:")]
 		public virtual void SetItems (UITabBarItem [] items, bool animated)
 		{
-			if (this.items != null)
-				foreach (var item in this.items)
-					if (item.Bar == this)
-						item.Bar = null;
+			UIToolbar.MoveItems (this, this.items, items);
 			this.items = items;
-			if (items != null)
-				foreach (var item in items)
-					item.Bar = this;
 			ShowItemViews ();
 			LayoutItems ();
 		}

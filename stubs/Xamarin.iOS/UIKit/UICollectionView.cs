@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using CoreGraphics;
 using Foundation;
-using ObjCRuntime;
 
 namespace UIKit {
 	public static partial class UICollectionElementKindSectionKey {
@@ -20,14 +19,6 @@ namespace UIKit {
 
 	[Register ("UICollectionViewLayoutAttributes", true)]
 	public partial class UICollectionViewLayoutAttributes : NSObject {
-		public UICollectionViewLayoutAttributes ()
-		{
-		}
-
-		protected internal UICollectionViewLayoutAttributes (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("frame")]
 		public virtual CGRect Frame { get; set; }
 
@@ -37,14 +28,6 @@ namespace UIKit {
 
 	[Register ("UICollectionViewLayout", true)]
 	public partial class UICollectionViewLayout : NSObject {
-		public UICollectionViewLayout ()
-		{
-		}
-
-		protected internal UICollectionViewLayout (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("collectionView")]
 		public virtual UICollectionView CollectionView { get; internal set; }
 
@@ -64,14 +47,6 @@ namespace UIKit {
 
 	[Register ("UICollectionViewFlowLayout", true)]
 	public partial class UICollectionViewFlowLayout : UICollectionViewLayout {
-		public UICollectionViewFlowLayout ()
-		{
-		}
-
-		protected internal UICollectionViewFlowLayout (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("itemSize")]
 		public virtual CGSize ItemSize { get; set; } = new CGSize (50, 50);
 
@@ -213,14 +188,6 @@ namespace UIKit {
 
 	[Register ("UICollectionViewDataSource")]
 	public partial class UICollectionViewDataSource : NSObject {
-		public UICollectionViewDataSource ()
-		{
-		}
-
-		protected UICollectionViewDataSource (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("numberOfSectionsInCollectionView:")]
 		public virtual nint NumberOfSections (UICollectionView collectionView)
 		{
@@ -248,14 +215,6 @@ namespace UIKit {
 
 	[Register ("UICollectionViewDelegateFlowLayout")]
 	public partial class UICollectionViewDelegateFlowLayout : NSObject {
-		public UICollectionViewDelegateFlowLayout ()
-		{
-		}
-
-		protected UICollectionViewDelegateFlowLayout (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("collectionView:layout:sizeForItemAtIndexPath:")]
 		public virtual CGSize GetSizeForItem (UICollectionView collectionView, UICollectionViewLayout layout, NSIndexPath indexPath)
 		{
@@ -266,42 +225,15 @@ namespace UIKit {
 
 	[Register ("UICollectionReusableView", true)]
 	public partial class UICollectionReusableView : UIView {
-		public UICollectionReusableView ()
-		{
-		}
-
-		public UICollectionReusableView (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UICollectionReusableView (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("reuseIdentifier")]
 		public virtual NSString ReuseIdentifier { get; internal set; }
 	}
 
 	[Register ("UICollectionViewCell", true)]
 	public partial class UICollectionViewCell : UICollectionReusableView {
-		UIView contentView;
+		readonly UIView contentView;
 
 		public UICollectionViewCell ()
-		{
-			InitCell ();
-		}
-
-		public UICollectionViewCell (CGRect frame) : base (frame)
-		{
-			InitCell ();
-		}
-
-		protected internal UICollectionViewCell (IntPtr handle) : base (handle)
-		{
-			InitCell ();
-		}
-
-		void InitCell ()
 		{
 			contentView = new UIView (Bounds);
 			AddSubview (contentView);
@@ -311,12 +243,6 @@ namespace UIKit {
 		public virtual UIView ContentView {
 			get { return contentView; }
 		}
-
-		[Export ("selected")]
-		public virtual bool Selected { get; set; }
-
-		[Export ("highlighted")]
-		public virtual bool Highlighted { get; set; }
 
 		public override void LayoutSubviews ()
 		{
@@ -329,8 +255,6 @@ namespace UIKit {
 	public partial class UICollectionView : UIScrollView {
 		readonly Dictionary<string, Type> cellClasses = new Dictionary<string, Type> ();
 		readonly Dictionary<Tuple<UICollectionElementKindSection, string>, Type> supplementaryClasses = new Dictionary<Tuple<UICollectionElementKindSection, string>, Type> ();
-		// Views handed out before and put back when the collection view loads its content again.
-		readonly Dictionary<string, Queue<UICollectionReusableView>> reuseQueues = new Dictionary<string, Queue<UICollectionReusableView>> ();
 		readonly List<Tuple<UICollectionReusableView, NSIndexPath, NSString>> shown = new List<Tuple<UICollectionReusableView, NSIndexPath, NSString>> ();
 		UICollectionViewLayout layout;
 		UIView backgroundView;
@@ -339,10 +263,6 @@ namespace UIKit {
 		public UICollectionView (CGRect frame, UICollectionViewLayout layout) : base (frame)
 		{
 			CollectionViewLayout = layout;
-		}
-
-		protected internal UICollectionView (IntPtr handle) : base (handle)
-		{
 		}
 
 		[Export ("collectionViewLayout")]
@@ -378,12 +298,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("allowsSelection")]
-		public virtual bool AllowsSelection { get; set; } = true;
-
-		[Export ("allowsMultipleSelection")]
-		public virtual bool AllowsMultipleSelection { get; set; }
-
 		internal int NumberOfSectionsInternal ()
 		{
 			return DataSource == null ? 0 : (int) DataSource.NumberOfSections (this);
@@ -399,11 +313,6 @@ namespace UIKit {
 			cellClasses [reuseIdentifier] = cellType;
 		}
 
-		public void RegisterClassForCell (Type cellType, NSString reuseIdentifier)
-		{
-			RegisterClassForCell (cellType, reuseIdentifier.ToString ());
-		}
-
 		public void RegisterClassForSupplementaryView (Type cellType, UICollectionElementKindSection section, string reuseIdentifier)
 		{
 			supplementaryClasses [Tuple.Create (section, reuseIdentifier)] = cellType;
@@ -414,11 +323,8 @@ namespace UIKit {
 			RegisterClassForSupplementaryView (cellType, section, reuseIdentifier.ToString ());
 		}
 
-		UICollectionReusableView Dequeue (string queueKey, string reuseIdentifier, Type type)
+		UICollectionReusableView Dequeue (string reuseIdentifier, Type type)
 		{
-			Queue<UICollectionReusableView> queue;
-			if (reuseQueues.TryGetValue (queueKey, out queue) && queue.Count > 0)
-				return queue.Dequeue ();
 			var view = (UICollectionReusableView) Activator.CreateInstance (type);
 			view.ReuseIdentifier = new NSString (reuseIdentifier);
 			return view;
@@ -432,7 +338,7 @@ namespace UIKit {
 			Type type;
 			if (!cellClasses.TryGetValue (id, out type))
 				throw new InvalidOperationException ("could not dequeue a view of kind: UICollectionElementKindCell with identifier " + id + " - must register a nib or a class for the identifier");
-			return Dequeue ("cell:" + id, id, type);
+			return Dequeue (id, type);
 		}
 
 		[Export ("dequeueReusableSupplementaryViewOfKind:withReuseIdentifier:forIndexPath:")]
@@ -442,7 +348,7 @@ namespace UIKit {
 			Type type;
 			if (!supplementaryClasses.TryGetValue (Tuple.Create (kind, id), out type))
 				throw new InvalidOperationException ("could not dequeue a view of kind: " + UICollectionElementKindSectionKey.For (kind) + " with identifier " + id + " - must register a nib or a class for the identifier");
-			return Dequeue (kind + ":" + id, id, type);
+			return Dequeue (id, type);
 		}
 
 		[Export ("layoutAttributesForItemAtIndexPath:")]
@@ -457,14 +363,7 @@ namespace UIKit {
 			return layout?.LayoutAttributesForSupplementaryView (kind, indexPath);
 		}
 
-		[Export ("reloadData")]
-		public virtual void ReloadData ()
-		{
-			loaded = false;
-			SetNeedsLayout ();
-		}
-
-		// Loads the content the first time (or after ReloadData), then puts every view where the layout says.
+		// Loads the content the first time, then puts every view where the layout says.
 		public override void LayoutSubviews ()
 		{
 			base.LayoutSubviews ();
@@ -482,24 +381,10 @@ namespace UIKit {
 				ContentSize = flow.ContentSize ();
 		}
 
-		// Puts the views shown so far back in their reuse queues, then asks the data source for each section's
-		// header (when the flow layout gives it a size), cells and footer.
+		// Asks the data source for each section's header (when the flow layout gives it a size), cells and footer.
 		void LoadContent ()
 		{
 			loaded = true;
-			foreach (var item in shown) {
-				var view = item.Item1;
-				if (view.Superview == this)
-					view.RemoveFromSuperview ();
-				var key = item.Item3 == null ? "cell:" + view.ReuseIdentifier :
-					(item.Item3 == UICollectionElementKindSectionKey.Header ? UICollectionElementKindSection.Header : UICollectionElementKindSection.Footer) + ":" + view.ReuseIdentifier;
-				Queue<UICollectionReusableView> queue;
-				if (!reuseQueues.TryGetValue (key, out queue))
-					reuseQueues [key] = queue = new Queue<UICollectionReusableView> ();
-				queue.Enqueue (view);
-			}
-			shown.Clear ();
-
 			var source = DataSource;
 			if (source == null)
 				return;

@@ -2,7 +2,6 @@
 using System;
 using CoreGraphics;
 using Foundation;
-using ObjCRuntime;
 
 namespace UIKit {
 	[Register ("UIColor", true)]
@@ -27,10 +26,6 @@ namespace UIKit {
 		UIColor (CGColor color, nfloat red, nfloat green, nfloat blue, nfloat alpha) : this (red, green, blue, alpha)
 		{
 			cgColor = color;
-		}
-
-		protected UIColor (IntPtr handle) : base (handle)
-		{
 		}
 
 		static nfloat Clamp (nfloat value)
@@ -63,7 +58,6 @@ namespace UIKit {
 			return new UIColor (color, (nfloat) r, (nfloat) g, (nfloat) b, (nfloat) a);
 		}
 
-		[Export ("getRed:green:blue:alpha:")]
 		public void GetRGBA (out nfloat red, out nfloat green, out nfloat blue, out nfloat alpha)
 		{
 			red = this.red;
@@ -72,7 +66,6 @@ namespace UIKit {
 			alpha = this.alpha;
 		}
 
-		[Export ("CGColor")]
 		public virtual CGColor CGColor {
 			get {
 				if (cgColor == null)
@@ -81,34 +74,17 @@ namespace UIKit {
 			}
 		}
 
-		// The colour to draw with as 0..255 bytes, for the image contexts.
-		internal void GetBytes (out byte r, out byte g, out byte b, out byte a)
-		{
-			r = ToByte (red);
-			g = ToByte (green);
-			b = ToByte (blue);
-			a = ToByte (alpha);
-		}
-
-		static byte ToByte (nfloat value)
-		{
-			return (byte) Math.Round ((double) value * 255);
-		}
-
-		[Export ("set")]
 		public virtual void SetColor ()
 		{
 			SetFill ();
 			SetStroke ();
 		}
 
-		[Export ("setFill")]
 		public virtual void SetFill ()
 		{
 			UIGraphics.GetCurrentContext ()?.SetFillColor (CGColor);
 		}
 
-		[Export ("setStroke")]
 		public virtual void SetStroke ()
 		{
 			UIGraphics.GetCurrentContext ()?.SetStrokeColor (CGColor);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CoreGraphics;
 using Foundation;
-using ObjCRuntime;
 
 namespace UIKit {
 	// The root view of a container controller: its layout places the bars and the shown children's views.
@@ -26,8 +25,23 @@ namespace UIKit {
 	}
 
 	public partial class UIViewController {
-		// Puts the shown children's views in the container view and gives them (and the bars) their frames.
-		internal virtual void LayoutContainer ()
+		// Loads a container view that holds the bars, laid out for the children.
+		internal void LoadContainerView (params UIView [] bars)
+		{
+			var view = new UILayoutContainerView (this, UIScreen.MainScreen.Bounds);
+			view.AddSubviews (bars);
+			View = view;
+			LayoutContainer ();
+		}
+
+		// Once the container view is loaded: puts the shown children's views in it and gives them (and the bars) their frames.
+		internal void LayoutContainer ()
+		{
+			if (IsViewLoaded && View is UILayoutContainerView container)
+				LayoutChildren (container, container.Bounds);
+		}
+
+		internal virtual void LayoutChildren (UIView container, CGRect bounds)
 		{
 		}
 
@@ -69,11 +83,6 @@ namespace UIKit {
 				PushViewController (rootViewController, false);
 		}
 
-		protected UINavigationController (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("navigationBar")]
 		public virtual UINavigationBar NavigationBar {
 			get {
 				if (navigationBar == null) {
@@ -85,7 +94,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("toolbar")]
 		public virtual UIToolbar Toolbar {
 			get {
 				if (toolbar == null) {
@@ -98,7 +106,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("isNavigationBarHidden")]
 		public virtual bool NavigationBarHidden {
 			get { return navigationBarHidden; }
 			set {
@@ -107,7 +114,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("isToolbarHidden")]
 		public virtual bool ToolbarHidden {
 			get { return toolbarHidden; }
 			set {
@@ -116,17 +122,10 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("viewControllers")]
-		public virtual UIViewController [] ViewControllers {
-			get { return ChildViewControllers; }
-		}
-
-		[Export ("topViewController")]
 		public virtual UIViewController TopViewController {
 			get { return ChildList.LastOrDefault (); }
 		}
 
-		[Export ("pushViewController:animated:")]
 		public virtual void PushViewController (UIViewController viewController, bool animated)
 		{
 			AddChildViewController (viewController);
@@ -134,26 +133,17 @@ namespace UIKit {
 
 		public override void LoadView ()
 		{
-			var view = new UILayoutContainerView (this, UIScreen.MainScreen.Bounds);
-			view.AddSubview (NavigationBar);
-			view.AddSubview (Toolbar);
-			View = view;
-			LayoutContainer ();
+			LoadContainerView (NavigationBar, Toolbar);
 		}
 
 		internal override void ChildViewControllersChanged ()
 		{
-			if (IsViewLoaded)
-				LayoutContainer ();
+			LayoutContainer ();
 		}
 
 		// Only the top controller's view shows; it fills the container, under the bars.
-		internal override void LayoutContainer ()
+		internal override void LayoutChildren (UIView container, CGRect bounds)
 		{
-			var container = View as UILayoutContainerView;
-			if (container == null)
-				return;
-			var bounds = container.Bounds;
 			var top = TopViewController;
 			ShowChildViews (container, top != null ? new [] { top } : new UIViewController [0], NavigationBar);
 			if (top != null)
@@ -172,15 +162,6 @@ namespace UIKit {
 		UITabBar tabBar;
 		UIViewController selectedViewController;
 
-		public UITabBarController ()
-		{
-		}
-
-		protected UITabBarController (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("tabBar")]
 		public virtual UITabBar TabBar {
 			get {
 				if (tabBar == null) {
@@ -192,34 +173,9 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("viewControllers")]
-		public virtual UIViewController [] ViewControllers {
-			get { return ChildViewControllers; }
-			set {
-				foreach (var child in ChildViewControllers)
-					child.RemoveFromParentViewController ();
-				if (value != null)
-					foreach (var child in value)
-						AddChildViewController (child);
-			}
-		}
-
-		[Export ("selectedViewController")]
-		public virtual UIViewController SelectedViewController {
-			get { return selectedViewController; }
-			set {
-				selectedViewController = value;
-				if (IsViewLoaded)
-					LayoutContainer ();
-			}
-		}
-
 		public override void LoadView ()
 		{
-			var view = new UILayoutContainerView (this, UIScreen.MainScreen.Bounds);
-			view.AddSubview (TabBar);
-			View = view;
-			LayoutContainer ();
+			LoadContainerView (TabBar);
 		}
 
 		// The tab bar shows one item per child; the first child is selected until another one is.
@@ -228,16 +184,11 @@ namespace UIKit {
 			if (selectedViewController == null || !ChildList.Contains (selectedViewController))
 				selectedViewController = ChildList.FirstOrDefault ();
 			TabBar.SetItems (ChildList.Select (c => c.TabBarItem).ToArray (), false);
-			if (IsViewLoaded)
-				LayoutContainer ();
+			LayoutContainer ();
 		}
 
-		internal override void LayoutContainer ()
+		internal override void LayoutChildren (UIView container, CGRect bounds)
 		{
-			var container = View as UILayoutContainerView;
-			if (container == null)
-				return;
-			var bounds = container.Bounds;
 			var selected = selectedViewController;
 			ShowChildViews (container, selected != null ? new [] { selected } : new UIViewController [0], TabBar);
 			if (selected != null)
@@ -251,15 +202,6 @@ namespace UIKit {
 	public partial class UISplitViewController : UIViewController {
 		const float PrimaryWidth = 320;
 
-		public UISplitViewController ()
-		{
-		}
-
-		protected UISplitViewController (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("viewControllers")]
 		public virtual UIViewController [] ViewControllers {
 			get { return ChildViewControllers; }
 			set {
@@ -272,35 +214,27 @@ namespace UIKit {
 		}
 
 		UISplitViewControllerDisplayMode preferredDisplayMode;
-		[Export ("preferredDisplayMode")]
 		public virtual UISplitViewControllerDisplayMode PreferredDisplayMode {
 			get { return preferredDisplayMode; }
 			set {
 				preferredDisplayMode = value;
-				if (IsViewLoaded)
-					LayoutContainer ();
+				LayoutContainer ();
 			}
 		}
 
 		public override void LoadView ()
 		{
-			View = new UILayoutContainerView (this, UIScreen.MainScreen.Bounds);
-			LayoutContainer ();
+			LoadContainerView ();
 		}
 
 		internal override void ChildViewControllersChanged ()
 		{
-			if (IsViewLoaded)
-				LayoutContainer ();
+			LayoutContainer ();
 		}
 
 		// The primary (first) controller takes a column on the left unless it is hidden; the secondary (last) fills the rest.
-		internal override void LayoutContainer ()
+		internal override void LayoutChildren (UIView container, CGRect bounds)
 		{
-			var container = View as UILayoutContainerView;
-			if (container == null)
-				return;
-			var bounds = container.Bounds;
 			var children = ChildList;
 			var showPrimary = children.Count > 1 && preferredDisplayMode != UISplitViewControllerDisplayMode.PrimaryHidden;
 			var shown = new List<UIViewController> ();
@@ -328,33 +262,16 @@ namespace UIKit {
 
 		public UIPageViewController (UIPageViewControllerTransitionStyle style, UIPageViewControllerNavigationOrientation navigationOrientation, UIPageViewControllerSpineLocation spineLocation)
 		{
-			TransitionStyle = style;
 			NavigationOrientation = navigationOrientation;
 			SpineLocation = spineLocation;
 		}
 
-		protected UIPageViewController (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("transitionStyle")]
-		public virtual UIPageViewControllerTransitionStyle TransitionStyle { get; private set; }
-
-		[Export ("navigationOrientation")]
 		public virtual UIPageViewControllerNavigationOrientation NavigationOrientation { get; private set; }
 
-		[Export ("spineLocation")]
 		public virtual UIPageViewControllerSpineLocation SpineLocation { get; private set; }
 
-		[Export ("delegate")]
 		public virtual UIPageViewControllerDelegate Delegate { get; set; }
 
-		[Export ("viewControllers")]
-		public virtual UIViewController [] ViewControllers {
-			get { return pages.ToArray (); }
-		}
-
-		[Export ("setViewControllers:direction:animated:completion:")]
 		public virtual void SetViewControllers (UIViewController [] viewControllers, UIPageViewControllerNavigationDirection direction, bool animated, Action<bool> completionHandler)
 		{
 			foreach (var page in pages)
@@ -365,24 +282,18 @@ namespace UIKit {
 			foreach (var page in pages)
 				if (page.ParentViewController != this)
 					AddChildViewController (page);
-			if (IsViewLoaded)
-				LayoutContainer ();
+			LayoutContainer ();
 			completionHandler?.Invoke (true);
 		}
 
 		public override void LoadView ()
 		{
-			View = new UILayoutContainerView (this, UIScreen.MainScreen.Bounds);
-			LayoutContainer ();
+			LoadContainerView ();
 		}
 
 		// One page fills the view; with the spine in the middle two pages share it.
-		internal override void LayoutContainer ()
+		internal override void LayoutChildren (UIView container, CGRect bounds)
 		{
-			var container = View as UILayoutContainerView;
-			if (container == null)
-				return;
-			var bounds = container.Bounds;
 			ShowChildViews (container, pages, null);
 			if (pages.Count == 0)
 				return;
@@ -398,15 +309,6 @@ namespace UIKit {
 
 	[Register ("UIPageViewControllerDelegate", true)]
 	public partial class UIPageViewControllerDelegate : NSObject {
-		public UIPageViewControllerDelegate ()
-		{
-		}
-
-		protected UIPageViewControllerDelegate (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("pageViewController:spineLocationForInterfaceOrientation:")]
 		public virtual UIPageViewControllerSpineLocation GetSpineLocation (UIPageViewController pageViewController, UIInterfaceOrientation orientation)
 		{
 			return pageViewController.SpineLocation;
@@ -422,16 +324,6 @@ namespace UIKit {
 			this.layout = layout;
 		}
 
-		protected UICollectionViewController (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("collectionView")]
-		public virtual UICollectionView CollectionView {
-			get { return View as UICollectionView; }
-			set { View = value; }
-		}
-
 		public override void LoadView ()
 		{
 			View = new UICollectionView (UIScreen.MainScreen.Bounds, layout ?? new UICollectionViewFlowLayout ());
@@ -440,15 +332,6 @@ namespace UIKit {
 
 	[Register ("UITableViewController", true)]
 	public partial class UITableViewController : UIViewController {
-		public UITableViewController ()
-		{
-		}
-
-		protected UITableViewController (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("tableView")]
 		public virtual UITableView TableView {
 			get { return View as UITableView; }
 			set { View = value; }
@@ -462,23 +345,9 @@ namespace UIKit {
 
 	[Register ("UISearchDisplayController", true)]
 	public partial class UISearchDisplayController : NSObject {
-		public UISearchDisplayController ()
-		{
-		}
-
-		protected UISearchDisplayController (IntPtr handle) : base (handle)
-		{
-		}
 	}
 
 	[Register ("UISearchController", true)]
 	public partial class UISearchController : UIViewController {
-		public UISearchController ()
-		{
-		}
-
-		protected UISearchController (IntPtr handle) : base (handle)
-		{
-		}
 	}
 }

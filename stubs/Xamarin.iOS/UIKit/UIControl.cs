@@ -2,7 +2,6 @@
 // text field, date picker, stepper, switch); each stores what is set on it.
 using System;
 using System.Collections.Generic;
-using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
 
@@ -10,10 +9,6 @@ namespace UIKit {
 	[Register ("UIControl", true)]
 	public partial class UIControl : UIView {
 		public UIControl ()
-		{
-		}
-
-		public UIControl (CGRect frame) : base (frame)
 		{
 		}
 
@@ -29,12 +24,6 @@ namespace UIKit {
 
 		[Export ("highlighted")]
 		public virtual bool Highlighted { get; set; }
-
-		[Export ("contentHorizontalAlignment")]
-		public virtual UIControlContentHorizontalAlignment HorizontalAlignment { get; set; }
-
-		[Export ("contentVerticalAlignment")]
-		public virtual UIControlContentVerticalAlignment VerticalAlignment { get; set; }
 
 		[Export ("state")]
 		public virtual UIControlState State {
@@ -65,11 +54,6 @@ namespace UIKit {
 		UIImageView imageView;
 
 		public UIButton ()
-		{
-			InitButton ();
-		}
-
-		public UIButton (CGRect frame) : base (frame)
 		{
 			InitButton ();
 		}
@@ -121,46 +105,6 @@ namespace UIKit {
 
 		[Export ("buttonType")]
 		public virtual UIButtonType ButtonType { get; private set; }
-
-		[Export ("titleLabel")]
-		public virtual UILabel TitleLabel {
-			get { return titleLabel; }
-		}
-
-		[Export ("imageView")]
-		public virtual UIImageView ImageView {
-			get { return imageView; }
-		}
-
-		[Export ("font")]
-		public virtual UIFont Font {
-			get { return titleLabel.Font; }
-			set { titleLabel.Font = value; }
-		}
-
-		[Export ("lineBreakMode")]
-		public virtual UILineBreakMode LineBreakMode {
-			get { return titleLabel.LineBreakMode; }
-			set { titleLabel.LineBreakMode = value; }
-		}
-
-		[Export ("contentEdgeInsets")]
-		public virtual UIEdgeInsets ContentEdgeInsets { get; set; }
-
-		[Export ("titleEdgeInsets")]
-		public virtual UIEdgeInsets TitleEdgeInsets { get; set; }
-
-		[Export ("imageEdgeInsets")]
-		public virtual UIEdgeInsets ImageEdgeInsets { get; set; }
-
-		[Export ("showsTouchWhenHighlighted")]
-		public virtual bool ShowsTouchWhenHighlighted { get; set; }
-
-		[Export ("adjustsImageWhenHighlighted")]
-		public virtual bool AdjustsImageWhenHighlighted { get; set; } = true;
-
-		[Export ("adjustsImageWhenDisabled")]
-		public virtual bool AdjustsImageWhenDisabled { get; set; } = true;
 
 		static T ForState<T> (Dictionary<UIControlState, T> values, UIControlState state) where T : class
 		{
@@ -259,18 +203,6 @@ namespace UIKit {
 
 	[Register ("UISlider", true)]
 	public partial class UISlider : UIControl {
-		public UISlider ()
-		{
-		}
-
-		public UISlider (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UISlider (IntPtr handle) : base (handle)
-		{
-		}
-
 		float value;
 		float minValue;
 		float maxValue = 1;
@@ -303,40 +235,10 @@ namespace UIKit {
 				Value = this.value;
 			}
 		}
-
-		[Export ("minimumValueImage")]
-		public virtual UIImage MinValueImage { get; set; }
-
-		[Export ("maximumValueImage")]
-		public virtual UIImage MaxValueImage { get; set; }
-
-		[Export ("continuous")]
-		public virtual bool Continuous { get; set; } = true;
-
-		[Export ("minimumTrackTintColor")]
-		public virtual UIColor MinimumTrackTintColor { get; set; }
-
-		[Export ("maximumTrackTintColor")]
-		public virtual UIColor MaximumTrackTintColor { get; set; }
-
-		[Export ("thumbTintColor")]
-		public virtual UIColor ThumbTintColor { get; set; }
 	}
 
 	[Register ("UIPageControl", true)]
 	public partial class UIPageControl : UIControl {
-		public UIPageControl ()
-		{
-		}
-
-		public UIPageControl (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UIPageControl (IntPtr handle) : base (handle)
-		{
-		}
-
 		nint currentPage;
 		nint pages;
 
@@ -355,164 +257,28 @@ namespace UIKit {
 				CurrentPage = currentPage;
 			}
 		}
-
-		[Export ("hidesForSinglePage")]
-		public virtual bool HidesForSinglePage { get; set; }
-
-		[Export ("pageIndicatorTintColor")]
-		public virtual UIColor PageIndicatorTintColor { get; set; }
-
-		[Export ("currentPageIndicatorTintColor")]
-		public virtual UIColor CurrentPageIndicatorTintColor { get; set; }
 	}
 
 	[Register ("UITextField", true)]
 	public partial class UITextField : UIControl {
-		public UITextField ()
-		{
-		}
-
-		public UITextField (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UITextField (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("text")]
-		public virtual string Text { get; set; }
-
-		[Export ("placeholder")]
-		public virtual string Placeholder { get; set; }
-
-		[Export ("font")]
-		public virtual UIFont Font { get; set; }
-
-		[Export ("textColor")]
-		public virtual UIColor TextColor { get; set; }
-
-		[Export ("textAlignment")]
-		public virtual UITextAlignment TextAlignment { get; set; }
-
-		[Export ("borderStyle")]
-		public virtual UITextBorderStyle BorderStyle { get; set; }
-
 		[Export ("adjustsFontSizeToFitWidth")]
 		public virtual bool AdjustsFontSizeToFitWidth { get; set; }
 
-		[Export ("minimumFontSize")]
-		public virtual nfloat MinimumFontSize { get; set; }
-
-		[Export ("clearButtonMode")]
-		public virtual UITextFieldViewMode ClearButtonMode { get; set; }
-
 		[Export ("autocapitalizationType")]
 		public virtual UITextAutocapitalizationType AutocapitalizationType { get; set; }
-
-		[Export ("autocorrectionType")]
-		public virtual UITextAutocorrectionType AutocorrectionType { get; set; }
-
-		[Export ("keyboardType")]
-		public virtual UIKeyboardType KeyboardType { get; set; }
-
-		[Export ("secureTextEntry")]
-		public virtual bool SecureTextEntry { get; set; }
 	}
 
 	[Register ("UIDatePicker", true)]
 	public partial class UIDatePicker : UIControl {
-		public UIDatePicker ()
-		{
-		}
-
-		public UIDatePicker (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UIDatePicker (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("datePickerMode")]
 		public virtual UIDatePickerMode Mode { get; set; } = UIDatePickerMode.DateAndTime;
-
-		[Export ("date")]
-		public virtual NSDate Date { get; set; }
-
-		[Export ("minimumDate")]
-		public virtual NSDate MinimumDate { get; set; }
-
-		[Export ("maximumDate")]
-		public virtual NSDate MaximumDate { get; set; }
-
-		[Export ("locale")]
-		public virtual NSLocale Locale { get; set; }
-
-		[Export ("minuteInterval")]
-		public virtual nint MinuteInterval { get; set; } = 1;
-
-		[Export ("countDownDuration")]
-		public virtual double CountDownDuration { get; set; }
 	}
 
 	[Register ("UIStepper", true)]
 	public partial class UIStepper : UIControl {
-		public UIStepper ()
-		{
-		}
-
-		public UIStepper (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UIStepper (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("value")]
-		public virtual double Value { get; set; }
-
-		[Export ("minimumValue")]
-		public virtual double MinimumValue { get; set; }
-
-		[Export ("maximumValue")]
-		public virtual double MaximumValue { get; set; } = 100;
-
-		[Export ("stepValue")]
-		public virtual double StepValue { get; set; } = 1;
-
-		[Export ("continuous")]
-		public virtual bool Continuous { get; set; } = true;
-
-		[Export ("autorepeat")]
-		public virtual bool AutoRepeat { get; set; } = true;
-
-		[Export ("wraps")]
-		public virtual bool Wraps { get; set; }
 	}
 
 	[Register ("UISwitch", true)]
 	public partial class UISwitch : UIControl {
-		public UISwitch ()
-		{
-		}
-
-		public UISwitch (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UISwitch (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("on")]
-		public virtual bool On { get; set; }
-
-		[Export ("onTintColor")]
-		public virtual UIColor OnTintColor { get; set; }
-
-		[Export ("thumbTintColor")]
-		public virtual UIColor ThumbTintColor { get; set; }
 	}
 }

@@ -12,22 +12,18 @@ namespace UIKit {
 		{
 		}
 
-		[Export ("currentDevice")]
 		public static UIDevice CurrentDevice {
 			get { return currentDevice; }
 		}
 
-		[Export ("systemName")]
 		public virtual string SystemName {
 			get { return "iOS"; }
 		}
 
-		[Export ("systemVersion")]
 		public virtual string SystemVersion {
 			get { return systemVersion.ToString (); }
 		}
 
-		[Export ("userInterfaceIdiom")]
 		public virtual UIUserInterfaceIdiom UserInterfaceIdiom {
 			get { return UIUserInterfaceIdiom.Phone; }
 		}

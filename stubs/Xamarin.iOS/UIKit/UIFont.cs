@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Foundation;
-using ObjCRuntime;
 
 namespace UIKit {
 	public enum UIFontWeight {
@@ -48,21 +47,14 @@ namespace UIKit {
 			this.pointSize = pointSize;
 		}
 
-		protected UIFont (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("fontName")]
 		public virtual string Name {
 			get { return name; }
 		}
 
-		[Export ("familyName")]
 		public virtual string FamilyName {
 			get { return familyName; }
 		}
 
-		[Export ("pointSize")]
 		public virtual nfloat PointSize {
 			get { return pointSize; }
 		}
@@ -72,16 +64,12 @@ namespace UIKit {
 		}
 
 		#region Sizes
-		[Export ("buttonFontSize")]
 		public static nfloat ButtonFontSize => 18;
 
-		[Export ("labelFontSize")]
 		public static nfloat LabelFontSize => 17;
 
-		[Export ("smallSystemFontSize")]
 		public static nfloat SmallSystemFontSize => 12;
 
-		[Export ("systemFontSize")]
 		public static nfloat SystemFontSize => 14;
 		#endregion
 
@@ -144,15 +132,9 @@ namespace UIKit {
 			return null;
 		}
 
-		[Export ("fontNamesForFamilyName:")]
 		public static string [] FontNamesForFamilyName (string familyName)
 		{
 			return AllFaces ().Where (f => f.Family == familyName).Select (f => f.PostScriptName).Distinct ().ToArray ();
-		}
-
-		[Export ("familyNames")]
-		public static string [] FamilyNames {
-			get { return AllFaces ().Select (f => f.Family).Distinct ().ToArray (); }
 		}
 
 		struct Face {

@@ -5,38 +5,30 @@ using CoreGraphics;
 
 namespace UIKit {
 	public static partial class UIGraphics {
-		[ThreadStatic] static Stack<ImageContext> contexts;
-
-		static Stack<ImageContext> Contexts {
-			get { return contexts ?? (contexts = new Stack<ImageContext> ()); }
-		}
-
-		internal static ImageContext CurrentImageContext {
-			get { return contexts != null && contexts.Count > 0 ? contexts.Peek () : null; }
-		}
+		[ThreadStatic] static Stack<CGContext> contexts;
 
 		// A scale of 0 means the main screen's scale. An empty size opens no context.
 		public static void BeginImageContextWithOptions (CGSize size, bool opaque, nfloat scale)
 		{
 			if (scale <= 0)
 				scale = UIScreen.MainScreen.Scale;
-			var context = new ImageContext (size, scale, opaque);
+			var context = new CGContext (size, scale, opaque);
 			if (context.PixelWidth <= 0 || context.PixelHeight <= 0)
 				return;
-			Contexts.Push (context);
+			(contexts ??= new Stack<CGContext> ()).Push (context);
 		}
 
 		public static CGContext GetCurrentContext ()
 		{
-			return CurrentImageContext?.Context;
+			return contexts != null && contexts.Count > 0 ? contexts.Peek () : null;
 		}
 
 		public static UIImage GetImageFromCurrentImageContext ()
 		{
-			var context = CurrentImageContext;
+			var context = GetCurrentContext ();
 			if (context == null)
 				return null;
-			return new UIImage (context.Size, context.Scale, context.PixelWidth, context.PixelHeight, (byte []) context.Pixels.Clone ());
+			return new UIImage (context.Size, context.PixelWidth, context.PixelHeight, (byte []) context.Pixels.Clone ());
 		}
 
 		public static void EndImageContext ()
@@ -44,29 +36,6 @@ namespace UIKit {
 			if (contexts != null && contexts.Count > 0)
 				contexts.Pop ();
 		}
-	}
-
-	// An open image context: the bitmap context (straight RGBA, rows top to bottom) and the size it was opened with.
-	internal sealed class ImageContext {
-		public readonly CGSize Size;
-		public readonly CGContext Context;
-
-		public ImageContext (CGSize size, nfloat scale, bool opaque)
-		{
-			Size = size;
-			Context = new CGContext (size.Width, size.Height, scale);
-			// An opaque context starts black; another one starts transparent.
-			if (opaque) {
-				var pixels = Context.Pixels;
-				for (int i = 3; i < pixels.Length; i += 4)
-					pixels [i] = 255;
-			}
-		}
-
-		public nfloat Scale => Context.Scale;
-		public int PixelWidth => Context.PixelWidth;
-		public int PixelHeight => Context.PixelHeight;
-		public byte [] Pixels => Context.Pixels;
 	}
 
 	// Draws view hierarchies into a bitmap context: each visible view fills its frame with its background colour and
@@ -83,8 +52,11 @@ namespace UIKit {
 			var bounds = view.Bounds;
 			var area = ToPixels (context, x, y, frame.Width * sx, frame.Height * sy);
 			var background = view.BackgroundColor;
-			if (background != null)
-				Fill (context, area, background, alpha, clip);
+			if (background != null) {
+				var fill = clip.HasValue ? area.Intersect (clip.Value) : area;
+				background.GetRGBA (out var r, out var g, out var b, out var a);
+				context.FillPixels (fill.Left, fill.Top, fill.Right, fill.Bottom, r, g, b, a * alpha);
+			}
 			if (sx == 1 && sy == 1) {
 				context.SaveState ();
 				context.Translate (x - bounds.X, y - bounds.Y);
@@ -105,46 +77,7 @@ namespace UIKit {
 		static PixelRect ToPixels (CGContext context, nfloat x, nfloat y, nfloat width, nfloat height)
 		{
 			var scale = context.Scale;
-			var left = (int) Math.Round ((double) (x * scale));
-			var top = (int) Math.Round ((double) (y * scale));
-			var right = (int) Math.Round ((double) ((x + width) * scale));
-			var bottom = (int) Math.Round ((double) ((y + height) * scale));
-			return new PixelRect (left, top, right, bottom);
-		}
-
-		// Source-over blending of a colour (with an extra alpha factor) into a pixel rectangle.
-		static void Fill (CGContext context, PixelRect area, UIColor color, nfloat alpha, PixelRect? clip)
-		{
-			var pixels = context.Pixels;
-			var width = context.PixelWidth;
-			area = area.Intersect (new PixelRect (0, 0, width, context.PixelHeight));
-			if (clip.HasValue)
-				area = area.Intersect (clip.Value);
-			if (area.IsEmpty)
-				return;
-			byte r, g, b, a;
-			color.GetBytes (out r, out g, out b, out a);
-			var sa = a / 255.0 * (double) alpha;
-			if (sa <= 0)
-				return;
-			for (int py = area.Top; py < area.Bottom; py++) {
-				int i = (py * width + area.Left) * 4;
-				for (int px = area.Left; px < area.Right; px++, i += 4) {
-					var da = pixels [i + 3] / 255.0;
-					var oa = sa + da * (1 - sa);
-					if (oa <= 0)
-						continue;
-					pixels [i] = Blend (r, pixels [i], sa, da, oa);
-					pixels [i + 1] = Blend (g, pixels [i + 1], sa, da, oa);
-					pixels [i + 2] = Blend (b, pixels [i + 2], sa, da, oa);
-					pixels [i + 3] = (byte) Math.Round (oa * 255);
-				}
-			}
-		}
-
-		static byte Blend (byte src, byte dst, double sa, double da, double oa)
-		{
-			return (byte) Math.Round ((src * sa + dst * da * (1 - sa)) / oa);
+			return new PixelRect (CGContext.Round (x * scale), CGContext.Round (y * scale), CGContext.Round ((x + width) * scale), CGContext.Round ((y + height) * scale));
 		}
 	}
 
@@ -158,8 +91,6 @@ namespace UIKit {
 			Right = right;
 			Bottom = bottom;
 		}
-
-		public bool IsEmpty => Right <= Left || Bottom <= Top;
 
 		public PixelRect Intersect (PixelRect other)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UIKit's UIImage: a size and scale with either RGBA pixels (from an image context) or PNG bytes (from data or a file).
+// Stand-in for UIKit's UIImage: a size with either RGBA pixels (from an image context) or PNG bytes (from data or a file).
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -12,7 +12,6 @@ namespace UIKit {
 		// Images share what they show through their CGImage, so new UIImage (image.CGImage) shows the same.
 		sealed class Contents {
 			public CGSize Size;
-			public nfloat Scale = 1;
 			public int PixelWidth, PixelHeight;
 			public byte [] Pixels;   // RGBA rows, or null
 			public byte [] Png;      // the PNG the image was read from, or null
@@ -23,9 +22,9 @@ namespace UIKit {
 		Contents contents;
 		CGImage cgImage;
 
-		internal UIImage (CGSize size, nfloat scale, int pixelWidth, int pixelHeight, byte [] pixels)
+		internal UIImage (CGSize size, int pixelWidth, int pixelHeight, byte [] pixels)
 		{
-			contents = new Contents { Size = size, Scale = scale, PixelWidth = pixelWidth, PixelHeight = pixelHeight, Pixels = pixels };
+			contents = new Contents { Size = size, PixelWidth = pixelWidth, PixelHeight = pixelHeight, Pixels = pixels };
 		}
 
 		UIImage (Contents contents)
@@ -40,31 +39,14 @@ namespace UIKit {
 				contents = new Contents ();
 		}
 
-		// Swizzle-aware: an IMP swapped in for "initWithContentsOfFile:" answers instead of reading the file.
-		public UIImage (string filename)
-		{
-			var name = new NSString (filename ?? string.Empty);
-			var result = Runtime.GetNSObject (MethodTable.Call1 (this, "initWithContentsOfFile:", name.Handle, () => {
-				var loaded = ReadFile (filename);
-				return loaded == null ? IntPtr.Zero : loaded.Handle;
-			})) as UIImage;
-			contents = result?.contents ?? new Contents ();
-		}
-
-		protected UIImage (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("size")]
 		public virtual CGSize Size {
 			get { return contents.Size; }
 		}
 
-		[Export ("CGImage")]
 		public virtual CGImage CGImage {
 			get {
 				if (cgImage == null) {
-					cgImage = new CGImage (contents.PixelWidth, contents.PixelHeight, contents.Pixels);
+					cgImage = new CGImage ();
 					cgImageContents.AddOrUpdate (cgImage, contents);
 				}
 				return cgImage;
@@ -93,13 +75,11 @@ namespace UIKit {
 		}
 
 		// Swizzle-aware class loaders: an IMP swapped in for the selector answers instead of the file system.
-		[Export ("imageNamed:")]
 		public static UIImage FromBundle (string name)
 		{
 			return LoadThrough ("imageNamed:", name, () => ReadFile (FindInBundle (name)));
 		}
 
-		[Export ("imageWithContentsOfFile:")]
 		public static UIImage FromFile (string filename)
 		{
 			return LoadThrough ("imageWithContentsOfFile:", filename, () => ReadFile (filename));
@@ -166,7 +146,7 @@ namespace UIKit {
 					}
 				}
 			}
-			return new UIImage (newSize, 1, width, height, pixels);
+			return new UIImage (newSize, width, height, pixels);
 		}
 		#endregion
 	}

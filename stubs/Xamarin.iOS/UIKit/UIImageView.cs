@@ -8,13 +8,8 @@ namespace UIKit {
 	[Register ("UIImageView", true)]
 	public partial class UIImageView : UIView {
 		UIImage image;
-		UIImage [] animationImages;
 
 		public UIImageView ()
-		{
-		}
-
-		public UIImageView (CGRect frame) : base (frame)
 		{
 		}
 
@@ -23,33 +18,14 @@ namespace UIKit {
 			this.image = image;
 		}
 
-		protected internal UIImageView (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("image")]
 		public virtual UIImage Image {
 			get { return image; }
 			set { image = value; }
 		}
 
-		[Export ("highlightedImage")]
-		public virtual UIImage HighlightedImage { get; set; }
-
-		[Export ("highlighted")]
-		public virtual bool Highlighted { get; set; }
-
 		[Export ("animationImages")]
-		public virtual UIImage [] AnimationImages {
-			get { return animationImages; }
-			set { animationImages = value; }
-		}
-
-		[Export ("animationDuration")]
-		public virtual double AnimationDuration { get; set; }
-
-		[Export ("animationRepeatCount")]
-		public virtual nint AnimationRepeatCount { get; set; }
+		public virtual UIImage [] AnimationImages { get; set; }
 
 		// The image as the runtime sees it: the `image` method of the receiver's class, which a subclass may
 		// override and which RemoveOverride may set back to this class's implementation (the stored image).

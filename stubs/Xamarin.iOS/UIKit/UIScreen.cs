@@ -12,17 +12,14 @@ namespace UIKit {
 		{
 		}
 
-		[Export ("mainScreen")]
 		public static UIScreen MainScreen {
 			get { return mainScreen; }
 		}
 
-		[Export ("bounds")]
 		public virtual CGRect Bounds {
 			get { return new CGRect (0, 0, 375, 667); }
 		}
 
-		[Export ("scale")]
 		public virtual nfloat Scale {
 			get { return 2; }
 		}

@@ -1,5 +1,4 @@
 // Stand-in for the iOS SDK: UIScrollView, a view that stores its content size, insets and indicator settings.
-using System;
 using CoreGraphics;
 using Foundation;
 
@@ -16,11 +15,6 @@ namespace UIKit {
 		}
 
 		public UIScrollView (CGRect frame) : base (frame)
-		{
-			InitScrollView ();
-		}
-
-		protected internal UIScrollView (IntPtr handle) : base (handle)
 		{
 			InitScrollView ();
 		}
@@ -76,44 +70,5 @@ namespace UIKit {
 			get { return Bounds.Location; }
 			set { Bounds = new CGRect (value, Bounds.Size); }
 		}
-
-		[Export ("scrollEnabled")]
-		public virtual bool ScrollEnabled { get; set; } = true;
-
-		[Export ("pagingEnabled")]
-		public virtual bool PagingEnabled { get; set; }
-
-		[Export ("bounces")]
-		public virtual bool Bounces { get; set; } = true;
-
-		[Export ("bouncesZoom")]
-		public virtual bool BouncesZoom { get; set; } = true;
-
-		[Export ("alwaysBounceVertical")]
-		public virtual bool AlwaysBounceVertical { get; set; }
-
-		[Export ("alwaysBounceHorizontal")]
-		public virtual bool AlwaysBounceHorizontal { get; set; }
-
-		[Export ("directionalLockEnabled")]
-		public virtual bool DirectionalLockEnabled { get; set; }
-
-		[Export ("delaysContentTouches")]
-		public virtual bool DelaysContentTouches { get; set; } = true;
-
-		[Export ("canCancelContentTouches")]
-		public virtual bool CanCancelContentTouches { get; set; } = true;
-
-		[Export ("minimumZoomScale")]
-		public virtual nfloat MinimumZoomScale { get; set; } = 1;
-
-		[Export ("maximumZoomScale")]
-		public virtual nfloat MaximumZoomScale { get; set; } = 1;
-
-		[Export ("indicatorStyle")]
-		public virtual UIScrollViewIndicatorStyle IndicatorStyle { get; set; }
-
-		[Export ("keyboardDismissMode")]
-		public virtual UIScrollViewKeyboardDismissMode KeyboardDismissMode { get; set; }
 	}
 }

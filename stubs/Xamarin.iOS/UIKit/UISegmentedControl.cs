@@ -22,36 +22,9 @@ namespace UIKit {
 		}
 
 		readonly List<UISegment> segments = new List<UISegment> ();
-		nint selectedSegment = -1;
-
-		public UISegmentedControl ()
-		{
-		}
-
-		public UISegmentedControl (CGRect frame) : base (frame)
-		{
-		}
-
-		protected internal UISegmentedControl (IntPtr handle) : base (handle)
-		{
-		}
-
-		[Export ("segmentedControlStyle")]
-		public virtual UISegmentedControlStyle ControlStyle { get; set; }
-
-		[Export ("momentary")]
-		public virtual bool Momentary { get; set; }
-
-		[Export ("numberOfSegments")]
-		public virtual nint NumberOfSegments {
-			get { return segments.Count; }
-		}
 
 		[Export ("selectedSegmentIndex")]
-		public virtual nint SelectedSegment {
-			get { return selectedSegment; }
-			set { selectedSegment = value; }
-		}
+		public virtual nint SelectedSegment { get; set; } = -1;
 
 		void Insert (UIView infoView, nint pos)
 		{

@@ -33,17 +33,9 @@ namespace UIKit {
 		{
 		}
 
-		public UITableView (CGRect frame) : base (frame)
-		{
-		}
-
 		public UITableView (CGRect frame, UITableViewStyle style) : base (frame)
 		{
 			Style = style;
-		}
-
-		protected internal UITableView (IntPtr handle) : base (handle)
-		{
 		}
 
 		[Export ("style")]
@@ -57,24 +49,6 @@ namespace UIKit {
 
 		[Export ("sectionFooterHeight")]
 		public virtual nfloat SectionFooterHeight { get; set; } = -1;
-
-		[Export ("estimatedRowHeight")]
-		public virtual nfloat EstimatedRowHeight { get; set; }
-
-		[Export ("separatorStyle")]
-		public virtual UITableViewCellSeparatorStyle SeparatorStyle { get; set; } = UITableViewCellSeparatorStyle.SingleLine;
-
-		[Export ("separatorColor")]
-		public virtual UIColor SeparatorColor { get; set; }
-
-		[Export ("separatorInset")]
-		public virtual UIEdgeInsets SeparatorInset { get; set; }
-
-		[Export ("allowsSelection")]
-		public virtual bool AllowsSelection { get; set; } = true;
-
-		[Export ("allowsMultipleSelection")]
-		public virtual bool AllowsMultipleSelection { get; set; }
 
 		[Export ("tableHeaderView")]
 		public virtual UIView TableHeaderView {
@@ -235,38 +209,12 @@ namespace UIKit {
 
 	[Register ("UITableViewHeaderFooterView", true)]
 	public partial class UITableViewHeaderFooterView : UIView {
-		UILabel textLabel;
-
-		public UITableViewHeaderFooterView ()
-		{
-			InitHeaderFooterView ();
-		}
-
-		public UITableViewHeaderFooterView (CGRect frame) : base (frame)
-		{
-			InitHeaderFooterView ();
-		}
-
-		protected internal UITableViewHeaderFooterView (IntPtr handle) : base (handle)
-		{
-			InitHeaderFooterView ();
-		}
+		readonly UILabel textLabel;
 
 		internal UITableViewHeaderFooterView (string text)
 		{
-			InitHeaderFooterView ();
-			textLabel.Text = text;
-		}
-
-		void InitHeaderFooterView ()
-		{
-			textLabel = new UILabel ();
+			textLabel = new UILabel { Text = text };
 			AddSubview (textLabel);
-		}
-
-		[Export ("textLabel")]
-		public virtual UILabel TextLabel {
-			get { return textLabel; }
 		}
 
 		internal string Text {
@@ -287,16 +235,6 @@ namespace UIKit {
 		UILabel detailTextLabel;
 		UIImageView imageView;
 		UITableViewCellStyle style;
-
-		public UITableViewCell ()
-		{
-			InitCell (UITableViewCellStyle.Default, null);
-		}
-
-		public UITableViewCell (CGRect frame) : base (frame)
-		{
-			InitCell (UITableViewCellStyle.Default, null);
-		}
 
 		public UITableViewCell (UITableViewCellStyle style, string reuseIdentifier)
 		{
@@ -366,30 +304,6 @@ namespace UIKit {
 			get { return imageView; }
 		}
 
-		[Export ("accessoryType")]
-		public virtual UITableViewCellAccessory Accessory { get; set; }
-
-		[Export ("editingAccessoryType")]
-		public virtual UITableViewCellAccessory EditingAccessory { get; set; }
-
-		[Export ("selectionStyle")]
-		public virtual UITableViewCellSelectionStyle SelectionStyle { get; set; } = UITableViewCellSelectionStyle.Blue;
-
-		[Export ("indentationLevel")]
-		public virtual nint IndentationLevel { get; set; }
-
-		[Export ("indentationWidth")]
-		public virtual nfloat IndentationWidth { get; set; } = 10;
-
-		[Export ("shouldIndentWhileEditing")]
-		public virtual bool ShouldIndentWhileEditing { get; set; } = true;
-
-		[Export ("showsReorderControl")]
-		public virtual bool ShowsReorderControl { get; set; }
-
-		[Export ("separatorInset")]
-		public virtual UIEdgeInsets SeparatorInset { get; set; }
-
 		public override void LayoutSubviews ()
 		{
 			base.LayoutSubviews ();
@@ -399,14 +313,6 @@ namespace UIKit {
 
 	[Register ("UITableViewSource")]
 	public partial class UITableViewSource : NSObject {
-		public UITableViewSource ()
-		{
-		}
-
-		protected UITableViewSource (IntPtr handle) : base (handle)
-		{
-		}
-
 		[Export ("numberOfSectionsInTableView:")]
 		public virtual nint NumberOfSections (UITableView tableView)
 		{

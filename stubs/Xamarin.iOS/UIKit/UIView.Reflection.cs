@@ -1,34 +1,48 @@
-// Stand-in for the iOS SDK: UIView properties that the storyboard parser sets by name from view attributes.
+// Stand-in for the iOS SDK: properties that the storyboard parser sets by name from the attributes of the documents it is given; they only store the value.
 using System;
-using Foundation;
 
 namespace UIKit {
 	public partial class UIView {
-		[Export ("contentMode")]
 		public virtual UIViewContentMode ContentMode { get; set; }
 
-		[Export ("userInteractionEnabled")]
 		public virtual bool UserInteractionEnabled { get; set; } = true;
 
-		[Export ("multipleTouchEnabled")]
 		public virtual bool MultipleTouchEnabled { get; set; }
+	}
 
-		[Export ("exclusiveTouch")]
-		public virtual bool ExclusiveTouch { get; set; }
+	public partial class UIControl {
+		public virtual UIControlContentHorizontalAlignment HorizontalAlignment { get; set; }
 
-		[Export ("clearsContextBeforeDrawing")]
-		public virtual bool ClearsContextBeforeDrawing { get; set; } = true;
+		public virtual UIControlContentVerticalAlignment VerticalAlignment { get; set; }
+	}
 
-		[Export ("tag")]
-		public virtual nint Tag { get; set; }
+	public partial class UIButton {
+		public virtual UILineBreakMode LineBreakMode { get; set; } = UILineBreakMode.MiddleTruncation;
+	}
 
-		[Export ("restorationIdentifier")]
-		public virtual string RestorationIdentifier { get; set; }
+	public partial class UILabel {
+		public virtual UILineBreakMode LineBreakMode { get; set; } = UILineBreakMode.TailTruncation;
 
-		[Export ("layoutMargins")]
-		public virtual UIEdgeInsets LayoutMargins { get; set; } = new UIEdgeInsets (8, 8, 8, 8);
+		public virtual UIBaselineAdjustment BaselineAdjustment { get; set; }
 
-		[Export ("preservesSuperviewLayoutMargins")]
-		public virtual bool PreservesSuperviewLayoutMargins { get; set; }
+		public virtual UIColor HighlightedTextColor { get; set; }
+	}
+
+	public partial class UIScrollView {
+		public virtual bool AlwaysBounceVertical { get; set; }
+	}
+
+	public partial class UITableView {
+		public virtual UITableViewCellSeparatorStyle SeparatorStyle { get; set; } = UITableViewCellSeparatorStyle.SingleLine;
+	}
+
+	public partial class UITableViewCell {
+		public virtual UITableViewCellSelectionStyle SelectionStyle { get; set; } = UITableViewCellSelectionStyle.Blue;
+
+		public virtual nfloat IndentationWidth { get; set; } = 10;
+	}
+
+	public partial class UINavigationItem {
+		public virtual string Title { get; set; }
 	}
 }

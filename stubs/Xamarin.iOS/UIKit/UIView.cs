@@ -22,8 +22,6 @@ namespace UIKit {
 		bool autosizesSubviews = true;
 		bool translatesAutoresizingMaskIntoConstraints = true;
 		CALayer layer;
-		readonly Dictionary<UILayoutConstraintAxis, float> huggingPriority = new Dictionary<UILayoutConstraintAxis, float> ();
-		readonly Dictionary<UILayoutConstraintAxis, float> compressionPriority = new Dictionary<UILayoutConstraintAxis, float> ();
 
 		public UIView ()
 		{
@@ -54,7 +52,6 @@ namespace UIKit {
 		#endregion
 
 		#region Geometry
-		[Export ("frame")]
 		public virtual CGRect Frame {
 			get { return frame; }
 			set {
@@ -65,7 +62,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("bounds")]
 		public virtual CGRect Bounds {
 			get { return new CGRect (boundsOrigin, frame.Size); }
 			set {
@@ -79,10 +75,8 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("center")]
 		public virtual CGPoint Center {
 			get { return new CGPoint (frame.X + frame.Width / 2, frame.Y + frame.Height / 2); }
-			set { frame = new CGRect (value.X - frame.Width / 2, value.Y - frame.Height / 2, frame.Width, frame.Height); }
 		}
 
 		void BoundsSizeChanged (CGSize oldSize)
@@ -143,12 +137,10 @@ namespace UIKit {
 		#endregion
 
 		#region Hierarchy
-		[Export ("superview")]
 		public virtual UIView Superview {
 			get { return superview; }
 		}
 
-		[Export ("subviews")]
 		public virtual UIView [] Subviews {
 			get { return subviews.ToArray (); }
 		}
@@ -158,7 +150,6 @@ namespace UIKit {
 			get { return subviews; }
 		}
 
-		[Export ("window")]
 		public virtual UIWindow Window {
 			get {
 				for (var view = this; view != null; view = view.superview) {
@@ -170,7 +161,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("addSubview:")]
 		public virtual void AddSubview (UIView view)
 		{
 			if (view == null)
@@ -186,13 +176,11 @@ namespace UIKit {
 				AddSubview (view);
 		}
 
-		[Export ("insertSubview:atIndex:")]
 		public virtual void InsertSubview (UIView view, nint atIndex)
 		{
 			Insert (view, (int) atIndex);
 		}
 
-		[Export ("insertSubview:belowSubview:")]
 		public virtual void InsertSubviewBelow (UIView view, UIView siblingSubview)
 		{
 			if (siblingSubview == null || siblingSubview.superview != this) {
@@ -200,16 +188,6 @@ namespace UIKit {
 				return;
 			}
 			Insert (view, subviews.IndexOf (siblingSubview));
-		}
-
-		[Export ("insertSubview:aboveSubview:")]
-		public virtual void InsertSubviewAbove (UIView view, UIView siblingSubview)
-		{
-			if (siblingSubview == null || siblingSubview.superview != this) {
-				AddSubview (view);
-				return;
-			}
-			Insert (view, subviews.IndexOf (siblingSubview) + 1);
 		}
 
 		void Insert (UIView view, int index)
@@ -235,7 +213,6 @@ namespace UIKit {
 			needsLayout = true;
 		}
 
-		[Export ("removeFromSuperview")]
 		public virtual void RemoveFromSuperview ()
 		{
 			var parent = superview;
@@ -254,42 +231,33 @@ namespace UIKit {
 		#endregion
 
 		#region Appearance
-		[Export ("isHidden")]
 		public virtual bool Hidden { get; set; }
 
-		[Export ("alpha")]
 		public virtual nfloat Alpha {
 			get { return alpha; }
 			set { alpha = value < 0 ? 0 : (value > 1 ? 1 : value); }
 		}
 
-		[Export ("isOpaque")]
 		public virtual bool Opaque { get; set; } = true;
 
-		[Export ("backgroundColor")]
 		public virtual UIColor BackgroundColor { get; set; }
 
 		UIColor tintColor;
-		[Export ("tintColor")]
 		public virtual UIColor TintColor {
 			// Unset, the tint comes from the superview; the root default is the system blue.
 			get { return tintColor ?? superview?.TintColor ?? UIColor.SystemTint; }
 			set { tintColor = value; }
 		}
 
-		[Export ("clipsToBounds")]
 		public virtual bool ClipsToBounds { get; set; }
 
-		[Export ("autoresizesSubviews")]
 		public virtual bool AutosizesSubviews {
 			get { return autosizesSubviews; }
 			set { autosizesSubviews = value; }
 		}
 
-		[Export ("autoresizingMask")]
 		public virtual UIViewAutoresizing AutoresizingMask { get; set; }
 
-		[Export ("layer")]
 		public virtual CALayer Layer {
 			get {
 				// Rendering the layer draws the view's hierarchy with its top-left corner at the context's origin.
@@ -301,19 +269,16 @@ namespace UIKit {
 		#endregion
 
 		#region Layout
-		[Export ("layoutSubviews")]
 		public virtual void LayoutSubviews ()
 		{
 		}
 
-		[Export ("setNeedsLayout")]
 		public virtual void SetNeedsLayout ()
 		{
 			needsLayout = true;
 		}
 
 		// Runs LayoutSubviews where it is pending, down the tree; frames are kept as set (nothing is solved).
-		[Export ("layoutIfNeeded")]
 		public virtual void LayoutIfNeeded ()
 		{
 			if (needsLayout) {
@@ -324,36 +289,26 @@ namespace UIKit {
 				subview.LayoutIfNeeded ();
 		}
 
-		[Export ("sizeThatFits:")]
-		public virtual CGSize SizeThatFits (CGSize size)
-		{
-			return frame.Size;
-		}
-
 		// Swizzle-aware: an IMP swapped in for "intrinsicContentSize" answers instead of the built-in size.
 		[Export ("intrinsicContentSize")]
 		public virtual CGSize IntrinsicContentSize {
 			get { return MethodTable.Call0CGSize (this, "intrinsicContentSize", () => new CGSize (NoIntrinsicMetric, NoIntrinsicMetric)); }
 		}
 
-		[Export ("invalidateIntrinsicContentSize")]
 		public virtual void InvalidateIntrinsicContentSize ()
 		{
 			needsLayout = true;
 		}
 
-		[Export ("translatesAutoresizingMaskIntoConstraints")]
 		public virtual bool TranslatesAutoresizingMaskIntoConstraints {
 			get { return translatesAutoresizingMaskIntoConstraints; }
 			set { translatesAutoresizingMaskIntoConstraints = value; }
 		}
 
-		[Export ("constraints")]
 		public virtual NSLayoutConstraint [] Constraints {
 			get { return constraints.ToArray (); }
 		}
 
-		[Export ("addConstraint:")]
 		public virtual void AddConstraint (NSLayoutConstraint constraint)
 		{
 			if (constraint == null || constraints.Contains (constraint))
@@ -363,7 +318,6 @@ namespace UIKit {
 			needsLayout = true;
 		}
 
-		[Export ("addConstraints:")]
 		public virtual void AddConstraints (NSLayoutConstraint [] constraints)
 		{
 			if (constraints == null)
@@ -372,7 +326,6 @@ namespace UIKit {
 				AddConstraint (c);
 		}
 
-		[Export ("removeConstraint:")]
 		public virtual void RemoveConstraint (NSLayoutConstraint constraint)
 		{
 			if (constraint != null && constraints.Remove (constraint)) {
@@ -382,7 +335,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("removeConstraints:")]
 		public virtual void RemoveConstraints (NSLayoutConstraint [] constraints)
 		{
 			if (constraints == null)
@@ -391,22 +343,19 @@ namespace UIKit {
 				RemoveConstraint (c);
 		}
 
+		// Layout is not solved, so the priorities are not kept.
 		public virtual void SetContentHuggingPriority (float priority, UILayoutConstraintAxis axis)
 		{
-			huggingPriority [axis] = priority;
 		}
 
 		public virtual void SetContentCompressionResistancePriority (float priority, UILayoutConstraintAxis axis)
 		{
-			compressionPriority [axis] = priority;
 		}
 
-		[Export ("viewForBaselineLayout")]
 		public virtual UIView ViewForBaselineLayout {
 			get { return this; }
 		}
 
-		[Export ("viewForFirstBaselineLayout")]
 		public virtual UIView ViewForFirstBaselineLayout {
 			get { return ViewForBaselineLayout; }
 		}
@@ -439,27 +388,18 @@ namespace UIKit {
 
 		[Export ("nsli_boundsHeightVariable")]
 		internal NSObject BoundsHeightVariable () => LayoutVariable (3);
-
-		// The constraint-conflict callback that src swizzles; nothing conflicts here, so the built-in does nothing.
-		[Export ("engine:willBreakConstraint:dueToMutuallyExclusiveConstraints:")]
-		internal void EngineWillBreakConstraint (IntPtr engine, IntPtr constraint, IntPtr mutuallyExclusiveConstraints)
-		{
-			MethodTable.Call3 (this, "engine:willBreakConstraint:dueToMutuallyExclusiveConstraints:", engine, constraint, mutuallyExclusiveConstraints, () => { });
-		}
 		#endregion
 
 		#region Drawing
-		[Export ("drawRect:")]
 		public virtual void Draw (CGRect rect)
 		{
 		}
 
 		// Draws the view and its visible subviews (their background colours) into the current image context,
 		// mapping this view's bounds onto rect.
-		[Export ("drawViewHierarchyInRect:afterScreenUpdates:")]
 		public virtual bool DrawViewHierarchy (CGRect rect, bool afterScreenUpdates)
 		{
-			var context = UIGraphics.CurrentImageContext;
+			var context = UIGraphics.GetCurrentContext ();
 			if (context == null)
 				return false;
 			if (afterScreenUpdates)
@@ -467,7 +407,7 @@ namespace UIKit {
 			var bounds = Bounds;
 			nfloat sx = bounds.Width != 0 ? rect.Width / bounds.Width : 1;
 			nfloat sy = bounds.Height != 0 ? rect.Height / bounds.Height : 1;
-			ViewRenderer.DrawView (context.Context, this, rect.X, rect.Y, sx, sy, 1, null);
+			ViewRenderer.DrawView (context, this, rect.X, rect.Y, sx, sy, 1, null);
 			return true;
 		}
 		#endregion

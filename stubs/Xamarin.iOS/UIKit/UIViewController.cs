@@ -15,16 +15,7 @@ namespace UIKit {
 		readonly List<UIViewController> childViewControllers = new List<UIViewController> ();
 		LayoutGuide topLayoutGuide, bottomLayoutGuide;
 
-		public UIViewController ()
-		{
-		}
-
-		protected UIViewController (IntPtr handle) : base (handle)
-		{
-		}
-
 		// Reading View loads it through "loadView" (which src may have swizzled) the first time.
-		[Export ("view")]
 		public virtual UIView View {
 			get {
 				if (view == null)
@@ -42,7 +33,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("isViewLoaded")]
 		public virtual bool IsViewLoaded {
 			get { return view != null; }
 		}
@@ -56,10 +46,8 @@ namespace UIKit {
 			};
 		}
 
-		[Export ("title")]
 		public virtual string Title { get; set; }
 
-		[Export ("navigationItem")]
 		public virtual UINavigationItem NavigationItem {
 			get {
 				if (navigationItem == null)
@@ -68,7 +56,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("tabBarItem")]
 		public virtual UITabBarItem TabBarItem {
 			get {
 				if (tabBarItem == null)
@@ -78,17 +65,14 @@ namespace UIKit {
 			set { tabBarItem = value; }
 		}
 
-		[Export ("parentViewController")]
 		public virtual UIViewController ParentViewController {
 			get { return parentViewController; }
 		}
 
-		[Export ("childViewControllers")]
 		public virtual UIViewController [] ChildViewControllers {
 			get { return childViewControllers.ToArray (); }
 		}
 
-		[Export ("addChildViewController:")]
 		public virtual void AddChildViewController (UIViewController childController)
 		{
 			if (childController == null || childController == this)
@@ -99,7 +83,6 @@ namespace UIKit {
 			ChildViewControllersChanged ();
 		}
 
-		[Export ("removeFromParentViewController")]
 		public virtual void RemoveFromParentViewController ()
 		{
 			var parent = parentViewController;
@@ -119,45 +102,34 @@ namespace UIKit {
 			get { return childViewControllers; }
 		}
 
-		[Export ("navigationController")]
 		public virtual UINavigationController NavigationController {
-			get {
-				for (var vc = parentViewController; vc != null; vc = vc.parentViewController) {
-					var nav = vc as UINavigationController;
-					if (nav != null)
-						return nav;
-				}
-				return null;
-			}
+			get { return Ancestor<UINavigationController> (); }
 		}
 
-		[Export ("tabBarController")]
 		public virtual UITabBarController TabBarController {
-			get {
-				for (var vc = parentViewController; vc != null; vc = vc.parentViewController) {
-					var tab = vc as UITabBarController;
-					if (tab != null)
-						return tab;
-				}
-				return null;
-			}
+			get { return Ancestor<UITabBarController> (); }
 		}
 
-		[Export ("edgesForExtendedLayout")]
-		public virtual UIRectEdge EdgesForExtendedLayout { get; set; } = UIRectEdge.Top | UIRectEdge.Left | UIRectEdge.Bottom | UIRectEdge.Right;
+		T Ancestor<T> () where T : UIViewController
+		{
+			for (var vc = parentViewController; vc != null; vc = vc.parentViewController) {
+				if (vc is T found)
+					return found;
+			}
+			return null;
+		}
 
-		[Export ("contentSizeForViewInPopover")]
+		public virtual UIRectEdge EdgesForExtendedLayout { get; } = UIRectEdge.Top | UIRectEdge.Left | UIRectEdge.Bottom | UIRectEdge.Right;
+
 		public virtual CGSize ContentSizeForViewInPopover {
 			get { return PreferredContentSize; }
 			set { PreferredContentSize = value; }
 		}
 
-		[Export ("preferredContentSize")]
 		public virtual CGSize PreferredContentSize { get; set; }
 
 		// The layout guides are views whose length is the height of the bars above (or below) the controller's
 		// content: the status bar and a visible navigation bar on top, a visible toolbar or tab bar below.
-		[Export ("topLayoutGuide")]
 		public virtual IUILayoutSupport TopLayoutGuide {
 			get {
 				if (topLayoutGuide == null)
@@ -166,7 +138,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("bottomLayoutGuide")]
 		public virtual IUILayoutSupport BottomLayoutGuide {
 			get {
 				if (bottomLayoutGuide == null)
@@ -210,7 +181,6 @@ namespace UIKit {
 				Hidden = true;
 			}
 
-			[Export ("length")]
 			public nfloat Length {
 				get { return top ? controller.TopBarsLength : controller.BottomBarsLength; }
 			}

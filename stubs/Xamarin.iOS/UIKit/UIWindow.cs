@@ -1,8 +1,6 @@
 // Stand-in for UIKit's UIWindow: a root view that holds a root view controller's view.
-using System;
 using CoreGraphics;
 using Foundation;
-using ObjCRuntime;
 
 namespace UIKit {
 	[Register ("UIWindow", true)]
@@ -19,13 +17,7 @@ namespace UIKit {
 			Hidden = true;
 		}
 
-		protected UIWindow (IntPtr handle) : base (handle)
-		{
-			Hidden = true;
-		}
-
 		// Setting a root controller puts its view in the window, sized to the window's bounds.
-		[Export ("rootViewController")]
 		public virtual UIViewController RootViewController {
 			get { return rootViewController; }
 			set {
@@ -44,7 +36,6 @@ namespace UIKit {
 			}
 		}
 
-		[Export ("makeKeyAndVisible")]
 		public virtual void MakeKeyAndVisible ()
 		{
 			Hidden = false;
