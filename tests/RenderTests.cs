@@ -53,6 +53,8 @@ public class RenderTests : IClassFixture<ServerTests.Http>
 		Assert.Equal (new [] { "Red-Vw-001", "Lbl-Vw-002", "Bar-Vw-001", "Bar-Ni-001", "Bar-Bi-001" }, top.WalkChildren ().OfType<ProxiedView> ().Select (v => v.Id));
 		Assert.All (top.WalkChildren ().OfType<ProxiedView> ().Append (top), m => Assert.Equal (new Size ((int) m.Frame.Width * 2, (int) m.Frame.Height * 2), Png.Size (m.RenderedImage)));
 		Assert.Equal (new [] { Blue, Red, Green, Yellow }, new [] { Pixel (top.RenderedImage, 10, 10), Pixel (top.RenderedImage, 60, 60), Pixel (top.RenderedImage, 300, 50), Pixel (top.RenderedImage, 10, 300) });
+		// The placeholder intrinsic size is swizzled into what the native view reports.
+		Assert.Equal (new SizeF (120, 30), ((ProxiedView) models ["Red-Vw-001"]).IntrinsicSize);
 
 		// The IDE names the views to hide when it reloads part of a document loaded before.
 		var session = server.CreateSession ().Id;
@@ -78,6 +80,30 @@ public class RenderTests : IClassFixture<ServerTests.Http>
 		// The custom button, made through buttonWithType:, draws as any button.
 		Assert.Null (button.Error);
 		Assert.Equal (Red, Pixel (top.RenderedImage, 300, 100));
+	}
+
+	[Fact]
+	public void GivesWhatNoPartHandlesToTheUnknownNodeHooks ()
+	{
+		var xib = """
+			<document type="com.apple.InterfaceBuilder3.CocoaTouch.XIB" version="3.0" targetRuntime="iOS.CocoaTouch">
+				<objects>
+					<view frobnication="YES" id="v1">
+						<rect key="frame" x="0.0" y="0.0" width="10" height="10"/>
+						<frobnicator key="gadget"/>
+					</view>
+				</objects>
+			</document>
+			""";
+
+		var view = (ProxiedView) Assert.Single (((Xib) server.Render (xib)).Objects);
+		var unknown = server.Send (new CommandRequest<string> (RequestVerb.Post, $"/1/session/{server.CreateSession ().Id}/xml", "<render xamarin-freeze-misplacements=\"False\"><full><frobnicator/></full></render>"));
+
+		Assert.Null (view.Error);
+		Assert.Contains ("Could not find UIKit.UIView.frobnication", server.Output.ToString ());
+		Assert.Contains ("Could not find UIKit.UIView.frobnicator", server.Output.ToString ());
+		Assert.Equal (500, unknown.Status);
+		Assert.Equal ("Could not parse element 'frobnicator'", unknown.Exception.Message);
 	}
 
 	[Fact]
