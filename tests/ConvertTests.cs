@@ -81,11 +81,15 @@ public class ConvertTests : IClassFixture<ServerTests.Http>
 	}
 
 	[Fact]
-	public void AnswersInvalidXmlWith400 ()
+	public void AnswersInvalidXmlWith400AndAFailedUpgradeWith500 ()
 	{
-		var response = server.Send (new CommandRequest<string> (RequestVerb.Post, "/1/convert", "<archive>"));
+		var invalid = server.Send (new CommandRequest<string> (RequestVerb.Post, "/1/convert", "<archive>"));
+		var failed = server.Send (new CommandRequest<string> (RequestVerb.Post, "/1/convert", "<archive type=\"com.apple.InterfaceBuilder3.CocoaTouch.XIB\" version=\"8.00\"/>"));
 
-		Assert.Equal (400, response.Status);
+		Assert.Equal (400, invalid.Status);
+		// ibtool's error output goes back with the status.
+		Assert.Equal (500, failed.Status);
+		Assert.Equal ("ibtool could not upgrade the document: ibtool: error: The archive has no <data> element.", failed.Exception.Message);
 	}
 
 	[Fact]

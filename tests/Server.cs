@@ -30,11 +30,11 @@ public sealed class Server : IDisposable
 	{
 		this.unix = unix;
 		port = unix ? Path.Combine (Path.GetTempPath (), $"designer-{Guid.NewGuid ():N}.sock") : Interlocked.Increment (ref nextPort).ToString ();
-		process = Start (unix ? "UNIX_PORT" : "HTTP_PORT", port, environment);
+		process = Start (unix ? "UNIX_PORT" : "HTTP_PORT", port, environment, Output);
 		WaitUntilListening ();
 	}
 
-	public static Process Start (string portVariable, string port, IDictionary<string, string> environment = null, System.Text.StringBuilder output = null)
+	public static Process Start (string portVariable, string port, IDictionary<string, string> environment, System.Text.StringBuilder output)
 	{
 		var info = new ProcessStartInfo ("dotnet", Path.Combine (AppContext.BaseDirectory, "MonoTouch.Design.Server.dll")) {
 			RedirectStandardOutput = true,
@@ -51,18 +51,12 @@ public sealed class Server : IDisposable
 		foreach (var pair in environment ?? new Dictionary<string, string> ())
 			info.Environment [pair.Key] = pair.Value;
 		var process = new Process { StartInfo = info };
-		output ??= new System.Text.StringBuilder ();
 		process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine (e.Data); };
 		process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine (e.Data); };
 		process.Start ();
 		process.BeginOutputReadLine ();
 		process.BeginErrorReadLine ();
 		return process;
-	}
-
-	Process Start (string portVariable, string port, IDictionary<string, string> environment)
-	{
-		return Start (portVariable, port, environment, Output);
 	}
 
 	void WaitUntilListening ()

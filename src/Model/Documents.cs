@@ -59,7 +59,7 @@ namespace MonoTouch.Design
 			}
 			if (model == null)
 				return;
-			if (index < 0 || index > Children.Count)
+			if (index < 0)
 				Children.Add (model);
 			else
 				Children.Insert (index, model);

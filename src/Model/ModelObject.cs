@@ -114,7 +114,7 @@ namespace MonoTouch.Design
 
 		public void SetError (Exception e)
 		{
-			error = e == null ? null : ((object) e as ProxiedException ?? new ProxiedException (e));
+			error = e == null ? null : new ProxiedException (e);
 		}
 
 		public void SetError (ProxiedException e)

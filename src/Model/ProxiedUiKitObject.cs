@@ -49,11 +49,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class ProxiedUiKitObject : VisualObject
 	{
-		static readonly string [] MetricsKeys = {
-			"simulatedStatusBarMetrics", "simulatedTopBarMetrics", "simulatedBottomBarMetrics",
-			"simulatedOrientationMetrics", "simulatedDestinationMetrics",
-		};
-
 		[NonSerialized]
 		object proxiedObject;
 		string customClass;
@@ -108,11 +103,7 @@ namespace MonoTouch.Design
 		/// Whether the element carries any simulated metrics of its own.
 		/// </summary>
 		public bool HasSimulatedMetrics {
-			get {
-				if (Element == null)
-					return simulatedMetrics != null && !simulatedMetrics.IsEmpty;
-				return Element.Elements ().Any (e => MetricsKeys.Contains ((string) e.Attribute ("key")));
-			}
+			get { return !SimulatedMetrics.IsEmpty; }
 		}
 
 		/// <summary>

@@ -224,8 +224,8 @@ namespace MonoTouch.Design
 		}
 
 		/// <summary>
-		/// The node's value as the given type: an attribute's text through ParseFromXml, XmlToEnum
-		/// or ChangeType; an element through ParseCore (or, for an array type, each child element
+		/// The node's value as the given type: an attribute's text through ParseFromXml or
+		/// ChangeType; an element through ParseCore (or, for an array type, each child element
 		/// through ParseCore) and ChangeType.
 		/// </summary>
 		object ParseValue (ParseContext context, Type type)
@@ -235,9 +235,6 @@ namespace MonoTouch.Design
 			if (attr != null) {
 				if (ParseFromXml (context, type, out value))
 					return value;
-				var underlying = Nullable.GetUnderlyingType (type) ?? type;
-				if (underlying.IsEnum)
-					return XmlToEnum (underlying, attr.Value);
 				return ChangeType (attr.Value, type);
 			}
 
@@ -318,6 +315,7 @@ namespace MonoTouch.Design
 			if (type == null)
 				return true;
 
+			var number = type.IsPrimitive && type != typeof (char) && type != typeof (IntPtr) && type != typeof (UIntPtr);
 			var attr = context.AsXAttribute;
 			if (attr != null) {
 				if (type == typeof (string)) {
@@ -332,7 +330,7 @@ namespace MonoTouch.Design
 					result = XmlToEnum (type, attr.Value);
 					return true;
 				}
-				if (type.IsPrimitive && type != typeof (char) && type != typeof (IntPtr) && type != typeof (UIntPtr)) {
+				if (number) {
 					result = Convert.ChangeType (attr.Value, type, CultureInfo.InvariantCulture);
 					return true;
 				}
@@ -343,12 +341,11 @@ namespace MonoTouch.Design
 			if (element == null)
 				return false;
 			if (type == typeof (RectangleF)) {
-				result = new RectangleF (element.AttributeOrDefault ("x", 0f), element.AttributeOrDefault ("y", 0f),
-					element.AttributeOrDefault ("width", 0f), element.AttributeOrDefault ("height", 0f));
+				result = element.AsRect ();
 				return true;
 			}
 			if (type == typeof (SizeF)) {
-				result = new SizeF (element.AttributeOrDefault ("width", 0f), element.AttributeOrDefault ("height", 0f));
+				result = element.AsSize ();
 				return true;
 			}
 			if (type == typeof (PointF)) {
@@ -363,7 +360,7 @@ namespace MonoTouch.Design
 				result = element.AttributeOrDefault ("value", false);
 				return true;
 			}
-			if (type.IsPrimitive && type != typeof (char) && type != typeof (IntPtr) && type != typeof (UIntPtr) && element.Attribute ("value") != null) {
+			if (number && element.Attribute ("value") != null) {
 				result = Convert.ChangeType (element.Attribute ("value").Value, type, CultureInfo.InvariantCulture);
 				return true;
 			}

@@ -36,9 +36,6 @@ namespace MonoTouch.Design
 			var candidates = new List<string> ();
 			if (context.IsWatchKitStoryboard) {
 				switch (name) {
-				case "controller":
-					candidates.Add ("ProxiedWKInterfaceController");
-					break;
 				case "glanceController":
 					candidates.Add ("ProxiedWKGlanceController");
 					break;
@@ -56,7 +53,6 @@ namespace MonoTouch.Design
 			switch (name) {
 			case "viewControllerLayoutGuide":
 				candidates.Add ("LayoutGuide");
-				candidates.Add ("ProxiedLayoutGuide");
 				break;
 			case "tableViewCellContentView":
 			case "collectionViewCellContentView":
@@ -357,7 +353,7 @@ namespace MonoTouch.Design
 			if (context.ElementKey != "contentView")
 				return false;
 			var contentView = ParseContentView (context);
-			model.SetSubviews (contentView == null || contentView.Subviews == null ? new ProxiedView [0] : contentView.Subviews);
+			model.SetSubviews (contentView == null ? new ProxiedView [0] : contentView.Subviews);
 			return true;
 		}
 
@@ -407,11 +403,8 @@ namespace MonoTouch.Design
 		/// </summary>
 		protected virtual bool ParseElement (VisualObject model, ParseContext context)
 		{
-			if (context.ElementKey == "frame" && context.AsXElement != null && context.AsXElement.Parent != null) {
-				var frame = context.AsXElement.Parent.GetRect ("frame");
-				if (frame.HasValue)
-					model.SetFrame (frame.Value);
-			}
+			if (context.ElementKey == "frame")
+				model.SetFrame (context.AsXElement.AsRect ());
 			return false;
 		}
 
@@ -442,8 +435,7 @@ namespace MonoTouch.Design
 		protected virtual bool ParseElement (ProxiedBarButtonItem model, ParseContext context)
 		{
 			if (context.ElementKey == "customView") {
-				var subcontext = new ParseContext (context, context.XObject);
-				var view = ParseForModel (subcontext) as ProxiedView;
+				var view = ParseForModel (context.CreateSubcontext ()) as ProxiedView;
 				model.SetSubviews (view == null ? new ProxiedView [0] : new [] { view });
 				return true;
 			}

@@ -125,10 +125,7 @@ namespace MonoTouch.Design
 		/// </summary>
 		public static SizeF? GetSize (this XElement element, string key)
 		{
-			var size = ElementByKey (element, key);
-			if (size == null)
-				return null;
-			return new SizeF (size.AttributeOrDefault ("width", 0f), size.AttributeOrDefault ("height", 0f));
+			return ElementByKey (element, key)?.AsSize ();
 		}
 
 		/// <summary>
@@ -136,11 +133,23 @@ namespace MonoTouch.Design
 		/// </summary>
 		public static RectangleF? GetRect (this XElement element, string key)
 		{
-			var rect = ElementByKey (element, key);
-			if (rect == null)
-				return null;
-			return new RectangleF (rect.AttributeOrDefault ("x", 0f), rect.AttributeOrDefault ("y", 0f),
-				rect.AttributeOrDefault ("width", 0f), rect.AttributeOrDefault ("height", 0f));
+			return ElementByKey (element, key)?.AsRect ();
+		}
+
+		/// <summary>
+		/// A &lt;size width height/&gt; element's size; a missing attribute is 0.
+		/// </summary>
+		public static SizeF AsSize (this XElement size)
+		{
+			return new SizeF (size.AttributeOrDefault ("width", 0f), size.AttributeOrDefault ("height", 0f));
+		}
+
+		/// <summary>
+		/// A &lt;rect x y width height/&gt; element's rectangle; a missing attribute is 0.
+		/// </summary>
+		public static RectangleF AsRect (this XElement rect)
+		{
+			return new RectangleF (new PointF (rect.AttributeOrDefault ("x", 0f), rect.AttributeOrDefault ("y", 0f)), rect.AsSize ());
 		}
 
 		/// <summary>

@@ -308,7 +308,8 @@ namespace MonoTouch.Design.Server
 			var viewSize = SetDesiredFrame (model, metrics, window);
 
 			var parsedController = model.ProxiedObject as UIViewController;
-			if (parsedController == null) {
+			if (parsedController == null)
+			{
 				parsedController = new RootPlaceholderViewController ();
 				if (model.ProxiedObject is UIView)
 					parsedController.View.AddSubview ((UIView) model.ProxiedObject);

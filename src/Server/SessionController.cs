@@ -595,7 +595,7 @@ namespace MonoTouch.Design.Server
 							SystemFont ("System Bold", UIFont.BoldSystemFontOfSize (UIFonts.SystemFontSize), devices),
 							SystemFont ("System Italic", UIFont.ItalicSystemFontOfSize (UIFonts.SystemFontSize), devices),
 						},
-						UserFonts = FontResources.Values.Distinct ().OrderBy (ToFamilyName).ToArray (),
+						UserFonts = FontResources.Values.OrderBy (ToFamilyName).ToArray (),
 					};
 				}
 				return cachedFonts;

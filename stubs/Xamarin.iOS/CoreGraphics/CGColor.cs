@@ -26,15 +26,7 @@ namespace CoreGraphics {
 		public static CGColorSpace CreateDeviceCmyk () => new CGColorSpace (CGColorSpaceModel.CMYK);
 
 		// How many components a colour of this space has, alpha included.
-		internal int ComponentCount {
-			get {
-				switch (Model) {
-				case CGColorSpaceModel.Monochrome: return 2;
-				case CGColorSpaceModel.CMYK: return 5;
-				default: return 4;
-				}
-			}
-		}
+		internal int ComponentCount => Model == CGColorSpaceModel.CMYK ? 5 : 4;
 	}
 
 	public partial class CGColor : INativeObject {
@@ -69,20 +61,14 @@ namespace CoreGraphics {
 		{
 			var c = components;
 			alpha = c [c.Length - 1];
-			switch (ColorSpace.Model) {
-			case CGColorSpaceModel.Monochrome:
-				red = green = blue = c [0];
-				break;
-			case CGColorSpaceModel.CMYK:
+			if (ColorSpace.Model == CGColorSpaceModel.CMYK) {
 				red = (1 - c [0]) * (1 - c [3]);
 				green = (1 - c [1]) * (1 - c [3]);
 				blue = (1 - c [2]) * (1 - c [3]);
-				break;
-			default:
+			} else {
 				red = c [0];
 				green = c [1];
 				blue = c [2];
-				break;
 			}
 		}
 	}

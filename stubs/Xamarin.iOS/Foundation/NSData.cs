@@ -16,11 +16,6 @@ namespace Foundation {
 			Marshal.Copy (data, 0, bytes, length);
 		}
 
-		~NSData ()
-		{
-			Dispose (false);
-		}
-
 		public static NSData FromArray (byte [] buffer)
 		{
 			return new NSData (buffer);

@@ -9,13 +9,8 @@ namespace Foundation {
 	public partial class NSObject : INativeObject, IDisposable {
 		IntPtr handle;
 
-		public NSObject ()
+		public NSObject () : this (IntPtr.Zero)
 		{
-			// A constructor run for a handle that "alloc" made takes that handle over.
-			handle = Runtime.TakePendingHandle (GetType ());
-			if (handle == IntPtr.Zero)
-				handle = Runtime.NewHandle ();
-			Runtime.Register (this, handle);
 		}
 
 		protected NSObject (IntPtr handle)

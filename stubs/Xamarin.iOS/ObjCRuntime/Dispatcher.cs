@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using CoreGraphics;
 using Foundation;
 
 namespace ObjCRuntime {
@@ -11,7 +10,7 @@ namespace ObjCRuntime {
 		const BindingFlags DeclaredStatic = BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 		static readonly object gate = new object ();
-		// What an [Export] selector names on a type: a method, a property's getter or setter, or a constructor.
+		// What an [Export] selector names on a type: a method, or a property's getter or setter.
 		static readonly Dictionary<(Type, string, bool), MethodBase> declared = new Dictionary<(Type, string, bool), MethodBase> ();
 
 		static readonly HashSet<string> classBuiltins = new HashSet<string> { "alloc", "class", "respondsToSelector:", "instancesRespondToSelector:" };
@@ -46,13 +45,6 @@ namespace ObjCRuntime {
 					return prop.GetMethod;
 				if (prop.SetMethod != null && SetterName (export.Selector) == selector)
 					return prop.SetMethod;
-			}
-			if (!classSide) {
-				foreach (var ctor in type.GetConstructors (flags)) {
-					var export = (ExportAttribute) Attribute.GetCustomAttribute (ctor, typeof (ExportAttribute), true);
-					if (export != null && export.Selector == selector)
-						return ctor;
-				}
 			}
 			return null;
 		}
@@ -147,10 +139,6 @@ namespace ObjCRuntime {
 				values [i] = ConvertArgument (args [i], parameters [i].ParameterType);
 
 			try {
-				if (target is ConstructorInfo ctor) {
-					var obj = Runtime.Construct (receiver, ctor, values);
-					return obj.Handle;
-				}
 				if (classSide)
 					return target.Invoke (null, values);
 				var self = Runtime.GetNSObject (receiver);
@@ -165,37 +153,19 @@ namespace ObjCRuntime {
 		{
 			if (value == null || type.IsInstanceOfType (value))
 				return value;
-			if (value is IntPtr ptr) {
-				if (type == typeof (string))
-					return Runtime.GetNSObject (ptr)?.ToString ();
-				if (type == typeof (Class))
-					return ptr == IntPtr.Zero ? null : new Class (ptr);
-				if (type == typeof (Selector))
-					return ptr == IntPtr.Zero ? null : new Selector (Selector.GetName (ptr));
-				if (typeof (INativeObject).IsAssignableFrom (type))
-					return Runtime.GetNSObject (ptr);
-				value = ptr.ToInt64 ();
-			}
+			if (value is IntPtr ptr && typeof (INativeObject).IsAssignableFrom (type))
+				return Runtime.GetNSObject (ptr);
 			long number;
 			switch (value) {
 			case nint n: number = (long) n; break;
 			case bool b: number = b ? 1 : 0; break;
 			case int i: number = i; break;
-			case long l: number = l; break;
 			default: throw new InvalidCastException (string.Format ("Can't pass a {0} as a {1}", value.GetType (), type));
 			}
 			if (type.IsEnum)
 				return Enum.ToObject (type, number);
 			if (type == typeof (bool))
 				return number != 0;
-			if (type == typeof (nint))
-				return (nint) number;
-			if (type == typeof (nuint))
-				return (nuint) number;
-			if (type == typeof (nfloat))
-				return (nfloat) (double) number;
-			if (type == typeof (IntPtr))
-				return new IntPtr (number);
 			return System.Convert.ChangeType (number, type);
 		}
 
@@ -209,10 +179,7 @@ namespace ObjCRuntime {
 				case null: return IntPtr.Zero;
 				case IntPtr p: return p;
 				case INativeObject o: return o.Handle;
-				case string s: return new NSString (s).Handle;
 				}
-			} else if (returnType == typeof (CGRect)) {
-				return value is CGRect r ? r : default (CGRect);
 			} else if (value == null) {
 				return Activator.CreateInstance (returnType);
 			}

@@ -19,11 +19,9 @@ namespace ObjCRuntime {
 		// Native methods that the platform classes have without a managed [Export] member: class name -> selectors.
 		static readonly Dictionary<string, string []> builtinInstanceMethods = new Dictionary<string, string []> {
 			{ "NSObject", new [] { "init" } },
-			{ "UIViewController", new [] { "loadView" } },
-			{ "UIView", new [] { "intrinsicContentSize", "engine:willBreakConstraint:dueToMutuallyExclusiveConstraints:" } },
+			{ "UIView", new [] { "engine:willBreakConstraint:dueToMutuallyExclusiveConstraints:" } },
 			{ "UIWindow", new [] { "engine:willBreakConstraint:dueToMutuallyExclusiveConstraints:" } },
 			{ "UIImage", new [] { "initWithContentsOfFile:" } },
-			{ "UIImageView", new [] { "image" } },
 		};
 		static readonly Dictionary<string, string []> builtinClassMethods = new Dictionary<string, string []> {
 			{ "UIImage", new [] { "fromBundle:", "imageNamed:", "imageWithContentsOfFile:" } },

@@ -14,10 +14,6 @@ namespace ObjCRuntime {
 		// Handles made by "alloc" that have no managed instance yet, with the type they were allocated as.
 		static readonly Dictionary<IntPtr, Type> allocated = new Dictionary<IntPtr, Type> ();
 
-		// Set while a constructor runs for a handle that "alloc" made, so that NSObject () adopts it.
-		[ThreadStatic] static IntPtr pendingHandle;
-		[ThreadStatic] static Type pendingType;
-
 		// Handles of objects, classes, selectors and methods come from one counter, so they never collide.
 		internal static IntPtr NewHandle ()
 		{
@@ -44,29 +40,6 @@ namespace ObjCRuntime {
 		{
 			lock (gate)
 				objects.Remove (handle);
-		}
-
-		internal static IntPtr TakePendingHandle (Type type)
-		{
-			if (pendingHandle == IntPtr.Zero || pendingType != type)
-				return IntPtr.Zero;
-			var handle = pendingHandle;
-			pendingHandle = IntPtr.Zero;
-			pendingType = null;
-			return handle;
-		}
-
-		// Runs a constructor so that the object it builds takes over an allocated handle.
-		internal static NSObject Construct (IntPtr handle, ConstructorInfo ctor, object [] args)
-		{
-			pendingHandle = handle;
-			pendingType = ctor.DeclaringType;
-			try {
-				return (NSObject) ctor.Invoke (args);
-			} finally {
-				pendingHandle = IntPtr.Zero;
-				pendingType = null;
-			}
 		}
 
 		// The type an object handle belongs to, also when "alloc" made it and no instance exists yet.

@@ -6,27 +6,14 @@ using CoreGraphics;
 using Foundation;
 
 namespace UIKit {
-	// The view that shows a bar item that has no custom view: its title or image.
+	// The view that shows a bar item that has no custom view: its title or image (text and images are not drawn here).
 	[Register ("UIBarItemView", true)]
 	class UIBarItemView : UIView {
-		readonly UILabel label = new UILabel { TextAlignment = UITextAlignment.Center };
-		readonly UIImageView imageView = new UIImageView ();
 		readonly UIBarItem item;
 
 		public UIBarItemView (UIBarItem item)
 		{
 			this.item = item;
-			AddSubview (imageView);
-			AddSubview (label);
-			Update ();
-		}
-
-		// Shows what the item holds now.
-		public void Update ()
-		{
-			label.Text = item.Title;
-			imageView.Image = item.Image;
-			SetNeedsLayout ();
 		}
 
 		// Room for the title in the 17-point system font, or for the image, with 8 points either side.
@@ -39,13 +26,6 @@ namespace UIKit {
 					width = Math.Max (width, (double) new NSString (item.Title).StringSize (UIFont.SystemFontOfSize (17)).Width);
 				return (nfloat) (width + 16);
 			}
-		}
-
-		public override void LayoutSubviews ()
-		{
-			base.LayoutSubviews ();
-			label.Frame = Bounds;
-			imageView.Frame = Bounds;
 		}
 	}
 
@@ -77,9 +57,12 @@ namespace UIKit {
 
 		internal UIBarItemView ItemView { get; set; }
 
+		// The view that shows the item in its bar.
+		[Export ("view")]
+		internal virtual UIView View => ItemView ?? (ItemView = new UIBarItemView (this));
+
 		void ItemChanged ()
 		{
-			ItemView?.Update ();
 			Bar?.SetNeedsLayout ();
 		}
 	}
@@ -109,14 +92,7 @@ namespace UIKit {
 		}
 
 		// The view that shows the item: its custom view, or else a view of its own.
-		[Export ("view")]
-		internal UIView View {
-			get {
-				if (customView != null)
-					return customView;
-				return ItemView ?? (ItemView = new UIBarItemView (this));
-			}
-		}
+		internal override UIView View => customView ?? base.View;
 
 		internal nfloat PreferredWidth {
 			get {
@@ -138,18 +114,14 @@ namespace UIKit {
 		public UITabBarItem (UITabBarSystemItem systemItem, nint tag)
 		{
 		}
-
-		// The view that shows the item in its tab bar.
-		[Export ("view")]
-		internal UIView View {
-			get { return ItemView ?? (ItemView = new UIBarItemView (this)); }
-		}
 	}
 
 	[Register ("UINavigationItem", true)]
 	public partial class UINavigationItem : NSObject {
 		UIView titleView;
 		UIBarItemView titleLabelView;
+		// The title, as the item that the title label shows.
+		readonly UIBarItem titleItem = new UIBarItem ();
 		UIBarButtonItem [] leftItems = new UIBarButtonItem [0];
 		UIBarButtonItem [] rightItems = new UIBarButtonItem [0];
 
@@ -159,6 +131,14 @@ namespace UIKit {
 		void Changed ()
 		{
 			NavigationBar?.ItemsChanged ();
+		}
+
+		public virtual string Title {
+			get { return titleItem.Title; }
+			set {
+				titleItem.Title = value;
+				Changed ();
+			}
 		}
 
 		[Export ("titleView")]
@@ -177,7 +157,7 @@ namespace UIKit {
 				if (titleView != null)
 					return titleView;
 				if (titleLabelView == null)
-					titleLabelView = new UIBarItemView (new UIBarItem ());
+					titleLabelView = new UIBarItemView (titleItem);
 				return titleLabelView;
 			}
 		}
@@ -225,7 +205,7 @@ namespace UIKit {
 		{
 			MoveItems (this, this.items, items);
 			this.items = items;
-			ShowItemViews ();
+			ShowItemViews (this, itemViews, items);
 			LayoutItems ();
 		}
 
@@ -241,14 +221,14 @@ namespace UIKit {
 					item.Bar = bar;
 		}
 
-		// The item views follow the toolbar's other subviews, in the order of the items.
-		void ShowItemViews ()
+		// The item views follow the bar's other subviews, in the order of the items.
+		internal static void ShowItemViews (UIView bar, List<UIView> shown, UIBarItem [] items)
 		{
 			var views = new List<UIView> ();
 			if (items != null)
 				foreach (var item in items)
 					views.Add (item.View);
-			ShowBarItemViews (this, itemViews, views);
+			ShowBarItemViews (bar, shown, views);
 		}
 
 		// Makes views (in order) the last subviews of bar, in place of the item views shown so far; nothing moves
@@ -273,7 +253,7 @@ namespace UIKit {
 		public override void LayoutSubviews ()
 		{
 			base.LayoutSubviews ();
-			ShowItemViews ();
+			ShowItemViews (this, itemViews, items);
 			LayoutItems ();
 		}
 
@@ -391,23 +371,14 @@ namespace UIKit {
 		{
 			UIToolbar.MoveItems (this, this.items, items);
 			this.items = items;
-			ShowItemViews ();
+			UIToolbar.ShowItemViews (this, itemViews, items);
 			LayoutItems ();
-		}
-
-		void ShowItemViews ()
-		{
-			var views = new List<UIView> ();
-			if (items != null)
-				foreach (var item in items)
-					views.Add (item.View);
-			UIToolbar.ShowBarItemViews (this, itemViews, views);
 		}
 
 		public override void LayoutSubviews ()
 		{
 			base.LayoutSubviews ();
-			ShowItemViews ();
+			UIToolbar.ShowItemViews (this, itemViews, items);
 			LayoutItems ();
 		}
 

@@ -15,58 +15,28 @@ namespace UIKit {
 		protected internal UIControl (IntPtr handle) : base (handle)
 		{
 		}
-
-		[Export ("enabled")]
-		public virtual bool Enabled { get; set; } = true;
-
-		[Export ("selected")]
-		public virtual bool Selected { get; set; }
-
-		[Export ("highlighted")]
-		public virtual bool Highlighted { get; set; }
-
-		[Export ("state")]
-		public virtual UIControlState State {
-			get {
-				var state = UIControlState.Normal;
-				if (!Enabled)
-					state |= UIControlState.Disabled;
-				if (Selected)
-					state |= UIControlState.Selected;
-				if (Highlighted)
-					state |= UIControlState.Highlighted;
-				return state;
-			}
-		}
 	}
 
 	[Register ("UIButton", true)]
 	public partial class UIButton : UIControl {
 		// Per control state; a state with no value of its own shows the Normal one, as on iOS.
 		readonly Dictionary<UIControlState, string> titles = new Dictionary<UIControlState, string> ();
-		readonly Dictionary<UIControlState, NSAttributedString> attributedTitles = new Dictionary<UIControlState, NSAttributedString> ();
 		readonly Dictionary<UIControlState, UIColor> titleColors = new Dictionary<UIControlState, UIColor> ();
 		readonly Dictionary<UIControlState, UIColor> titleShadowColors = new Dictionary<UIControlState, UIColor> ();
 		readonly Dictionary<UIControlState, UIImage> images = new Dictionary<UIControlState, UIImage> ();
 		readonly Dictionary<UIControlState, UIImage> backgroundImages = new Dictionary<UIControlState, UIImage> ();
 
-		UILabel titleLabel;
-		UIImageView imageView;
-
 		public UIButton ()
 		{
-			InitButton ();
 		}
 
 		public UIButton (UIButtonType type)
 		{
-			InitButton ();
 			ButtonType = type;
 		}
 
 		protected internal UIButton (IntPtr handle) : base (handle)
 		{
-			InitButton ();
 			lock (pendingTypes) {
 				UIButtonType type;
 				if (pendingTypes.TryGetValue (handle, out type)) {
@@ -74,14 +44,6 @@ namespace UIKit {
 					pendingTypes.Remove (handle);
 				}
 			}
-		}
-
-		void InitButton ()
-		{
-			imageView = new UIImageView ();
-			titleLabel = new UILabel ();
-			AddSubview (imageView);
-			AddSubview (titleLabel);
 		}
 
 		public static UIButton FromType (UIButtonType type)
@@ -114,24 +76,12 @@ namespace UIKit {
 			return null;
 		}
 
-		void Set<T> (Dictionary<UIControlState, T> values, T value, UIControlState state) where T : class
+		static void Set<T> (Dictionary<UIControlState, T> values, T value, UIControlState state) where T : class
 		{
 			if (value == null)
 				values.Remove (state);
 			else
 				values [state] = value;
-			ShowState ();
-		}
-
-		// The title label and image view show what belongs to the current state.
-		void ShowState ()
-		{
-			var state = State;
-			titleLabel.Text = ForState (titles, state);
-			titleLabel.AttributedText = ForState (attributedTitles, state);
-			titleLabel.TextColor = ForState (titleColors, state);
-			titleLabel.ShadowColor = ForState (titleShadowColors, state);
-			imageView.Image = ForState (images, state);
 		}
 
 		[Export ("setTitle:forState:")]
@@ -140,10 +90,10 @@ namespace UIKit {
 			Set (titles, title, forState);
 		}
 
+		// Nothing here reads an attributed title back, so it is not kept.
 		[Export ("setAttributedTitle:forState:")]
 		public virtual void SetAttributedTitle (NSAttributedString title, UIControlState state)
 		{
-			Set (attributedTitles, title, state);
 		}
 
 		[Export ("setTitleColor:forState:")]

@@ -7,9 +7,6 @@ namespace UIKit {
 		[Export ("text")]
 		public virtual string Text { get; set; }
 
-		[Export ("attributedText")]
-		public virtual NSAttributedString AttributedText { get; set; }
-
 		[Export ("font")]
 		public virtual UIFont Font { get; set; }
 

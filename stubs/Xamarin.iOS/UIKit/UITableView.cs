@@ -209,23 +209,13 @@ namespace UIKit {
 
 	[Register ("UITableViewHeaderFooterView", true)]
 	public partial class UITableViewHeaderFooterView : UIView {
-		readonly UILabel textLabel;
-
+		// The section title it shows (text is not drawn here).
 		internal UITableViewHeaderFooterView (string text)
 		{
-			textLabel = new UILabel { Text = text };
-			AddSubview (textLabel);
+			Text = text;
 		}
 
-		internal string Text {
-			get { return textLabel.Text; }
-		}
-
-		public override void LayoutSubviews ()
-		{
-			base.LayoutSubviews ();
-			textLabel.Frame = new CGRect (15, 0, (nfloat) Math.Max (0, (double) Bounds.Width - 30), Bounds.Height);
-		}
+		internal string Text { get; }
 	}
 
 	[Register ("UITableViewCell", true)]

@@ -41,8 +41,4 @@ namespace UIKit {
 
 		public virtual nfloat IndentationWidth { get; set; } = 10;
 	}
-
-	public partial class UINavigationItem {
-		public virtual string Title { get; set; }
-	}
 }

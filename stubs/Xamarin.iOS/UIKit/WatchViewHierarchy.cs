@@ -43,7 +43,7 @@ namespace UIKit {
 					cell.AddSubview (view);
 					view = cell;
 				}
-				if (along > 0)
+				if (item != items [0])
 					along += spacing ?? DefaultSpacing;
 				var free = vertical ? width - size.Width : height - size.Height;
 				var align = Text (item, vertical ? "alignment" : "verticalAlignment");
