@@ -48,7 +48,8 @@ public class AssemblyTests : IClassFixture<ServerTests.Http>
 			new AssemblyResource { Name = "UserAssembly.dll", Content = File.ReadAllBytes (dll + ".dll"), Symbols = File.ReadAllBytes (dll + ".pdb") },
 		});
 
-		Assert.Contains ("Could not load assembly `Broken.dll'", server.Output.ToString ());
+		lock (server.Output)
+			Assert.Contains ("Could not load assembly `Broken.dll'", server.Output.ToString ());
 		var myView = classes ["MyView"];
 		Assert.Equal (("MyView", "UserAssembly.MyView"), (myView.ObjCTypeName, myView.Type.FullName));
 		var fill = Assert.Single (myView.CustomProperties);

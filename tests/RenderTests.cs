@@ -100,8 +100,10 @@ public class RenderTests : IClassFixture<ServerTests.Http>
 		var unknown = server.Send (new CommandRequest<string> (RequestVerb.Post, $"/1/session/{server.CreateSession ().Id}/xml", "<render xamarin-freeze-misplacements=\"False\"><full><frobnicator/></full></render>"));
 
 		Assert.Null (view.Error);
-		Assert.Contains ("Could not find UIKit.UIView.frobnication", server.Output.ToString ());
-		Assert.Contains ("Could not find UIKit.UIView.frobnicator", server.Output.ToString ());
+		lock (server.Output) {
+			Assert.Contains ("Could not find UIKit.UIView.frobnication", server.Output.ToString ());
+			Assert.Contains ("Could not find UIKit.UIView.frobnicator", server.Output.ToString ());
+		}
 		Assert.Equal (500, unknown.Status);
 		Assert.Equal ("Could not parse element 'frobnicator'", unknown.Exception.Message);
 	}

@@ -45,7 +45,8 @@ public class ResourceTests : IClassFixture<ServerTests.Http>
 			new ImageResource { Type = ImageResource.ResourceType.Image, ResourceName = "dot.png", Content = Png, Size = new SizeF (30, 20) });
 		var imageView = (ProxiedView) server.Render (Xib, session).WalkChildren ().Single (m => m.Id == "img");
 		Assert.Equal (new SizeF (30, 20), imageView.IntrinsicSize);
-		Assert.Contains ("Could not load image resource 'broken.png'", server.Output.ToString ());
+		lock (server.Output)
+			Assert.Contains ("Could not load image resource 'broken.png'", server.Output.ToString ());
 	}
 
 	[Fact]

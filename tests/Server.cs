@@ -96,7 +96,8 @@ public sealed class Server : IDisposable
 			: (CommandRequest) Activator.CreateInstance (typeof (CommandRequest<>).MakeGenericType (payload.GetType ()), verb, path, payload, parameters);
 		var response = Send (request);
 		if (response.Status != 200)
-			throw new InvalidOperationException ($"{response.Status}: {response.Exception?.Message}\n{Output}");
+			lock (Output)
+				throw new InvalidOperationException ($"{response.Status}: {response.Exception?.Message}\n{Output}");
 		return ((CommandResponse<T>) response).Payload;
 	}
 

@@ -59,7 +59,9 @@ public class ServerTests : IClassFixture<ServerTests.Http>
 		using var process = Server.Start (null, null, null, output);
 
 		Assert.True (process.WaitForExit (60000));
+		process.WaitForExit ();
 		Assert.Equal (0, process.ExitCode);
-		Assert.Contains ("You must specify either the `UNIX_PORT` or `HTTP_PORT`", output.ToString ());
+		lock (output)
+			Assert.Contains ("You must specify either the `UNIX_PORT` or `HTTP_PORT`", output.ToString ());
 	}
 }
