@@ -38,6 +38,28 @@ public class AssemblyTests : IClassFixture<ServerTests.Http>
 </document>
 """;
 
+	const string Storyboard = """
+<document type="com.apple.InterfaceBuilder3.CocoaTouch.Storyboard.XIB" version="3.0" targetRuntime="iOS.CocoaTouch" useAutolayout="YES" initialViewController="s1">
+	<scenes>
+		<scene sceneID="c1">
+			<objects>
+				<viewController id="s1" customClass="ShopViewController" sceneMemberID="viewController">
+					<view key="view" id="sv1">
+						<rect key="frame" x="0.0" y="0.0" width="375" height="667"/>
+						<color key="backgroundColor" white="1" alpha="1" colorSpace="calibratedWhite"/>
+					</view>
+					<userDefinedRuntimeAttributes>
+						<userDefinedRuntimeAttribute type="color" keyPath="accent">
+							<color key="value" red="0.0" green="0.0" blue="1" alpha="1" colorSpace="calibratedRGB"/>
+						</userDefinedRuntimeAttribute>
+					</userDefinedRuntimeAttributes>
+				</viewController>
+			</objects>
+		</scene>
+	</scenes>
+</document>
+""";
+
 	[Fact]
 	public void LoadsTheCustomClassesOfTheAssembliesThatLoadAndRendersThemAwake ()
 	{
@@ -67,5 +89,12 @@ public class AssemblyTests : IClassFixture<ServerTests.Http>
 		// dot.png is the assembly's embedded 3×2 image.
 		Assert.Equal (new System.Drawing.SizeF (3, 2), views ["i1"].IntrinsicSize);
 		Assert.Equal ("Custom class of type 'UserAssembly.MyView' is not a subclass of 'UIKit.UILabel'", views ["l1"].Error.Message);
+
+		// A custom view controller is listed and renders as its scene's controller, awake with the runtime attribute's colour.
+		Assert.Equal ("accent", Assert.Single (classes ["ShopViewController"].CustomProperties).Name);
+		var shop = Assert.IsType<Storyboard> (server.Render (Storyboard, session.Id)).Scenes.Single ().ViewController;
+		Assert.Equal ("UserAssembly.ShopViewController", classes [shop.CustomClass].Type.FullName);
+		Assert.Null (shop.Error);
+		Assert.Equal (Png.Blue, Png.Pixel (shop.RenderedImage, 100, 600));
 	}
 }

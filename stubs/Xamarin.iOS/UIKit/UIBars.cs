@@ -194,6 +194,14 @@ namespace UIKit {
 		UIBarButtonItem [] items;
 		readonly List<UIView> itemViews = new List<UIView> ();
 
+		public UIToolbar ()
+		{
+		}
+
+		protected UIToolbar (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("items")]
 		public virtual UIBarButtonItem [] Items {
 			get { return items; }
@@ -282,6 +290,14 @@ namespace UIKit {
 		readonly List<UINavigationItem> items = new List<UINavigationItem> ();
 		readonly List<UIView> itemViews = new List<UIView> ();
 
+		public UINavigationBar ()
+		{
+		}
+
+		protected UINavigationBar (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("titleTextAttributes")]
 		public virtual UIStringAttributes TitleTextAttributes { get; set; }
 
@@ -365,6 +381,14 @@ namespace UIKit {
 	public partial class UITabBar : UIView {
 		UITabBarItem [] items;
 		readonly List<UIView> itemViews = new List<UIView> ();
+
+		public UITabBar ()
+		{
+		}
+
+		protected UITabBar (IntPtr handle) : base (handle)
+		{
+		}
 
 		[Export ("setItems:animated:")]
 		public virtual void SetItems (UITabBarItem [] items, bool animated)

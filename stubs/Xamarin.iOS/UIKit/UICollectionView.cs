@@ -28,6 +28,14 @@ namespace UIKit {
 
 	[Register ("UICollectionViewLayout", true)]
 	public partial class UICollectionViewLayout : NSObject {
+		public UICollectionViewLayout ()
+		{
+		}
+
+		protected UICollectionViewLayout (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("collectionView")]
 		public virtual UICollectionView CollectionView { get; internal set; }
 
@@ -225,6 +233,14 @@ namespace UIKit {
 
 	[Register ("UICollectionReusableView", true)]
 	public partial class UICollectionReusableView : UIView {
+		public UICollectionReusableView ()
+		{
+		}
+
+		protected UICollectionReusableView (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("reuseIdentifier")]
 		public virtual NSString ReuseIdentifier { get; internal set; }
 	}
@@ -234,6 +250,12 @@ namespace UIKit {
 		readonly UIView contentView;
 
 		public UICollectionViewCell ()
+		{
+			contentView = new UIView (Bounds);
+			AddSubview (contentView);
+		}
+
+		protected UICollectionViewCell (IntPtr handle) : base (handle)
 		{
 			contentView = new UIView (Bounds);
 			AddSubview (contentView);
@@ -263,6 +285,10 @@ namespace UIKit {
 		public UICollectionView (CGRect frame, UICollectionViewLayout layout) : base (frame)
 		{
 			CollectionViewLayout = layout;
+		}
+
+		protected UICollectionView (IntPtr handle) : base (handle)
+		{
 		}
 
 		[Export ("collectionViewLayout")]

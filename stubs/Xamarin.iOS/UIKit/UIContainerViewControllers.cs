@@ -83,6 +83,10 @@ namespace UIKit {
 				PushViewController (rootViewController, false);
 		}
 
+		protected UINavigationController (IntPtr handle) : base (handle)
+		{
+		}
+
 		public virtual UINavigationBar NavigationBar {
 			get {
 				if (navigationBar == null) {
@@ -161,6 +165,14 @@ namespace UIKit {
 
 		UITabBar tabBar;
 		UIViewController selectedViewController;
+
+		public UITabBarController ()
+		{
+		}
+
+		protected UITabBarController (IntPtr handle) : base (handle)
+		{
+		}
 
 		public virtual UITabBar TabBar {
 			get {
@@ -266,6 +278,10 @@ namespace UIKit {
 			SpineLocation = spineLocation;
 		}
 
+		protected UIPageViewController (IntPtr handle) : base (handle)
+		{
+		}
+
 		public virtual UIPageViewControllerNavigationOrientation NavigationOrientation { get; private set; }
 
 		public virtual UIPageViewControllerSpineLocation SpineLocation { get; private set; }
@@ -324,6 +340,10 @@ namespace UIKit {
 			this.layout = layout;
 		}
 
+		protected UICollectionViewController (IntPtr handle) : base (handle)
+		{
+		}
+
 		public override void LoadView ()
 		{
 			View = new UICollectionView (UIScreen.MainScreen.Bounds, layout ?? new UICollectionViewFlowLayout ());
@@ -332,6 +352,14 @@ namespace UIKit {
 
 	[Register ("UITableViewController", true)]
 	public partial class UITableViewController : UIViewController {
+		public UITableViewController ()
+		{
+		}
+
+		protected UITableViewController (IntPtr handle) : base (handle)
+		{
+		}
+
 		public virtual UITableView TableView {
 			get { return View as UITableView; }
 			set { View = value; }

@@ -157,6 +157,14 @@ namespace UIKit {
 		float minValue;
 		float maxValue = 1;
 
+		public UISlider ()
+		{
+		}
+
+		protected UISlider (IntPtr handle) : base (handle)
+		{
+		}
+
 		// As on iOS, the value stays within the range, and changing the range moves the value into it.
 		[Export ("value")]
 		public virtual float Value {
@@ -192,6 +200,14 @@ namespace UIKit {
 		nint currentPage;
 		nint pages;
 
+		public UIPageControl ()
+		{
+		}
+
+		protected UIPageControl (IntPtr handle) : base (handle)
+		{
+		}
+
 		// As on iOS, the current page stays between 0 and the last page.
 		[Export ("currentPage")]
 		public virtual nint CurrentPage {
@@ -211,6 +227,14 @@ namespace UIKit {
 
 	[Register ("UITextField", true)]
 	public partial class UITextField : UIControl {
+		public UITextField ()
+		{
+		}
+
+		protected UITextField (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("adjustsFontSizeToFitWidth")]
 		public virtual bool AdjustsFontSizeToFitWidth { get; set; }
 
@@ -220,15 +244,37 @@ namespace UIKit {
 
 	[Register ("UIDatePicker", true)]
 	public partial class UIDatePicker : UIControl {
+		public UIDatePicker ()
+		{
+		}
+
+		protected UIDatePicker (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("datePickerMode")]
 		public virtual UIDatePickerMode Mode { get; set; } = UIDatePickerMode.DateAndTime;
 	}
 
 	[Register ("UIStepper", true)]
 	public partial class UIStepper : UIControl {
+		public UIStepper ()
+		{
+		}
+
+		protected UIStepper (IntPtr handle) : base (handle)
+		{
+		}
 	}
 
 	[Register ("UISwitch", true)]
 	public partial class UISwitch : UIControl {
+		public UISwitch ()
+		{
+		}
+
+		protected UISwitch (IntPtr handle) : base (handle)
+		{
+		}
 	}
 }

@@ -18,6 +18,10 @@ namespace UIKit {
 			this.image = image;
 		}
 
+		protected UIImageView (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("image")]
 		public virtual UIImage Image {
 			get { return image; }

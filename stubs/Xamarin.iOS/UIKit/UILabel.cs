@@ -1,9 +1,18 @@
 // Stand-in for the iOS SDK: UILabel, a view that stores its text and how it is drawn.
+using System;
 using Foundation;
 
 namespace UIKit {
 	[Register ("UILabel", true)]
 	public partial class UILabel : UIView {
+		public UILabel ()
+		{
+		}
+
+		protected UILabel (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("text")]
 		public virtual string Text { get; set; }
 

@@ -1,4 +1,5 @@
 // Stand-in for the iOS SDK: UIScrollView, a view that stores its content size, insets and indicator settings.
+using System;
 using CoreGraphics;
 using Foundation;
 
@@ -15,6 +16,11 @@ namespace UIKit {
 		}
 
 		public UIScrollView (CGRect frame) : base (frame)
+		{
+			InitScrollView ();
+		}
+
+		protected UIScrollView (IntPtr handle) : base (handle)
 		{
 			InitScrollView ();
 		}

@@ -7,6 +7,14 @@ using Foundation;
 namespace UIKit {
 	[Register ("UISegmentedControl", true)]
 	public partial class UISegmentedControl : UIControl {
+		public UISegmentedControl ()
+		{
+		}
+
+		protected UISegmentedControl (IntPtr handle) : base (handle)
+		{
+		}
+
 		// One segment: a subview of the control that holds the label or image view showing its content.
 		[Register ("UISegment", true)]
 		class UISegment : UIView {

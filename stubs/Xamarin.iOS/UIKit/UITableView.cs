@@ -38,6 +38,10 @@ namespace UIKit {
 			Style = style;
 		}
 
+		protected UITableView (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("style")]
 		public virtual UITableViewStyle Style { get; private set; }
 

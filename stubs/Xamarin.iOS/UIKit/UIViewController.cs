@@ -15,6 +15,14 @@ namespace UIKit {
 		readonly List<UIViewController> childViewControllers = new List<UIViewController> ();
 		LayoutGuide topLayoutGuide, bottomLayoutGuide;
 
+		public UIViewController ()
+		{
+		}
+
+		protected UIViewController (IntPtr handle) : base (handle)
+		{
+		}
+
 		// Reading View loads it through "loadView" (which src may have swizzled) the first time.
 		public virtual UIView View {
 			get {

@@ -6,6 +6,14 @@ using Foundation;
 namespace UIKit {
 	[Register ("UIActivityIndicatorView", true)]
 	public partial class UIActivityIndicatorView : UIView {
+		public UIActivityIndicatorView ()
+		{
+		}
+
+		protected UIActivityIndicatorView (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("hidesWhenStopped")]
 		public virtual bool HidesWhenStopped { get; set; } = true;
 
@@ -19,11 +27,26 @@ namespace UIKit {
 
 	[Register ("UIProgressView", true)]
 	public partial class UIProgressView : UIView {
+		public UIProgressView ()
+		{
+		}
+
+		protected UIProgressView (IntPtr handle) : base (handle)
+		{
+		}
 	}
 
 	[Register ("UIPickerView", true)]
 	public partial class UIPickerView : UIView {
 		nint [] selectedRows = new nint [0];
+
+		public UIPickerView ()
+		{
+		}
+
+		protected UIPickerView (IntPtr handle) : base (handle)
+		{
+		}
 
 		[Export ("showsSelectionIndicator")]
 		public virtual bool ShowSelectionIndicator { get; set; }
@@ -69,18 +92,41 @@ namespace UIKit {
 
 	[Register ("UITextView", true)]
 	public partial class UITextView : UIScrollView {
+		public UITextView ()
+		{
+		}
+
+		protected UITextView (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("font")]
 		public virtual UIFont Font { get; set; }
 	}
 
 	[Register ("UISearchBar", true)]
 	public partial class UISearchBar : UIView {
+		public UISearchBar ()
+		{
+		}
+
+		protected UISearchBar (IntPtr handle) : base (handle)
+		{
+		}
+
 		[Export ("scopeButtonTitles")]
 		public virtual string [] ScopeButtonTitles { get; set; }
 	}
 
 	[Register ("UIWebView", true)]
 	public partial class UIWebView : UIView {
+		public UIWebView ()
+		{
+		}
+
+		protected UIWebView (IntPtr handle) : base (handle)
+		{
+		}
 	}
 
 	[Register ("UIVisualEffect", true)]
