@@ -26,7 +26,7 @@ namespace MonoTouch.Design
         /// <summary>
         /// Sets the value only when the key is absent; existing entries are never overwritten.
         /// </summary>
-        public static void TrySetValue(this NSDictionary self, string key, NSObject value)
+        public static void TrySetValue(this NSMutableDictionary self, string key, NSObject value)
         {
             var nskey = (NSString)key;
             if (!self.ContainsKey(nskey))

@@ -50,9 +50,9 @@ namespace MonoTouch.Design {
 			/// The association to the object is non atomic and the associated object is copied.
 			CopyNonatomic = 3,
 			/// A strong reference to the associated object.
-			Retain = 1401,
+			Retain = 769,
 			/// The association to the object is atomic and the associated object is copied.
-			Copy = 1403
+			Copy = 771
 		};
 
 		[DllImport (LIB_OBJC, EntryPoint="objc_setAssociatedObject")]
@@ -427,7 +427,7 @@ namespace MonoTouch.Design {
 		#region UIView
 		public static UIImage CaptureScreenImage ()
 		{
-			return Runtime.GetNSObject<UIImage> (_UICreateScreenUIImage ());
+			return Runtime.GetNSObject<UIImage> (_UICreateScreenUIImage (), true);
 		}
 
 		public static void SetOrientation (this UIDevice device, UIDeviceOrientation orientation, bool animated)

@@ -199,13 +199,13 @@ namespace MonoTouch.Design
 			// Without a sectionInset element an empty one is used, so every inset becomes 0.
 			var sectionInset = context.AsXElement.ElementByKey ("sectionInset") ?? new XElement ("inset");
 
-			// The arguments go to top, left, bottom, right in that order and are read from maxY,
-			// minX, maxX, minY in turn.
+			// The arguments go to top, left, bottom, right in that order and are read from minY,
+			// minX, maxY, maxX in turn.
 			layout.SectionInset = new UIEdgeInsets (
-				sectionInset.AttributeOrDefault ("maxY", 0f),
+				sectionInset.AttributeOrDefault ("minY", 0f),
 				sectionInset.AttributeOrDefault ("minX", 0f),
-				sectionInset.AttributeOrDefault ("maxX", 0f),
-				sectionInset.AttributeOrDefault ("minY", 0f)
+				sectionInset.AttributeOrDefault ("maxY", 0f),
+				sectionInset.AttributeOrDefault ("maxX", 0f)
 			);
 
 			layout.MinimumInteritemSpacing = context.AsXElement.AttributeOrDefault ("minimumInteritemSpacing", 0f);
@@ -414,7 +414,7 @@ namespace MonoTouch.Design
 		{
 			var pickerView = new UIPickerView {
 				Model = new DefaultPickerViewModel (),
-				ShowSelectionIndicator = context.AsXElement.Attribute ("showsSelectionIndicator") == null
+				ShowSelectionIndicator = context.AsXElement.Attribute ("showsSelectionIndicator") != null
 			};
 
 			// Selects row 2, the middle one of the five sample rows, in component 0.

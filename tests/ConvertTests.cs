@@ -78,6 +78,8 @@ public class ConvertTests : IClassFixture<ServerTests.Http>
 	{
 		// Named as the current xib form, the archive needs no conversion.
 		Assert.Equal (ArchiveXib, Post (ArchiveXib, typeof (XibDocumentFormat).FullName));
+		// A type that is no format is not built, and the document's own format is used.
+		Assert.IsType<XibDocumentFormat> (FileFormat.GetFormat (XDocument.Parse (Post (ArchiveXib, "System.Text.StringBuilder")).Root));
 	}
 
 	[Fact]

@@ -125,5 +125,23 @@ Will attempt to recover by breaking constraint
 		Assert.Equal (new [] { box, Handle (root) + " " + box, legacy }, conflicts.Select (c => string.Join (" ", c.HintViewIds.Select (h => "0x" + h.ToString ("x")))));
 		Assert.Equal (new [] { "width", "leading" }, Ids (root.Constraints.Where (c => c.IsConflicting)));
 		Assert.Equal (new [] { "legacy" }, Ids (root.WalkChildren ().OfType<ProxiedView> ().Where (v => v.AutoresizingMaskConflictWithConstraints)));
+		// A multiplier after the second member is read with the constant.
+		Assert.Equal (new long [] { 1, 2 }, ConstraintEngineOutputParser.ParseLine (new StringReader ("<NSLayoutConstraint:0x3 UIView:0x1.width == UIView:0x2.width * 0.5>")).HintViewIds);
+	}
+
+	[Fact]
+	public void OnlyAClassThatOverridesAwakeFromNibIsAwakened ()
+	{
+		Assert.True (typeof (UserAssembly.MyView).OverridesAwakeFromNib ());
+		// BrokenView inherits NSObject's AwakeFromNib through UIView.
+		Assert.False (typeof (UserAssembly.BrokenView).OverridesAwakeFromNib ());
+	}
+
+	[Fact]
+	public void AClearColourStaysClearThroughItsText ()
+	{
+		UIColorConverter.StringToColor (UIColorConverter.ColorToString (UIColor.FromRGBA (1f, 0f, 0f, 0f))).GetRGBA (out _, out _, out _, out var alpha);
+
+		Assert.Equal (0, (float) alpha);
 	}
 }

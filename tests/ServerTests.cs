@@ -47,6 +47,8 @@ public class ServerTests : IClassFixture<ServerTests.Http>
 
 		var session = unix.CreateSession ();
 		var response = unix.Send (new CommandRequest (RequestVerb.Get, "/2/nothing"));
+		// A request carrying a type outside the protocol is not read: the connection closes unanswered.
+		Assert.ThrowsAny<Exception> (() => unix.Send (new CommandRequest<Version> (RequestVerb.Get, "/1/session", new Version (1, 0))));
 
 		Assert.Equal (36, session.Id.Length);
 		Assert.Equal (404, response.Status);

@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Reflection;
+using System.Reflection.Emit;
 using MonoTouch.Design;
 using static Tests.Png;
 
@@ -55,5 +57,28 @@ public class XamlTests : IClassFixture<ServerTests.Http>
 		Assert.True (Render (string.Format (Page, " x:Class=\"UserAssembly.GreetingPage\""), new SizeF (200, 300)).XamarinFormsNoDefaultConstructor);
 		var error = Render ("<ContentPage xmlns=\"http://xamarin.com/schemas/2014/forms\"><Label></ContentPage>", new SizeF (200, 300)).Exception;
 		Assert.Contains ("Label", error.Message);
+	}
+
+	[Fact]
+	public void BuildsTheUsersViewsFromTheirOwnXaml ()
+	{
+		var session = server.CreateSession ().Id;
+		server.LoadUserAssembly (session);
+		// An assembly whose name holds the toolkit's, as a design-time companion's does.
+		var companion = new PersistedAssemblyBuilder (new AssemblyName ("Xamarin.Forms.Core.Design"), typeof (object).Assembly);
+		companion.DefineDynamicModule ("Xamarin.Forms.Core.Design").DefineType ("Empty").CreateType ();
+		var dll = new MemoryStream ();
+		companion.Save (dll);
+		server.Send<SerializableDictionary<CustomClassInfo>> (RequestVerb.Post, $"/1/session/{session}/assembly", new [] { new AssemblyResource { Name = "Xamarin.Forms.Core.Design.dll", Content = dll.ToArray () } });
+		const string view = "<ContentView xmlns=\"http://xamarin.com/schemas/2014/forms\" xmlns:x=\"http://schemas.microsoft.com/winfx/2009/xaml\" x:Class=\"UserAssembly.{0}\"><BoxView Color=\"Red\" /></ContentView>";
+
+		// WelcomePage shows a GreetingView; the XAML of a class it doesn't use names one that isn't there.
+		var data = server.Send<RenderData> (RequestVerb.Post, $"/1/session/{session}/xaml", new XamlRenderContext {
+			ContentScale = 2, Sizes = new [] { new SizeF (200, 300) }, Xaml = string.Format (Page, " x:Class=\"UserAssembly.WelcomePage\""),
+			ExtraXamls = new Dictionary<string, List<string>> { ["UserAssembly"] = new List<string> { string.Format (view, "NoSuchView"), string.Format (view, "GreetingView") } },
+		});
+
+		Assert.Null (data.Exception);
+		Assert.Equal (Red, Pixel (Assert.Single (data.Images), 100, 100));
 	}
 }

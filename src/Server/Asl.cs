@@ -35,7 +35,7 @@ namespace MonoTouch.Design.Server
 			var query_end = 0L;
 			var query_end_nsec = 0L;
 			if (before != null)
-				query_end = ConvertToUnixTimestamp ((DateTime)before, out query_end_nsec, roundUp: true);
+				query_end = ConvertToUnixTimestamp ((DateTime)before, out query_end_nsec);
 
 			var query = CreateObject (AslType.Query);
 			// The query compares whole seconds only; the nanosecond checks in the loop narrow the
@@ -82,6 +82,7 @@ namespace MonoTouch.Design.Server
 					FreeResponse (response);
 				else if (message != IntPtr.Zero)
 					FreeMessage (message);
+				FreeMessage (query);
 				sw.Stop ();
 				LoggingService.LogInfo ("ASL Search took {0}ms", sw.ElapsedMilliseconds);
 			}

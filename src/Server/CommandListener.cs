@@ -251,7 +251,7 @@ namespace MonoTouch.Design.Server
 			FileFormat format;
 			string formatName;
 			Type t;
-			if (request.Parameters != null && request.Parameters.TryGetValue ("from", out formatName) && (t = Type.GetType (formatName, throwOnError: false)) != null) {
+			if (request.Parameters != null && request.Parameters.TryGetValue ("from", out formatName) && (t = Type.GetType (formatName, throwOnError: false)) != null && typeof (FileFormat).IsAssignableFrom (t)) {
 				format = (FileFormat) Activator.CreateInstance (t);
 			} else {
 				format = FileFormat.GetFormat (xaml);

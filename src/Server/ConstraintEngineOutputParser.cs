@@ -192,10 +192,10 @@ namespace MonoTouch.Design.Server
         static readonly HashSet<string> equationMembers = new HashSet<string> { "top", "bottom", "left", "right", "width", "height", "baseline", "midY", "midX", "leading", "trailing" };
         static readonly HashSet<char> equationOperators = new HashSet<char> { '<', '=', '>' };
         /// <summary>
-        /// Sign and decimal point are included so values such as "-8" or "+0.5" are read as one
-        /// number.
+        /// Sign, decimal point and multiplication sign are included so values such as "-8", "+0.5"
+        /// or "* 0.5" are read as one number.
         /// </summary>
-        static readonly HashSet<char> numberElements = new HashSet<char> { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '+', '-', '.' };
+        static readonly HashSet<char> numberElements = new HashSet<char> { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '+', '-', '.', '*' };
         
         static long[] ParseLayoutEquationExpression (TextReader reader)
         {

@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +19,34 @@ namespace MonoTouch.Design.Server
 
 	internal abstract class RequestContext : IRequestContext
 	{
-		static readonly BinaryFormatter serializer = new BinaryFormatter ();
+		static readonly BinaryFormatter serializer = new BinaryFormatter { Binder = new ProtocolBinder () };
+
+		/// <summary>
+		/// Reads only the types a command is made of: this program's own, primitives, strings and
+		/// enums, the System.Drawing structs, the generic collections and arrays of these. Any other
+		/// type that a request names fails the read. Assemblies are found by simple name.
+		/// </summary>
+		class ProtocolBinder : SerializationBinder
+		{
+			public override Type BindToType (string assemblyName, string typeName)
+			{
+				var type = Type.GetType (typeName + ", " + assemblyName, name => Assembly.Load (name.Name), null, false);
+				if (type == null || !IsProtocolType (type))
+					throw new SerializationException ("Not a type of the protocol: " + typeName);
+				return type;
+			}
+
+			static bool IsProtocolType (Type type)
+			{
+				if (type.IsArray)
+					return IsProtocolType (type.GetElementType ());
+				if (type.IsGenericType && !type.GetGenericArguments ().All (IsProtocolType))
+					return false;
+				return type.Assembly == typeof (CommandRequest).Assembly || type.Assembly == typeof (System.Drawing.SizeF).Assembly
+					|| type.IsPrimitive || type.IsEnum || type == typeof (string)
+					|| (type.Assembly == typeof (object).Assembly && type.Namespace == "System.Collections.Generic");
+			}
+		}
 
 		public CommandRequest Request { get; private set; }
 

@@ -66,7 +66,9 @@ namespace MonoTouch.Design.Server
 			}
 			
 			// The handle of the manager's own image is returned, so the manager keeps that image
-			// alive.
+			// alive. An init hands its caller an owned object, so the image is retained for it.
+			if (replacementImage != null && sel == Selector.GetHandle ("initWithContentsOfFile:"))
+				replacementImage.DangerousRetain ();
 			return replacementImage != null ? replacementImage.Handle : original (id, sel, name);
 		}
 

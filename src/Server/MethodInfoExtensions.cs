@@ -18,9 +18,9 @@ namespace MonoTouch.Design.Server
 
         static bool IsOverrideOf (this MethodInfo method, MethodInfo baseMethod)
         {
-            // NSObject's own method also has itself as base definition, so it is excluded to mean
-            // an override only.
-            return method != baseMethod && method.GetBaseDefinition () == baseMethod;
+            // NSObject's own method, also when inherited, has itself as base definition, so it is
+            // excluded by its declaring type to mean an override only.
+            return method.DeclaringType != baseMethod.DeclaringType && method.GetBaseDefinition () == baseMethod;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace MonoTouch.Design.Server
 
 			if (vc is ProxiedWKInterfaceController) {
 				var wkuivc = (UIViewController) vc.ProxiedObject;
-				Preflight (vc, wkuivc.View, true);
+				Preflight (vc, wkuivc.View, false);
 				foreach (ProxiedView subview in ((ProxiedWKInterfaceController) vc).Subviews)
 					Preflight (subview);
 			}

@@ -38,9 +38,9 @@ namespace MonoTouch.Design.Server
                     | (ri << 16)
                     | (gi << 8)
                     | (bi << 0);
-                // An alpha of zero drops the alpha byte unless forceAlpha is set, so transparent
-                // red is written as "#ff0000". Reading that back as six digits yields opaque red.
-                if (ai > 0 || forceAlpha)
+                // A colour that is not opaque keeps its alpha byte, so transparent red is written
+                // as "#00ff0000". An opaque colour's value is negative, so "x6" writes all eight digits.
+                if (ai < 255 || forceAlpha)
                     return "#" + i.ToString("x8");
                 else
                     return "#" + i.ToString("x6");

@@ -56,9 +56,7 @@ namespace MonoTouch.Design.Server
         /// </summary>
         string FormatFontName(string name)
         {
-            // This check has no leading space, but the strip length does, so one extra character
-            // before "Regular" is also removed.
-            if (name.EndsWith("Regular"))
+            if (name.EndsWith(" Regular"))
                 return name.Substring(0, name.Length - " Regular".Length);
             else if (name.EndsWith(" Italic"))
                 return name.Substring(0, name.Length - " Italic".Length) + "-Italic";

@@ -109,7 +109,7 @@ namespace MonoTouch.Design.Server
 				} else {
 					var rendererView = vcRenderer as UIView;
 					if (rendererView != null)
-						Window.RootViewController.View = rendererView;
+						Window.RootViewController = new UIViewController { View = rendererView };
 					view.Window.Frame = new CGRect (0, 0, (nfloat)size.Width, (nfloat)size.Height);
 					view.Frame = new CGRect (view.Frame.X, view.Frame.Y, (nfloat)size.Width, (nfloat)size.Height);
 				}

@@ -46,9 +46,12 @@ namespace Mono.Unix
            if (socketAddress.Size == 2)
                return new UnixEndPoint("a") { filename = "" };
 
-           // Drops the 2 address-family bytes and the trailing zero. "/tmp/s" arrives with Size 9
-           // and yields 6 path bytes.
-           byte[] path = new byte[socketAddress.Size - 2 - 1];
+           // Drops the 2 address-family bytes and ends at the first zero, or at the end when there
+           // is none. "/tmp/s" arrives with Size 9, or padded to the full size, and yields 6 path bytes.
+           int length = 0;
+           while (length < socketAddress.Size - 2 && socketAddress[length + 2] != 0)
+               length++;
+           byte[] path = new byte[length];
            for (int i = 0; i < path.Length; i++)
                path[i] = socketAddress[i + 2];
 

@@ -59,6 +59,12 @@ namespace Foundation {
 		{
 		}
 
+		// The stand-in keeps no retain counts, so a retain changes nothing.
+		public NSObject DangerousRetain ()
+		{
+			return this;
+		}
+
 		public void InvokeOnMainThread (Action action)
 		{
 			MainLoop.Invoke (action);

@@ -73,6 +73,12 @@ namespace ObjCRuntime {
 		{
 			return GetNSObject (ptr) as T;
 		}
+
+		// The stand-in keeps no retain counts, so taking over the caller's reference changes nothing.
+		public static T GetNSObject<T> (IntPtr ptr, bool owns) where T : NSObject
+		{
+			return GetNSObject<T> (ptr);
+		}
 	}
 
 	// Handles interned per key (a class's type, a selector's name), looked up both ways.

@@ -63,7 +63,7 @@ namespace Xamarin.Forms.Previewer {
 				if (createRendererDelegate == null) {
 					var t_platform = XamarinFormsPlatform.GetType (PlatformAssemblyName + ".Platform");
 					var m_createRenderer = t_platform.GetMethod ("CreateRenderer");
-					createRendererDelegate = m_createRenderer.CreateDelegate ();
+					createRendererDelegate = m_createRenderer?.CreateDelegate ();
 				}
 				return createRendererDelegate;
 			}
@@ -74,7 +74,7 @@ namespace Xamarin.Forms.Previewer {
 				if (setRendererDelegate == null) {
 					var t_platform = XamarinFormsPlatform.GetType (PlatformAssemblyName + ".Platform");
 					var m_setRenderer = t_platform.GetMethod ("SetRenderer");
-					setRendererDelegate = m_setRenderer.CreateDelegate ();
+					setRendererDelegate = m_setRenderer?.CreateDelegate ();
 				}
 				return setRendererDelegate;
 			}
@@ -112,9 +112,8 @@ namespace Xamarin.Forms.Previewer {
 
 		static Assembly GetOrLoadAssembly (string assembly)
 		{
-			// Matches by substring of the full name, so a name contained in another loaded
-			// assembly's name makes SingleOrDefault throw; if none is loaded it is loaded by name.
-			var asm = AppDomain.CurrentDomain.GetAssemblies ().SingleOrDefault (t => t.FullName.Contains (assembly));
+			// Matches the simple name exactly; if none is loaded it is loaded by name.
+			var asm = AppDomain.CurrentDomain.GetAssemblies ().SingleOrDefault (t => t.GetName ().Name == assembly);
 			asm = asm ?? Assembly.Load (assembly);
 			return asm;
 		}
@@ -220,8 +219,8 @@ namespace Xamarin.Forms.Previewer {
 		{
 			if (topLevelType != null) {
 				// XAML lookup for the type being built: the top-level type gets this XAML, other
-				// types get the first extra XAML whose x:Class resolves to them, and anything else
-				// gets null.
+				// types get the first extra XAML whose x:Class resolves to them, skipping those whose
+				// class isn't loaded, and anything else gets null.
 				Func<Type, string> st = current_type => {
 					if(current_type != null) {
 						if (current_type == topLevelType) {
@@ -229,7 +228,12 @@ namespace Xamarin.Forms.Previewer {
 						} else {
 							foreach (KeyValuePair<string, List<string>> child in xamls) {
 								foreach (var current_xaml in child.Value) {
-									var t = GetXamlFormType (current_xaml, child.Key);
+									Type t;
+									try {
+										t = GetXamlFormType (current_xaml, child.Key);
+									} catch (XamarinFormsBaseClassNotFoundException) {
+										continue;
+									}
 									if (t != null && t == current_type) {
 										return current_xaml;
 									}
