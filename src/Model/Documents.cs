@@ -248,7 +248,7 @@ namespace MonoTouch.Design
 		/// from (a tab bar or navigation controller is rendered after its children, which it
 		/// embeds); otherwise the order is kept. Destinations are looked up in the storyboard.
 		/// </summary>
-		public static IEnumerable<ModelObject> SortBySegue (IEnumerable<ModelObject> models, Storyboard sb)
+		public static IEnumerable<ModelObject> SortBySegue (IEnumerable<ModelObject> models, Storyboard storyboard)
 		{
 			var list = models.ToList ();
 			var result = new List<ModelObject> ();
@@ -260,7 +260,7 @@ namespace MonoTouch.Design
 					return;
 				foreach (var vc in new [] { m }.Concat (m.WalkChildren ()).OfType<ProxiedViewController> ()) {
 					foreach (var segue in vc.Segues) {
-						var destination = sb?.FindById (segue.Destination);
+						var destination = storyboard?.FindById (segue.Destination);
 						for (var d = destination; d != null; d = d.Parent) {
 							if (d != m && list.Contains (d)) {
 								visit (d);

@@ -93,7 +93,7 @@ namespace MonoTouch.Design
 		/// The element's "key" attribute; null for attributes and elements without a key.
 		/// </summary>
 		public string ElementKey {
-			get { return AsXElement != null ? AsXElement.AttributeOrDefault ("key", (string) null) : null; }
+			get { return AsXElement != null ? AsXElement.AttributeOrDefault ("key") : null; }
 		}
 
 		public string AttributeName {

@@ -15,7 +15,7 @@ namespace MonoTouch.Design
 	{
 		public static string AttributeOrDefault (this XElement element, string name)
 		{
-			return AttributeOrDefault (element, name, (string) null);
+			return AttributeOrDefault (element, name, null);
 		}
 
 		public static string AttributeOrDefault (this XElement element, string name, string defaultValue)
@@ -100,7 +100,7 @@ namespace MonoTouch.Design
 
 		public static string GetId (this XElement element)
 		{
-			return AttributeOrDefault (element, "id", (string) null);
+			return AttributeOrDefault (element, "id");
 		}
 
 		public static XElement FirstWithAttributeValue (this IEnumerable<XElement> elements, string attribute, string value)
