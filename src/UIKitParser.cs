@@ -62,13 +62,13 @@ namespace MonoTouch.Design
 					else if (vc is AVKit.AVPlayerViewController)
 						view = null;
 					else {
-						var t = vc.GetType ().Name;
+						var typeName = vc.GetType ().Name;
 						// A type name such as "UITableViewController" has its "UI" prefix dropped,
 						// leaving "TableViewController", before it is turned into the
 						// placeholder's display text.
-						if (t.StartsWith ("UI", StringComparison.Ordinal))
-							t = t.Substring (2);
-						view = new PlaceholderView (t.ToHumanString (), PlaceholderStyle.ViewController);
+						if (typeName.StartsWith ("UI", StringComparison.Ordinal))
+							typeName = typeName.Substring (2);
+						view = new PlaceholderView (typeName.ToHumanString (), PlaceholderStyle.ViewController);
 					}
 				}
 				if (view == null) {
@@ -151,14 +151,12 @@ namespace MonoTouch.Design
 
 		protected override PropertyInfo XmlPropertyToClrProperty (object value, string localName)
 		{
-			var prop = ServerTypeSystem.XmlPropertyToClrProperty (value.GetType (), localName);
-			return prop;
+			return ServerTypeSystem.XmlPropertyToClrProperty (value.GetType (), localName);
 		}
 
-		protected override object XmlToEnum (Type enumType, string localName)
+		protected override object XmlToEnum (Type enumType, string value)
 		{
-			var o = ServerTypeSystem.XmlToEnum (enumType, localName);
-			return o;
+			return ServerTypeSystem.XmlToEnum (enumType, value);
 		}
 
 		/// <summary>
@@ -605,7 +603,7 @@ namespace MonoTouch.Design
 		static Constraint[] FilterConstraints (ProxiedView view)
 		{
 			ModelObject model = view;
-			for (model = view; !(model is ProxiedViewController); model = model.Parent) {
+			for (; !(model is ProxiedViewController); model = model.Parent) {
 				if (model == null)
 					return new Constraint [0];
 			}
@@ -649,8 +647,8 @@ namespace MonoTouch.Design
 				// The constants are based on the alignment rect rather than the frame, because
 				// constraints work in alignment-rect terms.
 				var frame = view.AlignmentRectForFrame (model.Frame);
-				var wc = NSLayoutConstraint.Create (view, NSLayoutAttribute.Width,   NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, (nfloat)frame.Width);
-				var hc = NSLayoutConstraint.Create (view, NSLayoutAttribute.Height,  NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, (nfloat)frame.Height);
+				var wc = NSLayoutConstraint.Create (view, NSLayoutAttribute.Width,   NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, frame.Width);
+				var hc = NSLayoutConstraint.Create (view, NSLayoutAttribute.Height,  NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 1, frame.Height);
 
 				// The stack view's supporting constraints are added for a moment, only to ask
 				// UIKit which of its dimensions are still ambiguous, and are removed again right
@@ -658,19 +656,19 @@ namespace MonoTouch.Design
 				if (model is ProxiedStackView && model.Subviews.Length > 0) {
 					var stackView = (UIView)model.ProxiedObject;
 
-					var superview2 = stackView.Superview;
+					var stackSuperview = stackView.Superview;
 					var supportingConstraints = model.GetSupportingConstraints ().Where (t => t.Installed).ToArray ();
 					var insideStackViewConstraints = supportingConstraints.Where (t => t.ParentView == model).Select (t => (NSLayoutConstraint)t.ProxiedObject).Where (o => o != null).ToArray ();
 					var outsideStackViewConstraints = supportingConstraints.Where (t => t.ParentView == model.Parent).Select (t => (NSLayoutConstraint)t.ProxiedObject).Where (o => o != null).ToArray ();
 
 					stackView.AddConstraints (insideStackViewConstraints);
-					superview2.AddConstraints (outsideStackViewConstraints);
+					stackSuperview.AddConstraints (outsideStackViewConstraints);
 
 					var missingLayoutVariables = stackView.GetLayoutVariablesWithAmbiguousValue ().ToArray ();
 
 					// Remove the constraints to avoid conflicts.
 					stackView.RemoveConstraints (insideStackViewConstraints);
-					superview2.RemoveConstraints (outsideStackViewConstraints);
+					stackSuperview.RemoveConstraints (outsideStackViewConstraints);
 
 					// If there are not sufficient supporting constraints to calculate the width of height of the stack view, don't use the temporary size constraints
 					if (supportingConstraints.Length == 0 || missingLayoutVariables.Any (t => t == ConstraintTypeFlags.Width))
@@ -685,7 +683,7 @@ namespace MonoTouch.Design
 					// they have no intrinsic size (a reported value of -1). They get no position
 					// constraints, because the stack view positions them itself.
 					if (model.Parent is ProxiedStackView)
-						model.TemporaryConstraints = new [] { view.IntrinsicContentSize.Width == -1 ? wc : null, view.IntrinsicContentSize.Height == -1 ? hc : null }.Where (t => t != null).ToArray ();
+						model.TemporaryConstraints = new [] { view.IntrinsicContentSize.Width == UIView.NoIntrinsicMetric ? wc : null, view.IntrinsicContentSize.Height == UIView.NoIntrinsicMetric ? hc : null }.Where (t => t != null).ToArray ();
 					else
 						model.TemporaryConstraints = new [] { wc, hc }.Where (t => t != null).ToArray ();
 
@@ -694,8 +692,8 @@ namespace MonoTouch.Design
 
 					if (!(model.Parent is ProxiedStackView)) {
 						model.TemporarySuperviewConstraints = new [] {
-							NSLayoutConstraint.Create (view, NSLayoutAttribute.Left, NSLayoutRelation.Equal, superview, NSLayoutAttribute.Left, 1, (nfloat)frame.X),
-							NSLayoutConstraint.Create (view, NSLayoutAttribute.Top,  NSLayoutRelation.Equal, superview, NSLayoutAttribute.Top,  1, (nfloat)frame.Y)
+							NSLayoutConstraint.Create (view, NSLayoutAttribute.Left, NSLayoutRelation.Equal, superview, NSLayoutAttribute.Left, 1, frame.X),
+							NSLayoutConstraint.Create (view, NSLayoutAttribute.Top,  NSLayoutRelation.Equal, superview, NSLayoutAttribute.Top,  1, frame.Y)
 						};
 						superview.AddConstraints (model.TemporarySuperviewConstraints);
 					}
@@ -769,7 +767,7 @@ namespace MonoTouch.Design
 			object firstItem, secondItem;
 			context.Cache.TryGetValue (constraint.FirstItem, out firstItem);
 			context.Cache.TryGetValue (constraint.SecondItem, out secondItem);
-			var result = NSLayoutConstraint.Create ((INativeObject)firstItem, firstAttribute, (NSLayoutRelation)(int)constraint.Relation, (INativeObject)secondItem, secondAttribute, (nfloat)constraint.Multiplier, (nfloat)constraint.Constant);
+			var result = NSLayoutConstraint.Create ((INativeObject)firstItem, firstAttribute, (NSLayoutRelation)constraint.Relation, (INativeObject)secondItem, secondAttribute, (nfloat)constraint.Multiplier, (nfloat)constraint.Constant);
 			constraint.ProxiedObject = result;
 			return result;
 		}
@@ -778,9 +776,9 @@ namespace MonoTouch.Design
 		{
 			// The base implementation gets the first chance. Only when it returns null does this
 			// method resolve the type from the element name and customClass.
-			var type = base.InstantiateNativeObject (context, out error);
-			if (type != null) {
-				return type;
+			var instance = base.InstantiateNativeObject (context, out error);
+			if (instance != null) {
+				return instance;
 			} else {
 				Type constrainingType = null;
 				if (!ServerTypeSystem.XmlTypeToClrType (context.LocalName, out constrainingType, context.IsWatchKitStoryboard) || constrainingType == null)
@@ -860,7 +858,7 @@ namespace MonoTouch.Design
 			}
 		}
 
-		static object InstantiateNativeObject (ParseContext context, Type type, CustomClassInfo cci = null)
+		static object InstantiateNativeObject (ParseContext context, Type type, CustomClassInfo customClassInfo = null)
 		{
 			if (typeof (SceneKit.SCNView).IsAssignableFrom (type))
 				return new PlaceholderView ("Scene Kit View", PlaceholderStyle.CenterView, type);
@@ -891,7 +889,7 @@ namespace MonoTouch.Design
 			// Without a custom class, the default constructor is used. With one, the object is
 			// allocated through the native class; any managed init override is removed first, and
 			// a button is created with the requested buttonType.
-			if (cci == null) {
+			if (customClassInfo == null) {
 				result = Activator.CreateInstance (type);
 			} else {
 				var _class = new Class (type);
@@ -978,7 +976,7 @@ namespace MonoTouch.Design
 			// Adjust FixedSpaceViews
 			for (int i = 0; i < models.Length; i++) {
 				if (matchingItems [i] is FixedSpaceView) {
-					matchingItems [i].Frame = new RectangleF (0, 0, (float)((ProxiedBarButtonItem)models [i]).Width.GetValueOrDefault (), 0);
+					matchingItems [i].Frame = new RectangleF (0, 0, ((ProxiedBarButtonItem)models [i]).Width.GetValueOrDefault (), 0);
 				}
 			}
 
@@ -993,34 +991,34 @@ namespace MonoTouch.Design
 
 			for (int i = 0; i < models.Length; i++) {
 				if (matchingItems [i] is ProxiedBarSpaceView) {
-					int start = i;
+					int runEnd = i;
 					int flexibleBarCount = 0;
 					// The free space before the next real item is shared out among the flexible
 					// spaces, after taking off 8 points per flexible item. For example, a gap from
 					// 50 to 250 with no fixed spaces and two flexible ones gives max(0, 200 - 16)
 					// = 184, so each is 92 points wide.
 					nfloat itemsWidth = i == 0 ? (nfloat)0 : matchingItems [i - 1].Frame.Right;
-					while (start < matchingItems.Length && matchingItems [start] is ProxiedBarSpaceView) {
-						if (matchingItems [start] is FixedSpaceView)
-							itemsWidth += matchingItems [start].Frame.Width;
-						else if (matchingItems [start] is FlexibleSpaceView)
+					while (runEnd < matchingItems.Length && matchingItems [runEnd] is ProxiedBarSpaceView) {
+						if (matchingItems [runEnd] is FixedSpaceView)
+							itemsWidth += matchingItems [runEnd].Frame.Width;
+						else if (matchingItems [runEnd] is FlexibleSpaceView)
 							flexibleBarCount++;
 
-						start++;
+						runEnd++;
 					}
 
 					// Scan forward to see which view preceded us
-					nfloat delta = ((start == matchingItems.Length ? bar.Frame.Width - 4 : matchingItems [start].Frame.Left) - itemsWidth);
+					nfloat delta = ((runEnd == matchingItems.Length ? bar.Frame.Width - 4 : matchingItems [runEnd].Frame.Left) - itemsWidth);
 					delta = (nfloat)Math.Max (0, delta - (flexibleBarCount * 8));
 
-					for (int j = i; j < start; j++) {
+					for (int j = i; j < runEnd; j++) {
 						if (matchingItems [j] is FlexibleSpaceView) {
 							matchingItems [j].Frame = new RectangleF (0, 0, (int)(delta / flexibleBarCount), 0);
 						}
 					}
 
 					// Skips past the run of spacer views that was just handled.
-					i = start - 1;
+					i = runEnd - 1;
 				}
 			}
 
@@ -1032,7 +1030,7 @@ namespace MonoTouch.Design
 					view.Frame = new CGRect (4 + (i == 0 ? 0 : matchingItems [i - 1].Frame.Right), 0, view.Frame.Width, bar.Frame.Height);
 				}
 				models [i].SetFrame (view.Frame.ToRectangleF (), startConstraintUpdatePhase);
-				((ProxiedUiKitObject)models [i]).ProxiedObject = ((ProxiedUiKitObject)models [i]).ProxiedObject ?? view;
+				models [i].ProxiedObject = models [i].ProxiedObject ?? view;
 			}
 		}
 
@@ -1245,9 +1243,9 @@ namespace MonoTouch.Design
 					try {
 						var size = nativeView.IntrinsicContentSize;
 						if (view.HasPlaceholderIntrinsicWidth)
-							size.Width = (float)view.PlaceholderIntrinsicSize.Width;
+							size.Width = view.PlaceholderIntrinsicSize.Width;
 						if (view.HasPlaceholderIntrinsicHeight)
-							size.Height = (float)view.PlaceholderIntrinsicSize.Height;
+							size.Height = view.PlaceholderIntrinsicSize.Height;
 						nativeView.SetIntrinsicContentSize (size);
 					} catch (Exception ex) {
 						view.SetError (ex);
@@ -1401,8 +1399,7 @@ namespace MonoTouch.Design
 		static float GetScrollViewContentOffset (UIScrollView scroll)
 		{
 			var insets = scroll.ContentInset;
-			var offset = (float)insets.Top;
-			return offset;
+			return (float)insets.Top;
 		}
 
 		/// <summary>
@@ -1437,8 +1434,7 @@ namespace MonoTouch.Design
 			do {
 				if (predicate (view))
 					return view;
-				var parent = view.Superview;
-				view = parent;
+				view = view.Superview;
 			} while (view != null);
 			return null;
 		}
@@ -1501,7 +1497,7 @@ namespace MonoTouch.Design
 					// be selected.
 					if (view.Hidden) {
 						view.Hidden = false;
-						view.Alpha = view.Alpha *= .5f;
+						view.Alpha *= .5f;
 					}
 				}
 			}
@@ -1662,27 +1658,21 @@ namespace MonoTouch.Design
 
 		protected virtual bool ParseElement (NSDate date, ParseContext context)
 		{
-			if (context.LocalName == "timeIntervalSinceReferenceDate") {
-			} else {
+			if (context.LocalName != "timeIntervalSinceReferenceDate")
 				return false;
-			}
 
 			return true;
 		}
 
 		protected virtual bool ParseElement (NSTimeZone timezone, ParseContext context)
 		{
-			bool result = true;
-
-			return result;
+			return true;
 		}
 
 		protected virtual bool ParseElement (NSLocale locale, ParseContext context)
 		{
-			if (context.LocalName == "localeIdentifier") {
-			} else {
+			if (context.LocalName != "localeIdentifier")
 				return false;
-			}
 
 			return true;
 		}
@@ -1760,15 +1750,15 @@ namespace MonoTouch.Design
 		{
 			var viewController = (UINavigationController)model.ProxiedObject;
 			if (context.ElementKey == "navigationBar") {
-				var @base = context.CreateSubcontext ();
-				this.ParseCore (@base, viewController.NavigationBar, null);
-				model.NavigationBar = (ProxiedNavigationBar)@base.ModelObject;
+				var subcontext = context.CreateSubcontext ();
+				ParseCore (subcontext, viewController.NavigationBar, null);
+				model.NavigationBar = (ProxiedNavigationBar)subcontext.ModelObject;
 				return true;
 			}
 			if (context.ElementKey == "toolbar") {
-				var @base = context.CreateSubcontext ();
-				this.ParseCore (@base, viewController.Toolbar, null);
-				model.Toolbar = (ProxiedToolbar)@base.ModelObject;
+				var subcontext = context.CreateSubcontext ();
+				ParseCore (subcontext, viewController.Toolbar, null);
+				model.Toolbar = (ProxiedToolbar)subcontext.ModelObject;
 				return true;
 			}
 			if (context.AttributeName == "navigationBarHidden") {
@@ -1885,9 +1875,9 @@ namespace MonoTouch.Design
 		{
 			var viewController = (UITabBarController)model.ProxiedObject;
 			if (context.LocalName == "tabBar") {
-				var @base = context.CreateSubcontext ();
-				this.ParseCore (@base, viewController.TabBar, null);
-				((ProxiedTabBarController)context.ModelObject).TabBar = (ProxiedView)(@base.ModelObject);
+				var subcontext = context.CreateSubcontext ();
+				ParseCore (subcontext, viewController.TabBar, null);
+				((ProxiedTabBarController)context.ModelObject).TabBar = (ProxiedView)(subcontext.ModelObject);
 				return true;
 			}
 
@@ -1909,7 +1899,7 @@ namespace MonoTouch.Design
 					collection.RegisterClassForCell (type, reuseIdentifier == null || String.IsNullOrWhiteSpace (reuseIdentifier) ? "__defaultCell" : reuseIdentifier);
 				}
 			} else if (context.ElementKey == "backgroundView") {
-				collection.BackgroundView = ((ProxiedUiKitObject)model.BackgroundView).ProxiedObject as UIView;
+				collection.BackgroundView = model.BackgroundView.ProxiedObject as UIView;
 			} else if (context.ElementKey == "sectionHeaderView") {
 				var type = InstantiateNativeObject (context, out error).GetType ();
 				var reuseIdentifier = context.AsXElement.AttributeOrDefault ("reuseIdentifier", null);
@@ -1956,9 +1946,9 @@ namespace MonoTouch.Design
 		{
 			var viewController = (UIViewController)model.ProxiedObject;
 			if (context.LocalName == "navigationItem") {
-				var @base = context.CreateSubcontext ();
-				this.ParseCore (@base, viewController.NavigationItem, null);
-				model.NavigationItem = (ProxiedNavigationItem)@base.ModelObject;
+				var subcontext = context.CreateSubcontext ();
+				ParseCore (subcontext, viewController.NavigationItem, null);
+				model.NavigationItem = (ProxiedNavigationItem)subcontext.ModelObject;
 				return true;
 			}
 			var ret = base.ParseElement (model, context);
@@ -2011,12 +2001,12 @@ namespace MonoTouch.Design
 						segmentedControl.InsertSegment (image, i, false);
 					}
 
-					var widthAttr = ((ModelObject)segment).Element.AttributeOrDefault ("width", null);
+					var widthAttr = segment.Element.AttributeOrDefault ("width", null);
 					float width;
 					if (!String.IsNullOrEmpty (widthAttr) && widthAttr.ToDesignerFloatIfPossible (out width))
 						segmentedControl.SetWidth (width, i);
 
-					var offsets = ((ModelObject)segment).Element.ElementByKey ("contentOffset", null);
+					var offsets = segment.Element.ElementByKey ("contentOffset", null);
 					if (offsets != null) {
 						segmentedControl.SetContentOffset (new CoreGraphics.CGSize (offsets.AttributeOrDefault ("width", "0").ToDesignerFloat (), offsets.AttributeOrDefault ("height", "0").ToDesignerFloat ()), i);
 					}
@@ -2036,10 +2026,8 @@ namespace MonoTouch.Design
 		protected override bool ParseElement (ProxiedActivityIndicatorView model, ParseContext context)
 		{
 			var ret = base.ParseElement (model, context);
-			if (context.AttributeName == "hidesWhenStopped") {
-			} else {
+			if (context.AttributeName != "hidesWhenStopped")
 				return ret;
-			}
 
 			return true;
 		}
@@ -2066,7 +2054,7 @@ namespace MonoTouch.Design
 				view.AddSubviews (model.Subviews.Select (s => (UIView)s.ProxiedObject).ToArray ());
 			else if (view is UIStackView) {
 				foreach (var v in model.Subviews.Select (s => (UIView)s.ProxiedObject))
-					((UIStackView)(object)view).AddArrangedSubview (v);
+					((UIStackView)view).AddArrangedSubview (v);
 			}
 		}
 
@@ -2084,7 +2072,7 @@ namespace MonoTouch.Design
 		{
 			var ret = base.ParseElement (model, context);
 
-			var view = ((ProxiedUiKitObject)model).ProxiedObject as UIView;
+			var view = model.ProxiedObject as UIView;
 			if (view == null)
 				return ret;
 
@@ -2127,7 +2115,7 @@ namespace MonoTouch.Design
 		{
 			var ret = base.ParseElement (model, context);
 
-			var native = ((ProxiedUiKitObject)model).ProxiedObject as UIDatePicker;
+			var native = model.ProxiedObject as UIDatePicker;
 			if (context.ElementKey == "date") {
 				// From iOS 7 on, the stored date is skipped unless useCurrentDate is off.
 				if (ServerParser.AtLeastiOS7 && !model.DontUseCurrentDate)
@@ -2150,9 +2138,9 @@ namespace MonoTouch.Design
 
 			var nativeItem = (UIBarButtonItem)model.ProxiedObject;
 			if (context.ElementKey == "customView") {
-				nativeItem.CustomView = (UIView)((ProxiedUiKitObject)model.Subviews[0]).ProxiedObject;
+				nativeItem.CustomView = (UIView)model.Subviews[0].ProxiedObject;
 			} else if (context.AttributeName == "width") {
-				nativeItem.Width = (nfloat)((VisualObject)model).Frame.Width;
+				nativeItem.Width = (nfloat)model.Frame.Width;
 			} else {
 				return ret;
 			}
@@ -2164,11 +2152,9 @@ namespace MonoTouch.Design
 		{
 			var ret = base.ParseElement(model, context);
 
-			var native = (UITapGestureRecognizer)((ProxiedUiKitObject)model).ProxiedObject;
-			if (context.ElementKey == "allowedPressTypes") {
-			} else {
+			var native = (UITapGestureRecognizer)model.ProxiedObject;
+			if (context.ElementKey != "allowedPressTypes")
 				return ret;
-			}
 
 			return true;
 		}
@@ -2177,11 +2163,9 @@ namespace MonoTouch.Design
 		{
 			var ret = base.ParseElement (model, context);
 
-			var native = (UILongPressGestureRecognizer)((ProxiedUiKitObject)model).ProxiedObject;
-			if (context.ElementKey == "allowedPressTypes") {
-			} else {
+			var native = (UILongPressGestureRecognizer)model.ProxiedObject;
+			if (context.ElementKey != "allowedPressTypes")
 				return ret;
-			}
 
 			return true;
 		}
@@ -2197,11 +2181,11 @@ namespace MonoTouch.Design
 			}
 		}
 
-		protected override bool ShouldSkip (object model, ParseContext context)
+		protected override bool ShouldSkip (object result, ParseContext context)
 		{
-			if (model is UIEdgeInsets)
+			if (result is UIEdgeInsets)
 				return true;
-			return base.ShouldSkip (model, context);
+			return base.ShouldSkip (result, context);
 		}
 	}
 }

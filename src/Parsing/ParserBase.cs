@@ -290,9 +290,9 @@ namespace MonoTouch.Design
 		/// <summary>
 		/// The enum member whose name matches the XML text, ignoring case.
 		/// </summary>
-		protected virtual object XmlToEnum (Type enumType, string localName)
+		protected virtual object XmlToEnum (Type enumType, string value)
 		{
-			return Enum.Parse (enumType, localName, true);
+			return Enum.Parse (enumType, value, true);
 		}
 
 		/// <summary>
@@ -398,7 +398,7 @@ namespace MonoTouch.Design
 		/// <summary>
 		/// True when the parsed object's attributes and children are not to be walked.
 		/// </summary>
-		protected virtual bool ShouldSkip (object model, ParseContext context)
+		protected virtual bool ShouldSkip (object result, ParseContext context)
 		{
 			return false;
 		}
