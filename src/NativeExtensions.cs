@@ -305,8 +305,8 @@ namespace MonoTouch.Design {
 		{
 			// The RGB colour is built first, and alpha is then applied by copying it, e.g. (1, 0,
 			// 0, 0.5) gives half-transparent red.
-			CGColor nocolor = new CGColor (CGColorSpace.CreateGenericRgb (), new nfloat[] { (nfloat) color.Item1, (nfloat) color.Item2, (nfloat) color.Item3 });
-			return new CGColor (nocolor, (nfloat) color.Item4);
+			CGColor opaqueColor = new CGColor (CGColorSpace.CreateGenericRgb (), new nfloat[] { (nfloat) color.Item1, (nfloat) color.Item2, (nfloat) color.Item3 });
+			return new CGColor (opaqueColor, (nfloat) color.Item4);
 		}
 
 		// From android replace if/when sizing and positioning moves to native code
@@ -325,15 +325,15 @@ namespace MonoTouch.Design {
 		{
 			// alloc/init yields an object the caller owns. Passing a null reuseIdentifier sends
 			// nil.
-			var buffer = MessagingCompat.IntPtr_objc_msgSend_CGRect_IntPtr (
+			var cellHandle = MessagingCompat.IntPtr_objc_msgSend_CGRect_IntPtr (
 				MessagingCompat.IntPtr_objc_msgSend (uiTableViewCell.Handle, Selectors.alloc.Handle),
 				Selectors.initWithFrameReuseIdentifier.Handle,
 				frame,
 				reuseIdentifier != null ? new NSString (reuseIdentifier).Handle : IntPtr.Zero);
-			var rv = Runtime.GetNSObject<UITableViewCell> (buffer);
+			var rv = Runtime.GetNSObject<UITableViewCell> (cellHandle);
 			// The managed wrapper from GetNSObject holds its own reference, so this release
 			// balances the alloc and the returned cell stays alive.
-			MessagingCompat.void_objc_msgSend (buffer, Selectors.release.Handle);
+			MessagingCompat.void_objc_msgSend (cellHandle, Selectors.release.Handle);
 			return rv;
 		}
 		
@@ -381,8 +381,8 @@ namespace MonoTouch.Design {
 		{
 			// The first true asks for internal windows too. onlyVisible limits the result to
 			// visible ones.
-			var buffer = MessagingCompat.IntPtr_objc_msgSend_bool_bool (uiWindow.Handle, Selectors.allWindowsIncludingInternalWindowsOnlyVisibleWindows.Handle, true, onlyVisible);
-			var array = (NSArray) Runtime.GetNSObject (buffer);
+			var windowsHandle = MessagingCompat.IntPtr_objc_msgSend_bool_bool (uiWindow.Handle, Selectors.allWindowsIncludingInternalWindowsOnlyVisibleWindows.Handle, true, onlyVisible);
+			var array = (NSArray) Runtime.GetNSObject (windowsHandle);
 			var allWindows = new UIWindow [array.Count];
 			for (int i = 0; i < allWindows.Length; i++)
 				allWindows [i] = array.GetItem<UIWindow> ((nuint) i);
@@ -401,8 +401,8 @@ namespace MonoTouch.Design {
 			if (!MessagingCompat.bool_objc_msgSend_IntPtr (app.Handle, Selectors.respondsToSelector.Handle, Selectors.statusBarWindow.Handle))
 				return null;
 
-			var buffer = MessagingCompat.IntPtr_objc_msgSend (app.Handle, Selectors.statusBarWindow.Handle);
-			return buffer != IntPtr.Zero ? (UIWindow) Runtime.GetNSObject (buffer) : null;
+			var windowHandle = MessagingCompat.IntPtr_objc_msgSend (app.Handle, Selectors.statusBarWindow.Handle);
+			return windowHandle != IntPtr.Zero ? (UIWindow) Runtime.GetNSObject (windowHandle) : null;
 		}
 
 		public static void TryHideStatusBarViews (this UIApplication app)
@@ -513,8 +513,8 @@ namespace MonoTouch.Design {
 			if (swizzledClasses.Add (klass.Handle))
 				klass.SwizzleInstanceMethod (Selectors.intrinsicContentSize.Handle,
 					(IMP0CGSize original, IntPtr id, IntPtr sel) => {
-						var buffer = objc_getAssociatedObject (id, _swizzledIntrinsicContentSize.Handle);
-						var associatedValue = Runtime.GetNSObject (buffer) as NSValue;
+						var valueHandle = objc_getAssociatedObject (id, _swizzledIntrinsicContentSize.Handle);
+						var associatedValue = Runtime.GetNSObject (valueHandle) as NSValue;
 						return associatedValue != null ? associatedValue.CGSizeValue : original (id, sel);
 					});
 
@@ -526,10 +526,10 @@ namespace MonoTouch.Design {
 		{
 			// This is an iterator, so none of this runs, and no warning is logged, until the
 			// result is first enumerated.
-			var variablesHandle = view.RespondsToSelector (Selectors._layoutVariablesWithAmbiguousValue)
+			var variables = view.RespondsToSelector (Selectors._layoutVariablesWithAmbiguousValue)
 				? Runtime.GetNSObject<NSArray> (MessagingCompat.IntPtr_objc_msgSend (view.Handle, Selectors._layoutVariablesWithAmbiguousValue.Handle))
 				: null;
-			if (variablesHandle == null) {
+			if (variables == null) {
 				LoggingService.LogWarning ("Could not get layout variables with ambiguous values");
 				yield break;
 			}
@@ -539,8 +539,8 @@ namespace MonoTouch.Design {
 			var boundsWidth = view.GetLayoutVariableHandle (Selectors.nsli_boundsWidthVariable);
 			var boundsHeight = view.GetLayoutVariableHandle (Selectors.nsli_boundsHeightVariable);
 
-			for (uint i = 0; i < variablesHandle.Count; i++) {
-				var varHandle = variablesHandle.ValueAt (i);
+			for (uint i = 0; i < variables.Count; i++) {
+				var varHandle = variables.ValueAt (i);
 				// Variables are matched by native pointer identity. A variable whose handle lookup
 				// returned Zero can never match an array entry.
 				if (varHandle == minX) {
@@ -783,7 +783,7 @@ namespace MonoTouch.Design {
 		static void SwizzleCore (IntPtr methodHandle, ReplacementMethod0 replacement)
 		{
 			IMP0 original = null;
-			IMP0 swizzled = (id, sel2) => replacement (original, id, sel2);
+			IMP0 swizzled = (id, sel) => replacement (original, id, sel);
 			// Native code holds only a function pointer to the delegate, so this GCHandle keeps it
 			// from being collected. The handle is never freed, so each swizzle pins one delegate
 			// for the life of the process.
@@ -794,7 +794,7 @@ namespace MonoTouch.Design {
 		static void SwizzleCore (IntPtr methodHandle, ReplacementMethod0CGSize replacement)
 		{
 			IMP0CGSize original = null;
-			IMP0CGSize swizzled = (id, sel2) => replacement (original, id, sel2);
+			IMP0CGSize swizzled = (id, sel) => replacement (original, id, sel);
 			GCHandle.Alloc (swizzled, GCHandleType.Normal);
 			original = method_setImplementation (methodHandle, swizzled);
 		}
@@ -802,7 +802,7 @@ namespace MonoTouch.Design {
 		static void SwizzleCore (IntPtr methodHandle, ReplacementMethod1 replacement)
 		{
 			IMP1 original = null;
-			IMP1 swizzled = (id, sel2, arg1) => replacement (original, id, sel2, arg1);
+			IMP1 swizzled = (id, sel, arg1) => replacement (original, id, sel, arg1);
 			GCHandle.Alloc (swizzled, GCHandleType.Normal);
 			original = method_setImplementation (methodHandle, swizzled);
 		}
@@ -810,7 +810,7 @@ namespace MonoTouch.Design {
 		static void SwizzleCore (IntPtr methodHandle, ReplacementMethod3 replacement)
 		{
 			IMP3 original = null;
-			IMP3 swizzled = (id, sel2, arg1, arg2, arg3) => replacement (original, id, sel2, arg1, arg2, arg3);
+			IMP3 swizzled = (id, sel, arg1, arg2, arg3) => replacement (original, id, sel, arg1, arg2, arg3);
 			GCHandle.Alloc (swizzled, GCHandleType.Normal);
 			original = method_setImplementation (methodHandle, swizzled);
 		}

@@ -307,10 +307,10 @@ namespace MonoTouch.Design
 
 			// The match ignores case, so "text" finds Text. If several properties differ only in
 			// case, the first one returned by reflection wins.
-			var theResult = type.GetProperties().FirstOrDefault(p => p.Name.Equals(result, StringComparison.OrdinalIgnoreCase));
+			var property = type.GetProperties().FirstOrDefault(p => p.Name.Equals(result, StringComparison.OrdinalIgnoreCase));
 			
-			cachedResults.Add(Tuple.Create(type, xmlProperty), theResult);			
-			return theResult;
+			cachedResults.Add(Tuple.Create(type, xmlProperty), property);			
+			return property;
 		}
 
 		public static bool XmlTypeToClrType(string xmlType, out Type type, bool isWatchKit)

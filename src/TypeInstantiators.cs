@@ -163,8 +163,7 @@ namespace MonoTouch.Design
 			var collectionViewLayout = viewElement == null ? null : viewElement.ElementByKey ("collectionViewLayout");
 			UICollectionViewLayout layout = collectionViewLayout == null ? new UICollectionViewFlowLayout () : (UICollectionViewLayout)context.Parser.ParseCore (new ParseContext (context, collectionViewLayout));
 
-			var collectionView = new UICollectionViewController (layout);
-			return collectionView;
+			return new UICollectionViewController (layout);
 		}
 
 		public static UICollectionView CreateCollectionView  (ParseContext context) 
@@ -475,9 +474,7 @@ namespace MonoTouch.Design
 			var element = context.AsXElement;
 			var locId = element.Attribute ("localeIdentifier");
 
-			var locale = new NSLocale (locId.Value);
-
-			return locale;
+			return new NSLocale (locId.Value);
 		}
 
 		public static NSTimeZone CreateTimeZone (ParseContext context) 
@@ -500,8 +497,8 @@ namespace MonoTouch.Design
 			// The owning view controller comes from the scene, or from the controller that holds
 			// the layout guides; any other parent is not supported.
 			if (context.ParentModel is Scene) {
-				var ios = (Scene)context.ParentModel;
-				parentViewController = (UIViewController)((ProxiedUiKitObject)ios.ViewController).ProxiedObject;
+				var scene = (Scene)context.ParentModel;
+				parentViewController = (UIViewController)((ProxiedUiKitObject)scene.ViewController).ProxiedObject;
 			} else if (context.ParentModel is LayoutGuides && context.ParentModel.Parent is ProxiedViewController) {
 				parentViewController = (UIViewController)((ProxiedViewController)context.ParentModel.Parent).ProxiedObject;
 			} else {
@@ -516,11 +513,11 @@ namespace MonoTouch.Design
 			var element = context.AsXElement;
 			var sizeClass = context.Storyboard?.CurrentSizeClass;
 
-			string elementKey = element.AttributeOrDefault ("firstItem", (String)null);
+			string firstItemId = element.AttributeOrDefault ("firstItem", (String)null);
 
 			// A missing secondItem becomes an empty key, so no second view is found and the
 			// constraint is built with no second item.
-			string subElementKey = element.AttributeOrDefault ("secondItem", "");
+			string secondItemId = element.AttributeOrDefault ("secondItem", "");
 
 			// The constant may depend on the storyboard's current size class.
 			float constant = element.AttributeOrDefault ("constant", sizeClass, "0").ToDesignerFloat ();
@@ -535,24 +532,24 @@ namespace MonoTouch.Design
 
 			// Without firstItem, the constraint applies to the view two levels up from the
 			// constraint element, the one that holds the constraints list.
-			if (elementKey == null) {
+			if (firstItemId == null) {
 				if (element.Parent != null && element.Parent.Parent != null) {
-					elementKey = (string)element.Parent.Parent.Attribute ("id");
+					firstItemId = (string)element.Parent.Parent.Attribute ("id");
 				}
 			}
 
-			object childView;
-			context.Cache.TryGetValue (elementKey, out childView);
-			object superView;
-			context.Cache.TryGetValue (subElementKey, out superView);
+			object firstItem;
+			context.Cache.TryGetValue (firstItemId, out firstItem);
+			object secondItem;
+			context.Cache.TryGetValue (secondItemId, out secondItem);
 
 			// Returns null when the first view is not cached yet, or when either side is a layout
 			// guide.
-			if (childView == null || childView is IUILayoutSupport || superView is IUILayoutSupport) {
+			if (firstItem == null || firstItem is IUILayoutSupport || secondItem is IUILayoutSupport) {
 				return null;
 			}
 
-			var constraint = NSLayoutConstraint.Create ((INativeObject)childView, attribute, relation, (INativeObject)superView, toAttribute, multiplier, constant);
+			var constraint = NSLayoutConstraint.Create ((INativeObject)firstItem, attribute, relation, (INativeObject)secondItem, toAttribute, multiplier, constant);
 			// Priority defaults to 1000, the required level.
 			constraint.Priority = priority;
 

@@ -18,7 +18,7 @@ namespace MonoTouch.Design
 		{
 			// Only a case-insensitive "YES" is true; a missing attribute or any other text, such
 			// as "true", is false.
-			return attr != null? StringComparer.OrdinalIgnoreCase.Equals ("YES", attr.Value) : false;
+			return attr != null && StringComparer.OrdinalIgnoreCase.Equals ("YES", attr.Value);
 		}
 
 
@@ -30,21 +30,21 @@ namespace MonoTouch.Design
 		
 		public static UIDataDetectorType ParseDataDetector (ParseContext ctx)
 		{
-			var attr = ctx.AsXElement;
+			var elem = ctx.AsXElement;
 			var type = default (UIDataDetectorType);
-			if (ParseBool (attr.Attribute ("phoneNumber")))
+			if (ParseBool (elem.Attribute ("phoneNumber")))
 				type |= UIDataDetectorType.PhoneNumber;
-			if (ParseBool (attr.Attribute ("link")))
+			if (ParseBool (elem.Attribute ("link")))
 				type |= UIDataDetectorType.Link;
-			if (ParseBool (attr.Attribute ("address")))
+			if (ParseBool (elem.Attribute ("address")))
 				type |= UIDataDetectorType.Address;
-			if (ParseBool (attr.Attribute ("calendarEvent")))
+			if (ParseBool (elem.Attribute ("calendarEvent")))
 				type |= UIDataDetectorType.CalendarEvent;
-			if (ParseBool (attr.Attribute ("shipmentTrackingNumber")))
+			if (ParseBool (elem.Attribute ("shipmentTrackingNumber")))
 				type |= UIDataDetectorType.ShipmentTrackingNumber;
-			if (ParseBool (attr.Attribute ("flightNumber")))
+			if (ParseBool (elem.Attribute ("flightNumber")))
 				type |= UIDataDetectorType.FlightNumber;
-			if (ParseBool (attr.Attribute ("lookupSuggestion")))
+			if (ParseBool (elem.Attribute ("lookupSuggestion")))
 				type |= UIDataDetectorType.LookupSuggestion;
 			return type;
 		}
@@ -74,9 +74,7 @@ namespace MonoTouch.Design
 
 		public static UIColor ParseColor (ParseContext ctx)
 		{
-			var attr = ctx.AsXElement;
-			
-			return ParseColor (attr);
+			return ParseColor (ctx.AsXElement);
 		}
 
 		public static UIColor ParseColor (XElement elem)
@@ -117,10 +115,10 @@ namespace MonoTouch.Design
 			// control falls through to the error path.
 			case null:
 				// maybe it's cocoaTouchSystemColor
-				var st = elem.AttributeOrDefault ("cocoaTouchSystemColor", (string) null);
+				var systemColorName = elem.AttributeOrDefault ("cocoaTouchSystemColor", (string) null);
 				
-				if (st != null) {
-					return st.GetSystemColor ();
+				if (systemColorName != null) {
+					return systemColorName.GetSystemColor ();
 				}
 				
 				break;
@@ -152,9 +150,7 @@ namespace MonoTouch.Design
 		
 		public static UIFont ParseFont (ParseContext ctx)
 		{
-			var attr = ctx.AsXElement;
-
-			return ParseFont (attr);
+			return ParseFont (ctx.AsXElement);
 		}
 		
 		public static UIFont ParseFont (XElement elem)
@@ -310,7 +306,7 @@ namespace MonoTouch.Design
 		
 		public static UIStringAttributes ParseTextAttributes (XElement e)
 		{
-			var retval = new UIStringAttributes (){ };
+			var retval = new UIStringAttributes ();
 			if (e.ElementByKey ("fontDescription") != null) {
 				retval.Font = ParseFont (e.ElementByKey ("fontDescription"));
 			}

@@ -19,13 +19,13 @@ namespace MonoTouch.Design
 
 		public override object Parse (ParseContext context)
 		{
-			var swt = System.Diagnostics.Stopwatch.StartNew ();
+			var stopwatch = System.Diagnostics.Stopwatch.StartNew ();
 			var result = base.Parse (context);
 			InstantiateAndMatchNativeObjects (context);
 			UIKitParser.ApplyVariations (context.ModelObject);
 			UIKitParser.Render (context);
-			swt.Stop ();
-			LoggingService.LogInfo ("Server parse took {0}ms", swt.ElapsedMilliseconds);
+			stopwatch.Stop ();
+			LoggingService.LogInfo ("Server parse took {0}ms", stopwatch.ElapsedMilliseconds);
 			return result;
 		}
 
@@ -43,17 +43,17 @@ namespace MonoTouch.Design
 				return;
 			}
 
-			var glanceController = context.ModelObject as ProxiedWKInterfaceController;
-			if (glanceController != null) {
+			var interfaceController = context.ModelObject as ProxiedWKInterfaceController;
+			if (interfaceController != null) {
 
-				InstantiateAndMatchNativeObjects (glanceController, context);
+				InstantiateAndMatchNativeObjects (interfaceController, context);
 				return;
 			}
 
-			var glance = context.ModelObject as ProxiedWKInterfaceView;
-			if (glance != null) {
+			var interfaceView = context.ModelObject as ProxiedWKInterfaceView;
+			if (interfaceView != null) {
 
-				InstantiateAndMatchNativeObjects (glance, context);
+				InstantiateAndMatchNativeObjects (interfaceView, context);
 				return;
 			}
 		}
@@ -75,9 +75,9 @@ namespace MonoTouch.Design
 		{
 			var wkContext = WKParseContext.Create (context, model);
 			var rootPlist = GenerateRootPlist (wkContext, model);
-			var obj = SPViewHierarchy.FromPlist (rootPlist, default (WKControllerType));
-			MatchNativeObjects (wkContext, obj);
-			var controller = obj ["ROOT_CONTROLLER"] as UIViewController;
+			var hierarchy = SPViewHierarchy.FromPlist (rootPlist, WKControllerType.Default);
+			MatchNativeObjects (wkContext, hierarchy);
+			var controller = hierarchy ["ROOT_CONTROLLER"] as UIViewController;
 			if (controller != null)
 				controller.View.LayoutIfNeeded ();
 		}
@@ -86,15 +86,15 @@ namespace MonoTouch.Design
 		{
 			var wkContext = WKParseContext.Create (context, model);
 			var rootPlist = GenerateRootPlist (wkContext, model);
-			var obj = SPViewHierarchy.FromPlist (rootPlist, model.ControllerType);
-			MatchNativeObjects (wkContext, obj);
-			model.ProxiedObject = obj ["ROOT_CONTROLLER"];
-			var scroller = obj ["ROOT_VIEW"] as UIScrollView;
+			var hierarchy = SPViewHierarchy.FromPlist (rootPlist, model.ControllerType);
+			MatchNativeObjects (wkContext, hierarchy);
+			model.ProxiedObject = hierarchy ["ROOT_CONTROLLER"];
+			var scroller = hierarchy ["ROOT_VIEW"] as UIScrollView;
 			if (scroller != null) {
 				scroller.Opaque = true;
 				scroller.BackgroundColor = UIColor.Black;
 				model.NativeScrollView = scroller;
-				var statusBar = obj ["STATUS_BAR"] as UIView;
+				var statusBar = hierarchy ["STATUS_BAR"] as UIView;
 				if (statusBar != null) {
 					var statusFrame = statusBar.Frame;
 					var inset = scroller.ContentInset;
@@ -138,8 +138,7 @@ namespace MonoTouch.Design
 							new NSString ("root")
 						}));
 
-			var notificationController = model as ProxiedWKUserNotificationInterfaceController;
-			if (notificationController != null) {
+			if (model is ProxiedWKUserNotificationInterfaceController) {
 				var sashColor = model.Element.SafeElementByKey ("notificationCategory").SafeElementByKey ("sashColor");
 				if (sashColor != null)
 					plist ["color"] = TypeParser.ParseColor (sashColor);
@@ -443,8 +442,8 @@ namespace MonoTouch.Design
 			model.IfHasProperty ("tintColor", elem => {
 				dict ["tintColor"] = TypeParser.ParseColor (elem);
 			});
-			model.IfHasProperty ("image", obj => {
-				dict ["image"] = new NSString (obj.Value);
+			model.IfHasProperty ("image", attr => {
+				dict ["image"] = new NSString (attr.Value);
 				dict.TryConvertImage ("image", context.GetImage);
 			});
 
@@ -470,8 +469,8 @@ namespace MonoTouch.Design
 			var dict = context.ItemPlist;
 
 			foreach (var image in new [] {"maximumImage", "minimumImage"}) {
-				model.IfHasProperty (image, obj => {
-					dict [image] = new NSString (obj.Value);
+				model.IfHasProperty (image, attr => {
+					dict [image] = new NSString (attr.Value);
 					dict.TryConvertImage (image, context.GetImage);
 				});
 			}
