@@ -150,28 +150,28 @@ namespace MonoTouch.Design.Server
 			if (request.Parameters != null && request.Parameters.ContainsKey ("viewstohide"))
 				viewsToHide = request.Parameters ["viewstohide"].Split (new [] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-			XElement xaml;
+			XElement root;
 			try {
-				xaml = XDocument.Parse (request.Payload).Root;
+				root = XDocument.Parse (request.Payload).Root;
 			} catch (System.Xml.XmlException ex) {
 				LoggingService.LogError ("Invalid XML posted to LoadXml:", ex);
 				throw new HttpException (400, "Bad request");
 			}
 
-			if (xaml.Name == "render") {
-				object [] empty = null;
-				var batch = xaml.Element ("batch");
+			if (root.Name == "render") {
+				object [] results = null;
+				var batch = root.Element ("batch");
 				if (batch != null) {
-					var documentContext = xaml.Element ("documentContext").Elements ().First ();
+					var documentContext = root.Element ("documentContext").Elements ().First ();
 					var now = DateTime.Now;
-					empty = (from e in batch.Elements () select (object) controller.LoadBatchedXml (documentContext, e, viewsToHide)).ToArray ();
+					results = (from e in batch.Elements () select controller.LoadBatchedXml (documentContext, e, viewsToHide)).ToArray ();
 					LoggingService.LogInfo ("Performed batched reload in {0}ms", (int) (DateTime.Now - now).TotalMilliseconds);
-					return empty;
+					return results;
 				}
 
-				var full = xaml.Element ("full");
-				var optimised = xaml.Element ("optimised");
-				var freezeMisplacements = bool.Parse ((string) xaml.Attribute ("xamarin-freeze-misplacements"));
+				var full = root.Element ("full");
+				var optimised = root.Element ("optimised");
+				var freezeMisplacements = bool.Parse ((string) root.Attribute ("xamarin-freeze-misplacements"));
 
 				if (full == null && controller.RootContext == null) {
 					throw new PartialReloadFailedException ();
@@ -179,7 +179,7 @@ namespace MonoTouch.Design.Server
 
 				if (full != null) {
 					var now = DateTime.Now;
-					empty = new [] { controller.LoadFullXml (full.Elements ().Single (), freezeMisplacements, viewsToHide) };
+					results = new [] { controller.LoadFullXml (full.Elements ().Single (), freezeMisplacements, viewsToHide) };
 					LoggingService.LogInfo ("Reloaded full xml in {0}ms", (int) (DateTime.Now - now).TotalMilliseconds);
 				}
 
@@ -187,7 +187,7 @@ namespace MonoTouch.Design.Server
 					var now = DateTime.Now;
 
 					try {
-						empty = controller.LoadOptimisedXml (optimised.Elements ().ToArray (), freezeMisplacements, viewsToHide);
+						results = controller.LoadOptimisedXml (optimised.Elements ().ToArray (), freezeMisplacements, viewsToHide);
 					} catch (Exception ex) {
 						LoggingService.LogError ("An error occurred during optimised reloading", ex);
 						throw new PartialReloadFailedException ("An error occurred during optimised reloading");
@@ -196,8 +196,8 @@ namespace MonoTouch.Design.Server
 					LoggingService.LogInfo ("Reloaded partial xml in {0}ms", (int) (DateTime.Now - now).TotalMilliseconds);
 				}
 
-				if (empty != null)
-					return empty;
+				if (results != null)
+					return results;
 			}
 
 			throw new NotSupportedException ("Invalid render command sent to the server");
@@ -240,9 +240,9 @@ namespace MonoTouch.Design.Server
 			}
 
 			var inputString = request.Payload;
-			XElement xaml;
+			XElement root;
 			try {
-				xaml = XDocument.Parse (inputString).Root;
+				root = XDocument.Parse (inputString).Root;
 			} catch (System.Xml.XmlException ex) {
 				LoggingService.LogError ("Invalid XML posted to ConvertXml:", ex);
 				throw new HttpException (400, "Bad request");
@@ -254,7 +254,7 @@ namespace MonoTouch.Design.Server
 			if (request.Parameters != null && request.Parameters.TryGetValue ("from", out formatName) && (t = Type.GetType (formatName, throwOnError: false)) != null && typeof (FileFormat).IsAssignableFrom (t)) {
 				format = (FileFormat) Activator.CreateInstance (t);
 			} else {
-				format = FileFormat.GetFormat (xaml);
+				format = FileFormat.GetFormat (root);
 			}
 
 			return format.TryConvert (Path.Combine (SessionController.XcodeDeveloperRoot, "usr", "bin", "ibtool"), inputString);

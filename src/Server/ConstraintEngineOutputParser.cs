@@ -121,10 +121,10 @@ namespace MonoTouch.Design.Server
             ParseAssert (c == 'V' || c == 'H');
             ParseAssert (ReadChar (reader) == ':');
             
-            Tuple<long, string> thing1 = null, thing2 = null;
+            Tuple<long, string> firstItem = null, secondItem = null;
             if (PeekChar (reader) != '|') {
                 ParseAssert (ReadChar (reader) == '[');
-                thing1 = ParseObjectDescription (reader);
+                firstItem = ParseObjectDescription (reader);
                 // A sized view such as "[UIView:0x1(50)]" is a width or height constraint on one
                 // view, so only that handle is returned.
                 if (PeekChar (reader) == '(') {
@@ -133,7 +133,7 @@ namespace MonoTouch.Design.Server
                     ParseAssert (ReadChar (reader) == ')');
                     ParseAssert (ReadChar (reader) == ']');
                     return new long[] {
-                        thing1.Item1,
+                        firstItem.Item1,
                     };
                 } else
                     ParseAssert (ReadChar (reader) == ']');
@@ -157,7 +157,7 @@ namespace MonoTouch.Design.Server
             
             if (PeekChar (reader) != '|') {
                 ParseAssert (ReadChar (reader) == '[');
-                thing2 = ParseObjectDescription (reader);
+                secondItem = ParseObjectDescription (reader);
                 ParseAssert (ReadChar (reader) == ']');
             } else
                 ParseAssert (ReadChar (reader) == '|');
@@ -165,23 +165,23 @@ namespace MonoTouch.Design.Server
             // A '|' edge stands for the superview, whose handle comes only from the trailing
             // "(Names: '|':Type:0x...)" clause; with both ends being views that clause is not
             // read.
-            if (thing1 == null || thing2 == null) {
+            if (firstItem == null || secondItem == null) {
                 CleanWhiteSpace (reader);
                 foreach (char d in "(Names: '|':") {
                     ParseAssert (ReadChar (reader) == d, "Didn't find: " + d);
                 }
-                var parsedThing = ParseObjectDescription (reader);
-                if (thing1 == null)
-                    thing1 = parsedThing;
-                else if (thing2 == null)
-                    thing2 = parsedThing;
+                var superviewItem = ParseObjectDescription (reader);
+                if (firstItem == null)
+                    firstItem = superviewItem;
+                else if (secondItem == null)
+                    secondItem = superviewItem;
                 CleanWhiteSpace (reader);
                 ParseAssert (ReadChar (reader) == ')');
             }
             
             return new long[] {
-                thing1.Item1,
-                thing2.Item1,
+                firstItem.Item1,
+                secondItem.Item1,
             };
         }
         
@@ -199,7 +199,7 @@ namespace MonoTouch.Design.Server
         
         static long[] ParseLayoutEquationExpression (TextReader reader)
         {
-            var thing1 = ParseObjectDescription (reader);
+            var firstItem = ParseObjectDescription (reader);
             ParseObjectMember (reader);
             CleanWhiteSpace (reader);
             ParseAssert (equationOperators.Contains (ReadChar (reader)));
@@ -213,10 +213,10 @@ namespace MonoTouch.Design.Server
             if (numberElements.Contains (PeekChar (reader))) {
                 ParseNumber (reader);
                 return new long[] {
-                    thing1.Item1,
+                    firstItem.Item1,
                 };
             } else {
-                var thing2 = ParseObjectDescription (reader);
+                var secondItem = ParseObjectDescription (reader);
                 ParseObjectMember (reader);
                 // A space after the second member leads into a trailing constant such as " + 8" or
                 // " * 0.5"; with no space the expression ends at the member.
@@ -226,8 +226,8 @@ namespace MonoTouch.Design.Server
                     CleanWhiteSpace (reader);
                 }
                 return new long[] {
-                    thing1.Item1,
-                    thing2.Item1,
+                    firstItem.Item1,
+                    secondItem.Item1,
                 };
             }
         }

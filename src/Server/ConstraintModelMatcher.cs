@@ -68,23 +68,23 @@ namespace MonoTouch.Design.Server
 
           for (nuint i = 0; i < array.Count; i++)
           {
-            var constraints = array.GetItem<NSLayoutConstraint> (i);
-            var nativeConstraint = new ConflictingConstraint (
-                constraints.GetNativeClass ().Name,
-                constraints.Handle.ToRawInt64 ());
+            var constraint = array.GetItem<NSLayoutConstraint> (i);
+            var conflict = new ConflictingConstraint (
+                constraint.GetNativeClass ().Name,
+                constraint.Handle.ToRawInt64 ());
 
-            if (constraints.FirstItem != null)
+            if (constraint.FirstItem != null)
             {
-              viewIds.Add (constraints.FirstItem.Handle.ToRawInt64 ());
+              viewIds.Add (constraint.FirstItem.Handle.ToRawInt64 ());
             }
 
-            if (constraints.SecondItem != null)
+            if (constraint.SecondItem != null)
             {
-              viewIds.Add (constraints.SecondItem.Handle.ToRawInt64 ());
+              viewIds.Add (constraint.SecondItem.Handle.ToRawInt64 ());
             }
 
-            nativeConstraint.HintViewIds = viewIds.ToArray ();
-            current.conflicts.Add (nativeConstraint);
+            conflict.HintViewIds = viewIds.ToArray ();
+            current.conflicts.Add (conflict);
             viewIds.Clear ();
           }
 

@@ -119,14 +119,13 @@ namespace MonoTouch.Design.Server
 			
 			var catAttr = (CategoryAttribute) Attribute.GetCustomAttribute (type, typeof (CategoryAttribute), false);
 			
-			var classInfo = new CustomClassInfo {
+			return new CustomClassInfo {
 				Type = type,
 				ObjCTypeName = objCTypeName,
 				CustomProperties = GetCustomProperties (type),
 				CatalogItem = catalogItem,
 				ToolboxCategory = catAttr != null ? catAttr.Category : null
 			};
-			return classInfo;
 		}
 
 		static CatalogItem GetCatalogItem (Type type, string objCTypeName)
@@ -229,21 +228,21 @@ namespace MonoTouch.Design.Server
 			// For enum { A = 0, B = 5 } the list is "Default Value"="", A="0", B="5". The format
 			// is then looked up by the underlying type.
 			if (propertyType.IsEnum) {
-				var values = Enum.GetNames (propertyType);
-				var vals = Enum.GetValues (propertyType);
+				var names = Enum.GetNames (propertyType);
+				var values = Enum.GetValues (propertyType);
 				propertyType = Enum.GetUnderlyingType (propertyType);
 
-				info.Values = new PropertyNameValue [values.Length + 1];
+				info.Values = new PropertyNameValue [names.Length + 1];
 	
 				info.Values [0] = new PropertyNameValue {
 					Name = "Default Value",
 					Value = ""
 				};
 				
-				for (int i = 0; i < values.Length; i++) {
+				for (int i = 0; i < names.Length; i++) {
 					info.Values [i + 1] = new PropertyNameValue {
-						Name = values [i],
-						Value = Convert.ChangeType (vals.GetValue (i), propertyType).ToString()
+						Name = names [i],
+						Value = Convert.ChangeType (values.GetValue (i), propertyType).ToString()
 					};
 				}
 			}

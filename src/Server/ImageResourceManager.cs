@@ -36,12 +36,12 @@ namespace MonoTouch.Design.Server
 		{
 			defaultPlaceholder = DrawPlaceholder ((CGSize) new SizeF (150, 150));
 			
-			var m1 = new Class ("UIImage");
+			var imageClass = new Class ("UIImage");
 
-			m1.SwizzleClassMethod (Selector.GetHandle ("fromBundle:"), SwizzledImageLoader);
-			m1.SwizzleClassMethod (Selector.GetHandle ("imageNamed:"), SwizzledImageLoader);
-			m1.SwizzleClassMethod (Selector.GetHandle ("imageWithContentsOfFile:"), SwizzledImageLoader);
-			m1.SwizzleInstanceMethod (Selector.GetHandle ("initWithContentsOfFile:"), SwizzledImageLoader);
+			imageClass.SwizzleClassMethod (Selector.GetHandle ("fromBundle:"), SwizzledImageLoader);
+			imageClass.SwizzleClassMethod (Selector.GetHandle ("imageNamed:"), SwizzledImageLoader);
+			imageClass.SwizzleClassMethod (Selector.GetHandle ("imageWithContentsOfFile:"), SwizzledImageLoader);
+			imageClass.SwizzleInstanceMethod (Selector.GetHandle ("initWithContentsOfFile:"), SwizzledImageLoader);
 		}
 
 		public ImageResourceManager ()

@@ -184,8 +184,8 @@ namespace MonoTouch.Design.Server
 
 			Exception error = null;
 
-			var view = obj as UIViewController;
-			if (view != null)
+			var viewController = obj as UIViewController;
+			if (viewController != null)
 			{
 				if (!TryRender (window, ctx, ref error))
 					LoggingService.LogWarning ("TryRender failed on {0}", window);
@@ -205,11 +205,11 @@ namespace MonoTouch.Design.Server
 				}
 			}
 
-			var foo = obj as UIView;
-			if (foo != null)
+			var view = obj as UIView;
+			if (view != null)
 			{
 				if (ctx != null)
-					TryRender (foo, ctx, ref error);
+					TryRender (view, ctx, ref error);
 			}
 
 			if (ctx == null)

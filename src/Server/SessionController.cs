@@ -272,11 +272,9 @@ namespace MonoTouch.Design.Server
 
 			// Segue-sorted order decides the load order, but the result is put back in the
 			// caller's order, so element i of the result answers xml[i].
-			var loaded = models.Select  (m => (ModelObject) LoadXml (m.Element, freezeMisplacements, viewsToHide))
+			return models.Select  (m => (ModelObject) LoadXml (m.Element, freezeMisplacements, viewsToHide))
 				.OrderBy (t => Array.IndexOf (xml, t.Element))
 				.ToArray<object> ();
-
-			return loaded;
 		}
 
 		object LoadXml (XElement xml, string [] viewsToHide = null)
@@ -423,7 +421,7 @@ namespace MonoTouch.Design.Server
 				try {
 					cachedXcodeVersion = DesignSession.ReadXcodeVersion (XcodeAppRoot);
 				} catch (Exception e) {
-					LoggingService.LogError ($"Could not parse the Info.plist containing the Xcode version:", e);
+					LoggingService.LogError ("Could not parse the Info.plist containing the Xcode version:", e);
 					// A failed read is cached as 0.0 so the plist is not read again, and version
 					// checks against it treat Xcode as older than any real version.
 					cachedXcodeVersion = new Version (0, 0);
@@ -465,7 +463,7 @@ namespace MonoTouch.Design.Server
 		static extern IntPtr CGFontRetain (IntPtr font);
 
 		[DllImport ("/System/Library/Frameworks/CoreGraphics.framework/CoreGraphics")]
-		static extern IntPtr CGDataProviderRetain (IntPtr font);
+		static extern IntPtr CGDataProviderRetain (IntPtr provider);
 
 		static Version cachedXcodeVersion;
 
