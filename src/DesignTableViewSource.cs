@@ -36,8 +36,7 @@ namespace MonoTouch.Design {
 
 		public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
 		{
-			var cell = Sections [indexPath.Section] [indexPath.Row];
-			return cell;
+			return Sections [indexPath.Section] [indexPath.Row];
 		}
 
 		public override nint NumberOfSections (UITableView tableView)

@@ -153,8 +153,7 @@ namespace MonoTouch.Design
 
 			do {
 				offset += view.Frame.Y;
-				var superview = view.Superview;
-				view = superview;
+				view = view.Superview;
 			} while (view != null);
 
 			return offset;

@@ -12,7 +12,7 @@ namespace MonoTouch.Design
         public static readonly NSString RootControllerKey = new NSString("ROOT_CONTROLLER");
         public static readonly NSString StatusBarKey = new NSString("STATUS_BAR");
 
-        [DllImport("/System/Library/PrivateFrameworks/SockPuppetGizmo.framework/SockPuppetGizmo", EntryPoint = "SPGenerateViewHierarchyFromPlist")]
+        [DllImport(NativeExtensions.SockPuppetGizmoFramework, EntryPoint = "SPGenerateViewHierarchyFromPlist")]
         extern static IntPtr SPGenerateViewHierarchyFromPlist_Xcode7(IntPtr plist, IntPtr plistFileName, IntPtr unknown1 = default(IntPtr), IntPtr rootViewControllerId = default(IntPtr), IntPtr unknown2 = default(IntPtr), long deviceVariant = 0);
 
         /// <summary>

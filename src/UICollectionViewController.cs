@@ -89,7 +89,7 @@ namespace MonoTouch.Design {
 		                                       NSString elementKind, NSIndexPath indexPath)
 		{
 			XElement element;
-			string placeholderId = null;
+			string reuseIdentifier = null;
 			string defaultId = null;
 			ProxiedException error = null;
 			UICollectionElementKindSection section;
@@ -101,8 +101,8 @@ namespace MonoTouch.Design {
 				// parsed or given a border.
 				element = context.AsXElement.ElementByKey ("sectionHeaderView");
 				if (element == null) {
-					placeholderId = PlaceholderHeaderId;
-					collectionView.RegisterClassForSupplementaryView (typeof (UICollectionReusableView), UICollectionElementKindSection.Header, (NSString) placeholderId);
+					reuseIdentifier = PlaceholderHeaderId;
+					collectionView.RegisterClassForSupplementaryView (typeof (UICollectionReusableView), UICollectionElementKindSection.Header, (NSString) reuseIdentifier);
 				} else {
 					defaultId = DefaultHeaderId;
 				}
@@ -111,8 +111,8 @@ namespace MonoTouch.Design {
 				
 				element = context.AsXElement.ElementByKey ("sectionFooterView");
 				if (element == null) {
-					placeholderId = PlaceholderFooterId;
-					collectionView.RegisterClassForSupplementaryView (typeof (UICollectionReusableView), UICollectionElementKindSection.Footer, (NSString) placeholderId);
+					reuseIdentifier = PlaceholderFooterId;
+					collectionView.RegisterClassForSupplementaryView (typeof (UICollectionReusableView), UICollectionElementKindSection.Footer, (NSString) reuseIdentifier);
 				} else {
 					defaultId = DefaultFooterId;
 				}
@@ -121,15 +121,15 @@ namespace MonoTouch.Design {
 				throw new NotImplementedException (elementKind.ToString ());
 			}
 			
-			if (string.IsNullOrWhiteSpace (placeholderId)) {
-				placeholderId = element.AttributeOrDefault ("reuseIdentifier");
-				if (string.IsNullOrWhiteSpace (placeholderId)) {
+			if (string.IsNullOrWhiteSpace (reuseIdentifier)) {
+				reuseIdentifier = element.AttributeOrDefault ("reuseIdentifier");
+				if (string.IsNullOrWhiteSpace (reuseIdentifier)) {
 					error = new ProxiedException ("Collection view header or footer views must have reuse identifiers.");
-					placeholderId = defaultId;
+					reuseIdentifier = defaultId;
 				}
 			}
 			
-			var native = (UICollectionReusableView) collectionView.DequeueReusableSupplementaryView (section, (NSString) placeholderId, indexPath);
+			var native = collectionView.DequeueReusableSupplementaryView (section, (NSString) reuseIdentifier, indexPath);
 			
 			if (element != null) {
 				Reparse (element, native, error);
@@ -203,8 +203,7 @@ namespace MonoTouch.Design {
 		
 		public static XElement CellElement (this ParseContext context, NSIndexPath indexPath)
 		{
-			var cell = context.CellsElement().Elements().ElementAt ((int)indexPath.Item);
-			return cell;
+			return context.CellsElement().Elements().ElementAt ((int)indexPath.Item);
 		}
 	}
 }

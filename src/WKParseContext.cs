@@ -18,10 +18,10 @@ namespace MonoTouch.Design
 		public WKParseContext (ParseContext parent)
 			: base (parent, parent.XObject)
 		{
-			var self = parent as WKParseContext;
+			var wkParent = parent as WKParseContext;
 			// Child contexts reuse their parent's map, so every entry lands in the root
 			// dictionary.
-			NativeViewMap = self != null ? self.NativeViewMap : new Dictionary<IntPtr, ProxiedUiKitObject> ();
+			NativeViewMap = wkParent != null ? wkParent.NativeViewMap : new Dictionary<IntPtr, ProxiedUiKitObject> ();
 		}
 
 		public static WKParseContext Create (ParseContext parent, ProxiedUiKitObject model, NSMutableDictionary itemPlist = null)
@@ -43,9 +43,7 @@ namespace MonoTouch.Design
 		
 		public UIImage GetImage (string imageName)
 		{
-			// Assumes Controller is a SessionController; any other controller makes the cast
-			// throw.
-			return ((SessionController)Controller).ImageResources.GetImage (imageName);
+			return Controller.ImageResources.GetImage (imageName);
 		}
 	}
 }

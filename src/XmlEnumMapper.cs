@@ -35,46 +35,46 @@ namespace MonoTouch.Design {
 			var map = new Dictionary<Tuple<Type, string>, string> ();
 			// XML "default" stands for SingleLine, so SingleLine written back out becomes
 			// "default", not "singleLine".
-			map.Add (Tuple.Create ((Type)typeof (UITableViewCellSeparatorStyle), (string)"default"), UITableViewCellSeparatorStyle.SingleLine.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIStatusBarStyle), (string)"blackTranslucent"), UIStatusBarStyle.BlackTranslucent.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIStatusBarStyle), (string)"blackOpaque"), UIStatusBarStyle.BlackOpaque.ToString ());
+			map.Add (Tuple.Create (typeof (UITableViewCellSeparatorStyle), "default"), UITableViewCellSeparatorStyle.SingleLine.ToString ());
+			map.Add (Tuple.Create (typeof (UIStatusBarStyle), "blackTranslucent"), UIStatusBarStyle.BlackTranslucent.ToString ());
+			map.Add (Tuple.Create (typeof (UIStatusBarStyle), "blackOpaque"), UIStatusBarStyle.BlackOpaque.ToString ());
 			// Given as a string literal rather than through ToString, so the entry depends only on
 			// the name matching at parse time.
-			map.Add (Tuple.Create ((Type)typeof (UIStatusBarStyle), (string)"lightContent"), "LightContent");
-			map.Add (Tuple.Create ((Type)typeof (UITableViewCellStyle), (string)"IBUITableViewCellStyleDefault"), UITableViewCellStyle.Default.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UITableViewCellStyle), (string)"IBUITableViewCellStyleSubtitle"), UITableViewCellStyle.Subtitle.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UITableViewCellStyle), (string)"IBUITableViewCellStyleValue1"), UITableViewCellStyle.Value1.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UITableViewCellStyle), (string)"IBUITableViewCellStyleValue2"), UITableViewCellStyle.Value2.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewAutoresizing), (string)"flexibleMinX"), UIViewAutoresizing.FlexibleLeftMargin.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewAutoresizing), (string)"flexibleMaxX"), UIViewAutoresizing.FlexibleRightMargin.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewAutoresizing), (string)"flexibleMinY"), UIViewAutoresizing.FlexibleTopMargin.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewAutoresizing), (string)"flexibleMaxY"), UIViewAutoresizing.FlexibleBottomMargin.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewAutoresizing), (string)"heightSizable"), UIViewAutoresizing.FlexibleHeight.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewAutoresizing), (string)"widthSizable"), UIViewAutoresizing.FlexibleWidth.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewContentMode), (string)"TopLeft"), UIViewContentMode.TopLeft.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewContentMode), (string)"TopRight"), UIViewContentMode.TopRight.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewContentMode), (string)"BottomLeft"), UIViewContentMode.BottomLeft.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIViewContentMode), (string)"BottomRight"), UIViewContentMode.BottomRight.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIKeyboardType), (string)"alphabet"), UIKeyboardType.Alphabet.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIKeyboardType), (string)"URL"), UIKeyboardType.Url.ToString ());
+			map.Add (Tuple.Create (typeof (UIStatusBarStyle), "lightContent"), "LightContent");
+			map.Add (Tuple.Create (typeof (UITableViewCellStyle), "IBUITableViewCellStyleDefault"), UITableViewCellStyle.Default.ToString ());
+			map.Add (Tuple.Create (typeof (UITableViewCellStyle), "IBUITableViewCellStyleSubtitle"), UITableViewCellStyle.Subtitle.ToString ());
+			map.Add (Tuple.Create (typeof (UITableViewCellStyle), "IBUITableViewCellStyleValue1"), UITableViewCellStyle.Value1.ToString ());
+			map.Add (Tuple.Create (typeof (UITableViewCellStyle), "IBUITableViewCellStyleValue2"), UITableViewCellStyle.Value2.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewAutoresizing), "flexibleMinX"), UIViewAutoresizing.FlexibleLeftMargin.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewAutoresizing), "flexibleMaxX"), UIViewAutoresizing.FlexibleRightMargin.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewAutoresizing), "flexibleMinY"), UIViewAutoresizing.FlexibleTopMargin.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewAutoresizing), "flexibleMaxY"), UIViewAutoresizing.FlexibleBottomMargin.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewAutoresizing), "heightSizable"), UIViewAutoresizing.FlexibleHeight.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewAutoresizing), "widthSizable"), UIViewAutoresizing.FlexibleWidth.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewContentMode), "TopLeft"), UIViewContentMode.TopLeft.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewContentMode), "TopRight"), UIViewContentMode.TopRight.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewContentMode), "BottomLeft"), UIViewContentMode.BottomLeft.ToString ());
+			map.Add (Tuple.Create (typeof (UIViewContentMode), "BottomRight"), UIViewContentMode.BottomRight.ToString ());
+			map.Add (Tuple.Create (typeof (UIKeyboardType), "alphabet"), UIKeyboardType.Alphabet.ToString ());
+			map.Add (Tuple.Create (typeof (UIKeyboardType), "URL"), UIKeyboardType.Url.ToString ());
 			// DeviceTrait values map to device family names such as "iOS.CocoaTouch.iPad" to
 			// "Pad".
-			map.Add (Tuple.Create ((Type)typeof (DeviceTrait), (string)"iOS.CocoaTouch"), "Phone");
-			map.Add (Tuple.Create ((Type)typeof (DeviceTrait), (string)"iOS.CocoaTouch.iPad"), "Pad");
-			map.Add (Tuple.Create ((Type)typeof (UIControlState), (string)"disabled"), UIControlState.Disabled.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIControlState), (string)"highlighted"), UIControlState.Highlighted.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIControlState), (string)"normal"), UIControlState.Normal.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (UIControlState), (string)"selected"), UIControlState.Selected.ToString ());
+			map.Add (Tuple.Create (typeof (DeviceTrait), "iOS.CocoaTouch"), "Phone");
+			map.Add (Tuple.Create (typeof (DeviceTrait), "iOS.CocoaTouch.iPad"), "Pad");
+			map.Add (Tuple.Create (typeof (UIControlState), "disabled"), UIControlState.Disabled.ToString ());
+			map.Add (Tuple.Create (typeof (UIControlState), "highlighted"), UIControlState.Highlighted.ToString ());
+			map.Add (Tuple.Create (typeof (UIControlState), "normal"), UIControlState.Normal.ToString ());
+			map.Add (Tuple.Create (typeof (UIControlState), "selected"), UIControlState.Selected.ToString ());
 			// Numeric XML values like "16" cannot be cased into member names, so each one needs an
 			// explicit entry.
-			map.Add (Tuple.Create ((Type)typeof (GLKViewDrawableDepthFormat), (string)"16"), GLKViewDrawableDepthFormat.Format16.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (GLKViewDrawableDepthFormat), (string)"24"), GLKViewDrawableDepthFormat.Format24.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (GLKViewDrawableMultisample), (string)"4X"), GLKViewDrawableMultisample.Sample4x.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (GLKViewDrawableStencilFormat), (string)"none"), GLKViewDrawableStencilFormat.FormatNone.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (GLKViewDrawableStencilFormat), (string)"8"), GLKViewDrawableStencilFormat.Format8.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (AVLayerVideoGravity), (string)"AVLayerVideoGravityResize"), AVLayerVideoGravity.Resize.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (AVLayerVideoGravity), (string)"AVLayerVideoGravityResizeAspect"), AVLayerVideoGravity.ResizeAspect.ToString ());
-			map.Add (Tuple.Create ((Type)typeof (AVLayerVideoGravity), (string)"AVLayerVideoGravityResizeAspectFill"), AVLayerVideoGravity.ResizeAspectFill.ToString ());
+			map.Add (Tuple.Create (typeof (GLKViewDrawableDepthFormat), "16"), GLKViewDrawableDepthFormat.Format16.ToString ());
+			map.Add (Tuple.Create (typeof (GLKViewDrawableDepthFormat), "24"), GLKViewDrawableDepthFormat.Format24.ToString ());
+			map.Add (Tuple.Create (typeof (GLKViewDrawableMultisample), "4X"), GLKViewDrawableMultisample.Sample4x.ToString ());
+			map.Add (Tuple.Create (typeof (GLKViewDrawableStencilFormat), "none"), GLKViewDrawableStencilFormat.FormatNone.ToString ());
+			map.Add (Tuple.Create (typeof (GLKViewDrawableStencilFormat), "8"), GLKViewDrawableStencilFormat.Format8.ToString ());
+			map.Add (Tuple.Create (typeof (AVLayerVideoGravity), "AVLayerVideoGravityResize"), AVLayerVideoGravity.Resize.ToString ());
+			map.Add (Tuple.Create (typeof (AVLayerVideoGravity), "AVLayerVideoGravityResizeAspect"), AVLayerVideoGravity.ResizeAspect.ToString ());
+			map.Add (Tuple.Create (typeof (AVLayerVideoGravity), "AVLayerVideoGravityResizeAspectFill"), AVLayerVideoGravity.ResizeAspectFill.ToString ());
 			
 			return map;
 		}

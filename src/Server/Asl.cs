@@ -71,9 +71,7 @@ namespace MonoTouch.Design.Server
 							continue;
 					}
 
-					var formatted_message = GetFieldAsString (message, AslKeyMsg);
-
-					yield return formatted_message;
+					yield return GetFieldAsString (message, AslKeyMsg);
 				}				
 			} finally {
 				// Freeing the response is taken to cover the messages it returned, so a message is
@@ -94,7 +92,7 @@ namespace MonoTouch.Design.Server
 		/// </summary>
 		static long ConvertToUnixTimestamp (DateTime dt, out long nanoSecs, bool roundUp = false)
 		{
-			var d = (dt.ToUniversalTime () - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+			var d = (dt.ToUniversalTime () - DateTime.UnixEpoch).TotalSeconds;
 			// Precision is limited by the double, so nanoseconds are approximate for present-day
 			// times.
 			nanoSecs = (long)((d - Math.Truncate (d)) * 1e9);

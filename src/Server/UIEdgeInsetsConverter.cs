@@ -35,10 +35,10 @@ namespace MonoTouch.Design.Server
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            var i = (UIEdgeInsets)value;
+            var insets = (UIEdgeInsets)value;
 
-            var converted = String.Format("MinX={0},MinY={1},MaxX={2},MaxY={3}", ((float)i.Left).ToDesignerString(), ((float)i.Top).ToDesignerString(), ((float)i.Right).ToDesignerString(), ((float)i.Bottom).ToDesignerString ());
-            Debug.WriteLine ("**** {0} => {1}", i, converted);
+            var converted = String.Format("MinX={0},MinY={1},MaxX={2},MaxY={3}", ((float)insets.Left).ToDesignerString(), ((float)insets.Top).ToDesignerString(), ((float)insets.Right).ToDesignerString(), ((float)insets.Bottom).ToDesignerString ());
+            Debug.WriteLine ("**** {0} => {1}", insets, converted);
             return converted;
         }
     }

@@ -30,13 +30,13 @@ namespace MonoTouch.Design.Server
             if (String.IsNullOrEmpty(sval))
                 return UIFont.SystemFontOfSize(UIFonts.SystemFontSize);
 
-            var font = sval;
+            var fontName = sval;
             var pos = sval.LastIndexOf(' ');
             // A size is parsed only when the text ends in "pt" and contains a space; otherwise the
             // whole text is the name and the system size is used.
-            if (font.EndsWith("pt") && pos != -1)
+            if (fontName.EndsWith("pt") && pos != -1)
             {
-                font = FormatFontName(sval.Substring(0, pos));
+                fontName = FormatFontName(sval.Substring(0, pos));
                 var size = sval.Substring(pos + 1);
                 if (size.EndsWith("pt"))
                     size = size.Substring(0, size.Length - "pt".Length);
@@ -44,10 +44,10 @@ namespace MonoTouch.Design.Server
                 // A zero or unparsable size falls back to the system font size.
                 if (fsize == 0)
                     fsize = UIFonts.SystemFontSize;
-                return UIFont.FromName(font, fsize);
+                return UIFont.FromName(fontName, fsize);
             }
             else
-                return UIFont.FromName(FormatFontName(font), UIFonts.SystemFontSize);
+                return UIFont.FromName(FormatFontName(fontName), UIFonts.SystemFontSize);
         }
 
         /// <summary>

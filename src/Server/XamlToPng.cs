@@ -104,14 +104,14 @@ namespace MonoTouch.Design.Server
 					Window.RootViewController = vc;
 					// The window is placed at 1000,1000, off the visible screen, while the
 					// controller's view is sized to the requested size.
-					vc.View.Window.Frame = new CGRect (1000, 1000, (nfloat)size.Width, (nfloat)size.Height);
-					vc.View.Frame = new CGRect (0, 0, (nfloat)size.Width, (nfloat)size.Height);
+					vc.View.Window.Frame = new CGRect (1000, 1000, size.Width, size.Height);
+					vc.View.Frame = new CGRect (0, 0, size.Width, size.Height);
 				} else {
 					var rendererView = vcRenderer as UIView;
 					if (rendererView != null)
 						Window.RootViewController = new UIViewController { View = rendererView };
-					view.Window.Frame = new CGRect (0, 0, (nfloat)size.Width, (nfloat)size.Height);
-					view.Frame = new CGRect (view.Frame.X, view.Frame.Y, (nfloat)size.Width, (nfloat)size.Height);
+					view.Window.Frame = new CGRect (0, 0, size.Width, size.Height);
+					view.Frame = new CGRect (view.Frame.X, view.Frame.Y, size.Width, size.Height);
 				}
 			}
 

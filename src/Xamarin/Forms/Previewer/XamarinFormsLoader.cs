@@ -82,22 +82,19 @@ namespace Xamarin.Forms.Previewer {
 
 		Assembly XamarinFormsCore {
 			get {
-				var p = GetOrLoadAssembly ("Xamarin.Forms.Core");
-				return p;
+				return GetOrLoadAssembly ("Xamarin.Forms.Core");
 			}
 		}
 
 		public Assembly XamarinFormsPlatform {
 			get {
-				var p = GetOrLoadAssembly (PlatformAssemblyName);
-				return p;
+				return GetOrLoadAssembly (PlatformAssemblyName);
 			}
 		}
 
 		Assembly XamarinFormsXaml {
 			get {
-				var p = GetOrLoadAssembly ("Xamarin.Forms.Xaml");
-				return p;
+				return GetOrLoadAssembly ("Xamarin.Forms.Xaml");
 			}
 		}
 
@@ -110,11 +107,11 @@ namespace Xamarin.Forms.Previewer {
 			}
 		}
 
-		static Assembly GetOrLoadAssembly (string assembly)
+		static Assembly GetOrLoadAssembly (string assemblyName)
 		{
 			// Matches the simple name exactly; if none is loaded it is loaded by name.
-			var asm = AppDomain.CurrentDomain.GetAssemblies ().SingleOrDefault (t => t.GetName ().Name == assembly);
-			asm = asm ?? Assembly.Load (assembly);
+			var asm = AppDomain.CurrentDomain.GetAssemblies ().SingleOrDefault (t => t.GetName ().Name == assemblyName);
+			asm = asm ?? Assembly.Load (assemblyName);
 			return asm;
 		}
 
@@ -221,7 +218,7 @@ namespace Xamarin.Forms.Previewer {
 				// XAML lookup for the type being built: the top-level type gets this XAML, other
 				// types get the first extra XAML whose x:Class resolves to them, skipping those whose
 				// class isn't loaded, and anything else gets null.
-				Func<Type, string> st = current_type => {
+				Func<Type, string> xamlForType = current_type => {
 					if(current_type != null) {
 						if (current_type == topLevelType) {
 							return xaml;
@@ -245,7 +242,7 @@ namespace Xamarin.Forms.Previewer {
 				};
 				// Static setter, so the provider is shared by all pages and replaced on each
 				// instantiation.
-				XamlFileProvider.SetValue (null, st);
+				XamlFileProvider.SetValue (null, xamlForType);
 				var defaultConstructor = topLevelType.GetConstructor (Type.EmptyTypes);
 				if (defaultConstructor != null) {
 					// Building the type makes its constructor load its XAML through the provider
@@ -342,8 +339,7 @@ namespace Xamarin.Forms.Previewer
 			// The `true` argument lets Activator use a non-public parameterless constructor of the
 			// Platform type.
 			var type = XamarinFormsPlatform.GetType(PlatformAssemblyName + ".Platform");
-			var platform = Activator.CreateInstance(type, true);
-            return platform;
+			return Activator.CreateInstance(type, true);
 		}
 
 		public override void Init()
